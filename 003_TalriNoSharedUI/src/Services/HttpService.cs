@@ -1,0 +1,117 @@
+using TalriNo.Services;
+using TalriNo.SharedUI.Authentication;
+using TalriNo.Shared.JsonSerialization;
+using Microsoft.AspNetCore.Components;
+using TalriNo.SharedUI.Properties;
+using Newtonsoft.Json.Linq;
+using Blazored.LocalStorage;
+using JsonSerializer = System.Text.Json.JsonSerializer;
+using System.Text.Json;
+
+namespace TalriNo.SharedUI.Services;
+
+/// <summary>
+/// Hands out one shared HttpClient and sends failed server replies to the login, unauthorized, 404
+/// or 500 page.
+/// </summary>
+public class HttpService : iHttpService
+{
+    private HttpClient zb;
+    private IAuthenticationService zc;
+    private NavigationManager zd;
+
+    public HttpService(
+            HttpClient httpClient, 
+            IAuthenticationService authenticationService, 
+            NavigationManager _navManager)
+    {
+        this.zb = httpClient;
+        this.zc = authenticationService;
+        this.zd = _navManager;
+    }
+
+    public async Task<HttpClient> GetPublicHttpClienAsync()
+    {
+        return zb;
+    }
+
+    /// <summary>
+    /// The token refresh runs before the client is returned, so callers get the same shared client
+    /// with current credentials.
+    /// </summary>
+    public async Task<HttpClient> GetServerAuthorizedHttpClientAsync()
+    {
+        await zc.TryRefreshToken();
+
+        return zb;
+    }
+    /// <summary>
+    /// Returns true only on a 2xx status; every other status returns false, and all of them except
+    /// 400 also navigate away.
+    /// </summary>
+    public async Task<bool> CheckResponse(HttpResponseMessage response)
+    {
+        if (response.IsSuccessStatusCode)
+        {            
+            return true;
+        }
+        else
+        {
+            switch (response.StatusCode)
+            {
+                case System.Net.HttpStatusCode.BadRequest: // HTTP 400 Bad Request
+                    // Handle BadRequest              
+                    return false;                    
+
+                case System.Net.HttpStatusCode.Unauthorized: // HTTP 401 UnAuthorize
+                    string error = await response.Content.ReadAsStringAsync();
+                    // An empty 401 body means the session is gone, so the app reloads fully at the
+                    // login page; a 401 with a body goes to the unauthorized page instead.
+                    if (string.IsNullOrEmpty(error))
+                    {
+                        zd.NavigateTo("login", true);
+                    }
+                    else
+                    {
+                        zd.NavigateTo("unauthorized", forceLoad: false, replace: false);
+                    }                    
+                    return false;
+
+                case System.Net.HttpStatusCode.NotFound: // HTTP 404 Not Found
+                    // Handle NotFound
+                    zd.NavigateTo("404", forceLoad: false, replace: false);                    
+                    break;
+
+                default: // Handle other status codes as needed                    
+                    zd.NavigateTo("500", forceLoad: false, replace: false);
+                    break;
+            }
+
+            return false;
+        }
+    }
+
+    public string GetAPIBaseAddress()
+    {
+        if (zb.BaseAddress == null)
+        {
+            return "";
+        }
+
+        Uri baseUri = zb.BaseAddress;
+
+        string baseAddress = "";
+        
+
+        if (baseUri.IsDefaultPort)
+        {
+            baseAddress = $"{baseUri.Scheme}://{baseUri.Host}";
+        }
+        else
+        {
+            baseAddress = $"{baseUri.Scheme}://{baseUri.Host}:{baseUri.Port}";
+        }
+
+        return baseAddress;
+    }
+}

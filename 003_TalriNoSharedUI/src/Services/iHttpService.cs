@@ -1,0 +1,16 @@
+using System.Net.Http;
+using System.Threading.Tasks;
+
+namespace TalriNo.SharedUI.Services;
+
+/// <summary>
+/// Separates anonymous requests from requests that must carry server authorization.
+/// </summary>
+public interface iHttpService
+{
+    Task<HttpClient> GetPublicHttpClienAsync();
+    Task<HttpClient> GetServerAuthorizedHttpClientAsync();
+    Task<bool> CheckResponse(HttpResponseMessage response);
+    string GetAPIBaseAddress();
+
+}
