@@ -4,7 +4,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using TalriNo.Shared.Models;
 using TalriNo.Shared.Exceptions;
-using TalriNo.Shared.Helpers;
 
 
 namespace TalriNo.Shared.Filters

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Linq.Expressions;
 using TalriNo.Shared.Models;
-using TalriNo.Shared.Helpers;
 using TalriNo.Shared.Exceptions;
 
 

@@ -1,5 +1,4 @@
 using TalriNo.Shared.Exceptions;
-using TalriNo.Shared.Helpers;
 using TalriNo.Shared.Models;
 
 

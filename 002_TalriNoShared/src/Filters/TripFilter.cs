@@ -3,14 +3,6 @@ using System.Linq.Expressions;
 
 namespace TalriNo.Shared.Filters;
 
-public enum enmStatusFilter{
-    sfTripsAndInspirations, sfTrips, sfInspirations, sfArchive
-}
-
-public enum enmPublicationFilter{
-    pfOwn, pfOwnAndVisitor, pfOwnAndPublic, pfPublic
-};
-
 public class TripFilter: BaseFilter
 {
     public TripFilter(): base()

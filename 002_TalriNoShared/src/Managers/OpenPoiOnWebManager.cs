@@ -1,4 +1,3 @@
-using GeoJSON.Net.Geometry;
 using System.Security.Cryptography;
 using System.Text.Json;
 using System.Web;

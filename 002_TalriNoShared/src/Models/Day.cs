@@ -8,7 +8,7 @@ namespace TalriNo.Shared.Models
     /// Day of a trip; its number and date come from its position in Trip.Days, not from a stored
     /// field.
     /// </summary>
-    public class Day: BaseDbObject, IOrdering
+    public partial class Day: BaseDbObject, IOrdering
     {
         [System.ComponentModel.DataAnnotations.Required]
         public int TripId { get; set; }
@@ -66,7 +66,7 @@ namespace TalriNo.Shared.Models
         /// Leaves out the poi about to be deleted so the last routing poi can be found before the
         /// delete lands.
         /// </summary>
-        public Poi? GetLastRoutingPoiInDay(int? deletingPoiId)
+        public Poi? GetLastRoutingPoiInDay(int? deletingPoiId = null)
         {
             return Pois.Where(p => p.RouteType != enmPoiRouteType.none && !(deletingPoiId!=null && p.Id==deletingPoiId)  && !p.Day.IsDeleting).OrderBy(p => p.Order).LastOrDefault();
         }

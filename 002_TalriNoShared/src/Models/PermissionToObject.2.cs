@@ -8,6 +8,7 @@ namespace TalriNo.Shared.Models
     public enum enmObjectType
     {
         otTrip = 1,
+        Trip = otTrip,
     }
 
     /// <summary>
@@ -36,6 +37,27 @@ namespace TalriNo.Shared.Models
         [Display(Name = "PermissionRole_Editor", ResourceType = typeof(Resources.Model))]
         prEditor = 0x04,
         prOwner = 0x05,
+        /// <summary>
+        /// Companion who confirmed taking part without editing; FutureRole is the role the
+        /// companion gets later.
+        /// </summary>
+        [Display(Name = "PermissionRole_ConfirmedPassiveCompanion", ResourceType = typeof(Resources.Model))]
+        Trip_ConfirmedPassiveCompanion = 0x06,
 
+        // Names the UI uses, aliases of the members above.
+        None = prNone,
+        Forbidden = prForbidden,
+        Invited = prInvited,
+        Viewer = prVisitor,
+        Trip_Reader = prVisitor,
+        Editor = prEditor,
+        Trip_Editor = prEditor,
+        Collaborator = prEditor,
+        Owner = prOwner,
+        Trip_Owner = prOwner,
+        /// <summary>
+        /// The guide of the trip, its owner.
+        /// </summary>
+        Pruvodce = prOwner,
     }
 }

@@ -117,7 +117,7 @@ public class Trip : BaseDbObject, IObjectWithPhotoGallery, IObjectWithDocumentBi
     /// <summary>
     /// Slouží nejen k nalezení poi pro aktuální den, ale i celý edděhcozí dny
     /// </summary>
-    public Poi? GetLastRoutablePoiFromDay(Day day, int? deletingPoiId)
+    public Poi? GetLastRoutablePoiFromDay(Day day, int? deletingPoiId = null)
     {
         // nalezení aktiního poi
         Poi? poi = null;

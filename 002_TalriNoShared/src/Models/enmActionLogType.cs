@@ -7,6 +7,7 @@ namespace TalriNo.Shared.Models
     /// </summary>
     public enum enmActionLogType
     {
-        altError = 1
+        altError = 1,
+        ClientError = altError,
     }
 }

@@ -25,5 +25,10 @@ namespace TalriNo.Shared.Notifications
         Success = 1,
         Error = 2,
         Warning = 3,
+        Info = 4,
+
+        // Names the UI uses, aliases of the members above.
+        Information = Info,
+        alert = Warning,
     }
 }

@@ -493,5 +493,32 @@ namespace TalriNo.Shared.Resources {
                 return ResourceManager.GetString("TripType_PublicTransport", resourceCulture);
             }
         }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Checklist.
+        /// </summary>
+        public static string CheckListType_List {
+            get {
+                return ResourceManager.GetString("CheckListType_List", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Template.
+        /// </summary>
+        public static string CheckListType_Template {
+            get {
+                return ResourceManager.GetString("CheckListType_Template", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Confirmed companion.
+        /// </summary>
+        public static string PermissionRole_ConfirmedPassiveCompanion {
+            get {
+                return ResourceManager.GetString("PermissionRole_ConfirmedPassiveCompanion", resourceCulture);
+            }
+        }
     }
 }

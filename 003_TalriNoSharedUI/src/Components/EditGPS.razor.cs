@@ -193,7 +193,7 @@ namespace TalriNo.SharedUI.Components
         {
             TalriNo.Shared.Models.GPS? item = null!;
             string error = "";
-            if (Shared.Managers.LocationStringParseManager.ParseString(parseString, out item!, out error))
+            if (Shared.Managers.LocationStringParseManager.ParseString(parseString, ref item!, ref error))
             {
                 if (item != null)
                 {

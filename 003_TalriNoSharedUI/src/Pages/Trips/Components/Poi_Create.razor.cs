@@ -447,7 +447,7 @@ namespace TalriNo.SharedUI.Pages.Trips.Components
         {
             GPS gps = null;
             string errorString = "";
-            if (LocationStringParseManager.ParseString(parseString, out gps, out errorString))
+            if (LocationStringParseManager.ParseString(parseString, ref gps, ref errorString))
             {
                 if(gps != null)
                 {
