@@ -49,7 +49,7 @@ namespace TalriNo.SharedUI.Pages.CheckLists
             // deletes nothing.
             if (await confirmDialog.ShowAsync(
                 title: "mazani item",
-                message: @$"chces smazat {item.Name}",
+                message1: @$"chces smazat {item.Name}",
                 confirmDialogOptions: options))
             {
                 await CurrentCheckListService.DeleteCheckListItem(item);

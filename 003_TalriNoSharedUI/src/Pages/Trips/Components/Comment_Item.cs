@@ -150,7 +150,7 @@ namespace TalriNo.SharedUI.Pages.Trips.Components
         {
             var options = new BlazorBootstrap.ConfirmDialogOptions { YesButtonText = UI._Delete, NoButtonText = UI._Cancel, IsVerticallyCentered = true };
             var confirmation = await confirmDialog.ShowAsync(
-                title: UI.Trip_Poiitem_ConfirmDelete_Title, message: string.Format(UI.Trip_Poiitem_ConfirmDelete_Message, Comment.Title), 
+                title: UI.Trip_Poiitem_ConfirmDelete_Title, message1: string.Format(UI.Trip_Poiitem_ConfirmDelete_Message, Comment.Title), 
                     confirmDialogOptions: options);
 
             if (confirmation)
