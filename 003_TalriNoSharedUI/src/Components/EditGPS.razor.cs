@@ -167,10 +167,10 @@ namespace TalriNo.SharedUI.Components
                 if (poi.Latitude == 0 && poi.Longitude == 0)
                 {
                     var position = await mapComponent.GetMapPositionAsync();
-                    double lat = position.latitude;
-                    double lon = position.longitude;
+                    double lat = position.lat;
+                    double lon = position.lng;
                     double zoom = position.zoom;
-                    await modalMapComponent.SetPositionAndZoom(lat, lon, zoom);
+                    await modalMapComponent.SetPositionAndZoom(lon, lat, zoom);
                 }
                 else
                 {

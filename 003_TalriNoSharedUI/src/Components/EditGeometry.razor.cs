@@ -104,7 +104,7 @@ namespace TalriNo.SharedUI.Components
                 builder.AddComponentParameter(30, "ValueExpression", (Expression<Func<enmGeometryUsing>>)(() => _geometry.GeometryUsing));
                 builder.AddComponentParameter(31, "ChildContent", (RenderFragment)(options =>
                 {
-                    foreach (var d in Enum.GetValues(typeof(enmGeometryUsing)).Cast<enmGeometryUsing>())
+                    foreach (var d in Enum.GetValues(typeof(enmGeometryUsing)).Cast<enmGeometryUsing>().Distinct())
                     {
                         options.OpenElement(32, "option");
                         options.AddAttribute(33, "value", d);

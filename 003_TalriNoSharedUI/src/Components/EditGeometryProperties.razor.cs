@@ -72,7 +72,7 @@ namespace TalriNo.SharedUI.Components
                 builder.AddComponentParameter(16, "ValueExpression", (Expression<Func<enmGeometryUsing>>)(() => _geometryProperties.GeometryUsing));
                 builder.AddComponentParameter(17, "ChildContent", (RenderFragment)(options =>
                 {
-                    foreach (var d in Enum.GetValues(typeof(enmGeometryUsing)).Cast<enmGeometryUsing>())
+                    foreach (var d in Enum.GetValues(typeof(enmGeometryUsing)).Cast<enmGeometryUsing>().Distinct())
                     {
                         options.OpenElement(18, "option");
                         options.AddAttribute(19, "value", d);

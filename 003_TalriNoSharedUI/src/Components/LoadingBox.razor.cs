@@ -5,7 +5,6 @@ using Microsoft.AspNetCore.Components.Web;
 using TalriNo.SharedUI.Pages.Base;
 using TalriNo.SharedUI.Resources;
 using TalriNo.Shared.Models;
-using TalriNo.Shared.Serialization;
 
 namespace TalriNo.SharedUI.Components
 {

@@ -8,7 +8,6 @@ using TalriNo.Shared.Notifications;
 using TalriNo.SharedUI.Pages.Base;
 using TalriNo.SharedUI.Resources;
 using TalriNo.Shared.Models;
-using TalriNo.Shared.Serialization;
 
 namespace TalriNo.SharedUI.Components
 {

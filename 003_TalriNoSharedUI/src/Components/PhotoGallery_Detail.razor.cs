@@ -5,7 +5,6 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using TalriNo.Shared.DTOs;
 using TalriNo.Shared.Models;
-using TalriNo.Shared.Serialization;
 using TalriNo.SharedUI.Pages.Base;
 
 namespace TalriNo.SharedUI.Components

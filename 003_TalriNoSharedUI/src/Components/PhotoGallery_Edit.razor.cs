@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Components;
 using TalriNo.Shared.DTOs;
 using TalriNo.Shared.Models;
-using TalriNo.Shared.Tools;
 using TalriNo.SharedUI.Pages.Base;
 using TalriNo.SharedUI.Services;
 

@@ -35,7 +35,7 @@ namespace TalriNo.SharedUI.Components
         /// later load, then loads the first page before showing so the list is filled when the
         /// modal appears.
         /// </summary>
-        public async Task ShowModal(int? skipCheckListTemplateIndex, enmCheckListType? onlyType)
+        public async Task ShowModal(int? skipCheckListTemplateIndex, enmCheckListType? onlyType = null)
         {
 
             filterName = "";

@@ -3,7 +3,6 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.JSInterop;
 using TalriNo.Shared.Models;
-using TalriNo.Shared.ViewModels;
 using TalriNo.SharedUI.Pages.Base;
 
 namespace TalriNo.SharedUI.Components;

@@ -5,7 +5,6 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using System.Security.Claims;
-using TalriNo.Shared.Authorization;
 using TalriNo.Shared.Models;
 using TalriNo.SharedUI.Authentication;
 using TalriNo.SharedUI.Pages.Base;

@@ -3,7 +3,6 @@ using System.Net.Http.Json;
 using System.Text.Json;
 using TalriNo.Shared;
 using TalriNo.Shared.DataViews;
-using TalriNo.Shared.DocParsers;
 using TalriNo.Shared.DTOs;
 using TalriNo.Shared.Filters;
 using TalriNo.Shared.Models;
@@ -708,7 +707,7 @@ namespace TalriNo.SharedUI.Services
         /// The ids go into the query string instead of a body, because the request is a GET stream;
         /// a very long list makes the URL longer accordingly.
         /// </summary>
-        public async Task<Stream> TripsExportToFileAsync(List<int> tripIds)
+        public async Task<Stream> TripsExportToFileAsync(List<int>? tripIds = null)
         {
             var client = await httpService.GetServerAuthorizedHttpClientAsync();
             string stringTripIds;

@@ -600,7 +600,7 @@ namespace TalriNo.SharedUI.Services
             {
                 importCheckListItemsDto.CheckListId = _checkList.Id;
 
-                SaveResultWithValidation<TalriNo.Shared.Models.CheckListItem[]> saveResult = await TalriNoService.ImportCheckListItemsAsync(importCheckListItemsDto);
+                SaveResultWithValidation<TalriNo.Shared.Models.CheckList> saveResult = await TalriNoService.ImportCheckListItemsAsync(importCheckListItemsDto);
                 if (saveResult.Object != null)
                 {
                     await ReloadCheckList(null);

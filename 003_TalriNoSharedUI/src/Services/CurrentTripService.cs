@@ -4,7 +4,6 @@ using Microsoft.AspNetCore.Components.Authorization;
 using TalriNo.Shared;
 using TalriNo.Shared.DataViews;
 using TalriNo.Shared.DTOs;
-using TalriNo.Shared.Enums;
 using TalriNo.Shared.Filters;
 using TalriNo.Shared.Models;
 using TalriNo.Shared.Notifications;

@@ -1,8 +1,5 @@
-using TalriNo.Services;
 using TalriNo.SharedUI.Authentication;
-using TalriNo.Shared.JsonSerialization;
 using Microsoft.AspNetCore.Components;
-using TalriNo.SharedUI.Properties;
 using Newtonsoft.Json.Linq;
 using Blazored.LocalStorage;
 using JsonSerializer = System.Text.Json.JsonSerializer;

@@ -41,5 +41,9 @@ public enum enmTripTabIndex
     Overview,
     Itinerary,
     PoisWithoutDay,
-    Other
+    Other,
+
+    // Names POI_BulkImport uses, aliases of the members above.
+    Itinerar = Itinerary,
+    Poi = PoisWithoutDay,
 }

@@ -126,7 +126,7 @@ namespace TalriNo.SharedUI.Services
         /// <summary>
         /// Takes several trip ids and returns one Stream for all of them. The caller disposes it.
         /// </summary>
-        Task<Stream> TripsExportToFileAsync(List<int> tripIds);
+        Task<Stream> TripsExportToFileAsync(List<int>? tripIds = null);
 
         Task<SaveResultWithValidationEmpty> ActionLogInsertAsync(ActionLogInsertDto actionLogInsert);
 

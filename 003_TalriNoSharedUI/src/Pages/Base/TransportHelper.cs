@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Components;
-using TalriNo.Shared.Localization;
 using TalriNo.Shared.Models;
 
 namespace TalriNo.SharedUI.Pages.Base

@@ -10,7 +10,6 @@ using Microsoft.AspNetCore.Components.Routing;
 using Microsoft.AspNetCore.Components.Web;
 using TalriNo.Shared.DTOs;
 using TalriNo.Shared.Models;
-using TalriNo.Shared.DTOs.Geometry;
 using BlazorBootstrap;
 using TalriNo.SharedUI.Pages.Base;
 using Microsoft.AspNetCore.Components.CompilerServices;

@@ -586,7 +586,7 @@ public class CheckList_Detail : JSComponentBase
             if (result)
             {
                 NotificationService.AddNotification(enmNotificationType.Success, "Skupina byla zkopírována",
-                    notification: "Skupina byla zkopírována");
+                    message: "Skupina byla zkopírována");
             }
         }
     }
@@ -720,7 +720,7 @@ public class CheckList_Detail : JSComponentBase
         if (result)
         {
             NotificationService.AddNotification(enmNotificationType.Success, "Success",
-                notification: "success");
+                message: "success");
         }
     }
 }

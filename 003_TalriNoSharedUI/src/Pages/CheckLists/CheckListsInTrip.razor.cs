@@ -2,7 +2,6 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.JSInterop;
 using System.Threading.Tasks;
 using TalriNo.Shared.DataViews;
-using TalriNo.Shared.Services;
 using TalriNo.SharedUI.Pages.Base;
 using TalriNo.Shared;
 using TalriNo.Shared.Filters;

@@ -68,8 +68,7 @@ namespace TalriNo.SharedUI.Pages.Trips
 
         protected override void OnInitialized()
         {
-            // The returned task is discarded, so this runs without being awaited.
-            _ = UserSettingService.SetLastListPage(1);   
+            UserSettingService.SetLastListPage(1);   
         }
 
 

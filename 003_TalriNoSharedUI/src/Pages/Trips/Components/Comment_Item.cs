@@ -6,7 +6,6 @@ using System.Xml.Serialization;
 using TalriNo.Shared;
 using TalriNo.Shared.DataViews;
 using TalriNo.Shared.Models;
-using TalriNo.Shared.Services;
 using TalriNo.SharedUI.Components;
 using TalriNo.SharedUI.Components.ResponsiveMenu;
 using TalriNo.SharedUI.Resources;

@@ -5,7 +5,6 @@ using Microsoft.AspNetCore.Components.Web;
 using System.Linq.Expressions;
 using TalriNo.Shared;
 using TalriNo.Shared.DataViews;
-using TalriNo.Shared.Diagnostics;
 using TalriNo.Shared.Filters;
 using TalriNo.Shared.Models;
 using TalriNo.SharedUI.Components;

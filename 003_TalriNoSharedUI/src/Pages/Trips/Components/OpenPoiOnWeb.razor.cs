@@ -3,7 +3,6 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.JSInterop;
-using TalriNo.Shared.Helper;
 using TalriNo.Shared.Managers;
 using TalriNo.Shared.Models;
 using TalriNo.SharedUI.Components;

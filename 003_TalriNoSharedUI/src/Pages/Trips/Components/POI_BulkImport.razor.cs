@@ -12,7 +12,6 @@ using TalriNo.SharedUI.Components;
 using TalriNo.SharedUI.Pages.Base;
 using TalriNo.SharedUI.Resources;
 using TalriNo.SharedUI.Services;
-using static TalriNo.SharedUI.Helpers.TimeZoneMapper;
 
 namespace TalriNo.SharedUI.Pages.Trips.Components
 {

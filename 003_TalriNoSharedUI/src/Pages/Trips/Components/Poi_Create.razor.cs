@@ -7,14 +7,11 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Localization;
 using TalriNo.Shared;
 using TalriNo.Shared.Models;
-using TalriNo.Shared.Services;
 using TalriNo.SharedUI.Components;
 using TalriNo.SharedUI.Pages.Base;
-using TalriNo.SharedUI.Managers;
 using TalriNo.SharedUI.Resources;
 using TalriNo.SharedUI.Services;
 using TalriNo.Shared.DTOs;
-using TalriNo.SharedUI.StartupSetup;
 using TalriNo.Shared.Notifications;
 using TalriNo.Shared.Managers;
 
@@ -213,7 +210,7 @@ namespace TalriNo.SharedUI.Pages.Trips.Components
                     {
                         // Lists every value of the enum, including None if it is defined, in
                         // declaration order.
-                        foreach (enmPoiRouteTransportType transportType in Enum.GetValues(typeof(enmPoiRouteTransportType)))
+                        foreach (enmPoiRouteTransportType transportType in Enum.GetValues(typeof(enmPoiRouteTransportType)).Cast<enmPoiRouteTransportType>().Distinct())
                         {
                             options.OpenElement(115, "option");
                             options.AddAttribute(116, "value", transportType);
@@ -252,7 +249,7 @@ namespace TalriNo.SharedUI.Pages.Trips.Components
         /// the given day (null meaning no day) and the day currently selected in the trip view.
         /// gps, if given, presets and marks the position.
         /// </summary>
-        public async Task ShowModal(Trip trip, Day? day, bool setDay, GPS? gps)
+        public async Task ShowModal(Trip trip, Day? day, bool setDay, GPS? gps = null)
         {
             currentTrip = trip;
             // day may be null. It is stored with a null-forgiving operator, so _day can hold null

@@ -12,16 +12,12 @@ using TalriNo.Shared.DTOs;
 using TalriNo.Shared.Models;
 using TalriNo.SharedUI.Components;
 using TalriNo.SharedUI.Pages.Base;
-using TalriNo.SharedUI.Pages.Trips.Day;
-using TalriNo.SharedUI.Popups;
 using TalriNo.SharedUI.Resources;
 using TalriNo.SharedUI.Services;
 using static System.Runtime.InteropServices.JavaScript.JSType;
 using static TalriNo.SharedUI.Pages.Trips.Components.Poi_Edit;
 using Microsoft.AspNetCore.Components.Forms;
-using static TalriNo.SharedUI.Pages.Trips.Components.Trip_Calendar;
 using System.Linq.Expressions;
-using static TalriNo.SharedUI.Pages.Trips.Components.Trip_Calendar.Trip_Calendar_SettingBox;
 
 namespace TalriNo.SharedUI.Pages.Trips.Components
 {

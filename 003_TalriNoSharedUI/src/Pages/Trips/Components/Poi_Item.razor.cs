@@ -743,7 +743,7 @@ public class Poi_Item : JSComponentBaseWithService
 		// share does not break the menu click.
 		try
         {
-            ClientService.OpenOtherMapApps(Poi.Latitude, Poi.Longitude, label: Poi.Title);        
+            ClientService.OpenOtherMapApps(Poi.Latitude, Poi.Longitude, Title: Poi.Title);        
         }
         catch (Exception ex)
         {

@@ -10,12 +10,8 @@ using TalriNo.SharedUI.Components;
 using TalriNo.SharedUI.Resources;
 using System.Linq;
 using TalriNo.Shared.Models;
-using TalriNo.Shared.Interfaces;
-using TalriNo.Shared.Repositories;
-using TalriNo.SharedUI.Repositories;
 using BlazorBootstrap;
 using TalriNo.SharedUI.Pages.Base;
-using TalriNo.Shared.Enums;
 using System.Collections.Generic;
 using TalriNo.Shared;
 

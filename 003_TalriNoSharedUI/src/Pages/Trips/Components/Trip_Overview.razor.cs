@@ -2,7 +2,6 @@ using Microsoft.AspNetCore.Components;
 using TalriNo.Shared;
 using TalriNo.Shared.Models;
 using TalriNo.SharedUI.Components;
-using TalriNo.SharedUI.Components.BSComponents;
 using TalriNo.SharedUI.Components.ResponsiveMenu;
 using TalriNo.SharedUI.Pages.Base;
 using TalriNo.SharedUI.Resources;

@@ -1,7 +1,6 @@
 using Microsoft.AspNetCore.Components;
 using TalriNo.Shared.Models;
 using TalriNo.SharedUI.Components;
-using TalriNo.SharedUI.Components.BSComponents;
 using TalriNo.SharedUI.Components.ResponsiveMenu;
 using TalriNo.SharedUI.Pages.Base;
 using TalriNo.SharedUI.Resources;
@@ -94,7 +93,7 @@ public class Trip_Photos : JSComponentBaseWithService
                 __builder2.AddAttribute(25, "checked", global::Microsoft.AspNetCore.Components.BindConverter.FormatValue(showPhotosForWholeTrip));
                 // This two-way binding writes the checkbox state into showPhotosForWholeTrip.
                 // SetUpdatesAttributeName tells Blazor that this event updates "checked".
-                __builder2.AddAttribute(26, "onchange", global::Microsoft.AspNetCore.Components.EventCallback.Factory.CreateBinder(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => showPhotosForWholeTrip = __value, showPhotosForWholeTrip), showPhotosForWholeTrip));
+                __builder2.AddAttribute(26, "onchange", global::Microsoft.AspNetCore.Components.EventCallback.Factory.CreateBinder(this, __value => showPhotosForWholeTrip = __value, showPhotosForWholeTrip));
                 __builder2.SetUpdatesAttributeName("checked");
                 __builder2.CloseElement();
 
