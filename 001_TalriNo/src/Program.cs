@@ -1,0 +1,52 @@
+// The start of the client: the phone app hosts the TalriNo.SharedUI components in a web view; here
+// ASP.NET Core hosts them with interactive server rendering, which runs the same .NET code and
+// renders into a browser.
+using System.Globalization;
+using CommunityToolkit.Maui.Storage;
+using Microsoft.Extensions.FileProviders;
+using Microsoft.Maui.Storage;
+using TalriNo.ClientMaui.Components;
+using TalriNo.SharedUI.Services;
+
+var builder = WebApplication.CreateBuilder(args);
+// Serves the component libraries' _content files from their build output when run from source.
+builder.WebHost.UseStaticWebAssets();
+
+builder.Services.AddRazorComponents().AddInteractiveServerComponents();
+
+var apiBaseAddress = new Uri(builder.Configuration["ApiBaseAddress"] ?? "http://127.0.0.1:5080/");
+builder.Services.AddScoped(sp => new HttpClient { BaseAddress = apiBaseAddress });
+builder.Services.AddSingleton(sp => new ConnectivityService(
+    new HttpClient { BaseAddress = apiBaseAddress }, sp.GetService<ILogger<ConnectivityService>>()));
+builder.Services.AddSingleton<IFileSaver>(FileSaver.Default);
+builder.Services.AddScoped<iClientService, ClientService>();
+builder.Services.AddScoped<iOfflineService, NotOfflineService>();
+UIServiceInit.Init(builder.Services);
+
+// ClientService saves the chosen language under "blazorCulture" and reloads the app.
+var culture = Preferences.Get("blazorCulture", "");
+if (!string.IsNullOrEmpty(culture))
+{
+    CultureInfo.DefaultThreadCurrentCulture = new CultureInfo(culture);
+    CultureInfo.DefaultThreadCurrentUICulture = new CultureInfo(culture);
+}
+
+var app = builder.Build();
+
+if (!app.Environment.IsDevelopment())
+{
+    app.UseExceptionHandler("/500", createScopeForErrors: true);
+}
+app.UseStaticFiles(new StaticFileOptions
+{
+    FileProvider = new PhysicalFileProvider(Path.Combine(app.Environment.ContentRootPath, "node_modules")),
+    RequestPath = "/lib"
+});
+app.UseAntiforgery();
+
+app.MapStaticAssets();
+app.MapRazorComponents<App>()
+    .AddInteractiveServerRenderMode()
+    .AddAdditionalAssemblies(typeof(TalriNo.SharedUI.Layout.MainLayout).Assembly);
+
+app.Run();
