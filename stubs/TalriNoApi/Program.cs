@@ -40,6 +40,11 @@ app.MapInfoEndpoints();
 app.MapTripEndpoints();
 app.MapDayEndpoints();
 app.MapCommentEndpoints();
+app.MapPoiEndpoints();
+app.MapPhotoEndpoints();
+app.MapDocumentEndpoints();
+app.MapCheckListEndpoints();
+app.MapPermissionEndpoints();
 
 app.Run();
 

@@ -180,11 +180,14 @@ public static class TripEndpoints
         }).RequireAuthorization();
     }
 
-    /// <summary>The trip with every list sorted and the caller's role, ready to be serialized under the lock.</summary>
+    /// <summary>
+    /// The trip with every list sorted and the caller's role, ready to be serialized under the
+    /// lock; for those who may not edit it, only its public comments and documents.
+    /// </summary>
     public static Trip Graph(Store store, Trip trip, enmPermissionRole role)
     {
         store.Sort(trip);
         trip.Role = role;
-        return trip;
+        return Store.CanEdit(role) ? trip : Store.PublicView(trip);
     }
 }
