@@ -9,6 +9,10 @@ using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection.Extensions;
 using Microsoft.Extensions.Logging;
+using Microsoft.AspNetCore.WebUtilities;
+using Microsoft.IdentityModel.Tokens;
+using TalriNo.Shared.DTOs;
+using TalriNo.Shared.DTOs.ServiceResponses;
 using TalriNo.SharedUI.Authentication;
 using TalriNo.SharedUI.Services;
 
@@ -21,9 +25,18 @@ public sealed class ApiFactory : WebApplicationFactory<api::Program>
 {
     public List<string> Mails { get; } = new();
 
+    private readonly Action<IWebHostBuilder>? configure;
+
+    /// <param name="configure">changes to this host only, e.g. <c>b => b.UseSetting("Jwt:AccessTokenMinutes", "0")</c></param>
+    public ApiFactory(Action<IWebHostBuilder>? configure = null)
+    {
+        this.configure = configure;
+    }
+
     protected override void ConfigureWebHost(IWebHostBuilder builder)
     {
         builder.ConfigureLogging(logging => logging.AddProvider(new MailLog(Mails)));
+        configure?.Invoke(builder);
     }
 
     /// <summary>
@@ -56,14 +69,20 @@ public sealed class ApiFactory : WebApplicationFactory<api::Program>
 /// </summary>
 public class ClientContext : BunitContext
 {
-    public ApiFactory Api { get; } = new();
+    public ApiFactory Api { get; }
 
     public Dictionary<string, string> LocalStorage => storage.Items;
 
     private readonly LocalStorageGet storage = new();
 
-    public ClientContext()
+    public ClientContext() : this(null)
     {
+    }
+
+    /// <param name="configureApi">changes to this test's API host (see <see cref="ApiFactory"/>)</param>
+    public ClientContext(Action<IWebHostBuilder>? configureApi)
+    {
+        Api = new ApiFactory(configureApi);
         // bunit's stand-ins for authorization give way to the real services that Init adds.
         Services.RemoveAll<IAuthorizationService>();
         Services.RemoveAll<IAuthorizationPolicyProvider>();
@@ -83,6 +102,40 @@ public class ClientContext : BunitContext
     }
 
     public NavigationManager Navigation => Services.GetRequiredService<NavigationManager>();
+
+    public IAuthenticationService Auth => Services.GetRequiredService<IAuthenticationService>();
+
+    /// <summary>
+    /// Opens a mailed link's page address (path and query) in the client, as a click on the link does.
+    /// </summary>
+    public void Follow(string link) => Navigation.NavigateTo(new Uri(link).PathAndQuery.TrimStart('/'));
+
+    /// <summary>
+    /// The query values of the last link mailed to the address; the token decoded as the pages decode it.
+    /// </summary>
+    public (string UserId, string Token) MailedToken(string to)
+    {
+        var query = QueryHelpers.ParseQuery(new Uri(Api.LastLink(to)).Query);
+        return (query["userid"].ToString(), Base64UrlEncoder.Decode(query["token"].ToString()));
+    }
+
+    /// <summary>
+    /// Registers a user (e-mail userName@example.com), confirms the address with the mailed link's
+    /// values and logs in, all through the client's AuthenticationService; the tokens land in
+    /// <see cref="LocalStorage"/>.
+    /// </summary>
+    public async Task<LoginResponse> LogInNewUserAsync(string userName, string password = "secret1")
+    {
+        var email = userName + "@example.com";
+        var created = await Auth.CreateAccount(new CreateAccountDto { UserName = userName, Email = email, Password = password, ConfirmPassword = password });
+        if (!created.Flag) throw new InvalidOperationException(created.Message);
+        var (userId, token) = MailedToken(email);
+        var confirmed = await Auth.ConfirmationEmail(new ConfirmationEmailDto { UserId = userId, Token = token });
+        if (!confirmed.Flag) throw new InvalidOperationException(confirmed.Message);
+        var login = await Auth.LoginAccount(new LoginAccountDto { UserName = userName, Password = password });
+        if (!login.Flag) throw new InvalidOperationException(login.Message);
+        return login;
+    }
 
     /// <summary>
     /// Renders a page inside the cascading authentication state, as Routes.razor does.

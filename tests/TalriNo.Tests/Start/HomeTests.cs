@@ -1,0 +1,43 @@
+using Bunit;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.DependencyInjection;
+using TalriNo.Shared.Managers;
+using TalriNo.SharedUI.Pages;
+using TalriNo.Tests.Support;
+
+namespace TalriNo.Tests.Start;
+
+public class HomeTests
+{
+    [Fact]
+    public async Task Home_passes_the_version_check_of_the_API_and_leaves_for_badversion_when_the_server_is_newer()
+    {
+        using var ctx = new ClientContext();
+        await ctx.LogInNewUserAsync("anna");
+        var home = ctx.RenderPage<Home>();
+        home.WaitForAssertion(() => Assert.Contains("href=\"trips\"", home.Markup));
+        Assert.Equal("http://localhost/", ctx.Navigation.Uri);
+
+        using var newer = new ClientContext(api => api.ConfigureServices(s => s.AddSingleton<IStartupFilter>(new NewerApi())));
+        var outdated = newer.RenderPage<Home>();
+        outdated.WaitForAssertion(() => Assert.Equal("http://localhost/badversion", newer.Navigation.Uri));
+    }
+
+    /// <summary>A server that asks for an API version above the client's.</summary>
+    private sealed class NewerApi : IStartupFilter
+    {
+        public Action<IApplicationBuilder> Configure(Action<IApplicationBuilder> next) => app =>
+        {
+            app.Use(async (context, go) =>
+            {
+                if (context.Request.Path == "/api/Version/GetRequestedAPIVersion")
+                    await context.Response.WriteAsync((VersionManager.APIVersion + 1).ToString());
+                else
+                    await go();
+            });
+            next(app);
+        };
+    }
+}
