@@ -1686,6 +1686,123 @@ namespace TalriNo.SharedUI.Resources {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Do you really want to delete the trip "{0}"?.
+        /// </summary>
+        public static string Trip_ConfirmDelete_Message {
+            get {
+                return ResourceManager.GetString("Trip_ConfirmDelete_Message", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Delete trip.
+        /// </summary>
+        public static string Trip_ConfirmDelete_Title {
+            get {
+                return ResourceManager.GetString("Trip_ConfirmDelete_Title", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Import places from GPX.
+        /// </summary>
+        public static string Trip_Menu_BulkImport {
+            get {
+                return ResourceManager.GetString("Trip_Menu_BulkImport", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Delete trip.
+        /// </summary>
+        public static string Trip_Menu_Delete {
+            get {
+                return ResourceManager.GetString("Trip_Menu_Delete", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Edit trip.
+        /// </summary>
+        public static string Trip_Menu_Edit {
+            get {
+                return ResourceManager.GetString("Trip_Menu_Edit", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Join the trip.
+        /// </summary>
+        public static string Trip_Menu_Join {
+            get {
+                return ResourceManager.GetString("Trip_Menu_Join", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Save for offline use.
+        /// </summary>
+        public static string Trip_Menu_SaveOffline {
+            get {
+                return ResourceManager.GetString("Trip_Menu_SaveOffline", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Share.
+        /// </summary>
+        public static string Trip_Menu_Share {
+            get {
+                return ResourceManager.GetString("Trip_Menu_Share", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The trip is saved for use without a connection..
+        /// </summary>
+        public static string Trip_SavedOffline_Text {
+            get {
+                return ResourceManager.GetString("Trip_SavedOffline_Text", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Trip saved.
+        /// </summary>
+        public static string Trip_SavedOffline_Title {
+            get {
+                return ResourceManager.GetString("Trip_SavedOffline_Title", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Itinerary.
+        /// </summary>
+        public static string Trip_Tab_Itinerary {
+            get {
+                return ResourceManager.GetString("Trip_Tab_Itinerary", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Other.
+        /// </summary>
+        public static string Trip_Tab_Other {
+            get {
+                return ResourceManager.GetString("Trip_Tab_Other", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Overview.
+        /// </summary>
+        public static string Trip_Tab_Overview {
+            get {
+                return ResourceManager.GetString("Trip_Tab_Overview", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Delete.
         /// </summary>
         public static string Trip_CommentItem_Delete {
