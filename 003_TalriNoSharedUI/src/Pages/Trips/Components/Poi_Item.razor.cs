@@ -147,8 +147,6 @@ public class Poi_Item : JSComponentBaseWithService
 		builder.CloseComponent();
 
 		builder.OpenComponent<Poi_Edit>(268);
-		builder.AddComponentParameter(269, "UpdatePOI", "UpdatePOI");
-		builder.AddComponentParameter(270, "CancelPOI", "CancelPOI");
 		builder.AddComponentReferenceCapture(271, value => editPOI = (Poi_Edit)value);
 		builder.CloseComponent();
 	}

@@ -1,0 +1,94 @@
+using AngleSharp.Dom;
+using Bunit;
+using Microsoft.AspNetCore.Components.Authorization;
+using Microsoft.Extensions.DependencyInjection;
+using TalriNo.Shared.DTOs;
+using TalriNo.Shared.Models;
+using TalriNo.Shared.Notifications;
+using TalriNo.SharedUI.Authentication;
+using TalriNo.SharedUI.Pages.Trips;
+using TalriNo.SharedUI.Services;
+using TalriNo.Tests.Support;
+
+namespace TalriNo.Tests.Trips;
+
+/// <summary>
+/// The trip page of a new user's new trip, and the few looks at it that the trip tests share.
+/// </summary>
+public static class TripTestSupport
+{
+    public static iTalriNoService ApiService(this ClientContext ctx) => ctx.Services.GetRequiredService<iTalriNoService>();
+
+    public static ICurrentTripService TripService(this ClientContext ctx) => ctx.Services.GetRequiredService<ICurrentTripService>();
+
+    /// <summary>
+    /// Logs a new user in and creates a trip with the given days (routing on) through the API.
+    /// </summary>
+    public static async Task<Trip> NewTripAsync(this ClientContext ctx, string user = "anna", int days = 2, string description = "By the sea")
+    {
+        var login = await ctx.LogInNewUserAsync(user);
+        var userId = (await ctx.Services.GetRequiredService<AuthenticationStateProvider>().GetAuthenticationStateAsync()).User.GetUserId();
+        var saved = await ctx.ApiService().TripInsertAsync(new TripInsert
+        {
+            Name = "Istria",
+            Description = description,
+            NumberOfDays = days,
+            UseRouteForTrip = true,
+            RouteNewlyAddedPois = true,
+            ApplicationUserId = userId,
+        });
+        return saved.Object!;
+    }
+
+    /// <summary>
+    /// Opens trips/{guid} with the query, as the trips list's links do.
+    /// </summary>
+    public static IRenderedComponent<CascadingAuthenticationState> OpenTrip(this ClientContext ctx, Trip trip, string query = "")
+    {
+        ctx.Navigation.NavigateTo($"trips/{trip.Guid}{query}");
+        var page = ctx.RenderPage<Trip_Detail>(p => p.Add(x => x.guid, trip.Guid));
+        page.WaitForAssertion(() => Assert.Contains("nav-tabs", page.Markup));
+        return page;
+    }
+
+    /// <summary>
+    /// Adds a place through the API: to the day at dayIndex, or without a day.
+    /// </summary>
+    public static async Task<Poi> AddPoiAsync(this ClientContext ctx, Trip trip, int? dayIndex, string title, double lat = 45.1, double lon = 13.6)
+    {
+        trip = await ctx.ApiService().GetTrip(trip.Guid);
+        var insert = new PoiInsert { TripId = trip.Id, Title = title, Latitude = lat, Longitude = lon, DayId = dayIndex == null ? null : trip.Days[dayIndex.Value].Id };
+        var saved = dayIndex == null
+            ? await ctx.ApiService().PoiInsertToTripAsync(insert, trip)
+            : await ctx.ApiService().PoiInsertToDayAsync(insert, trip, trip.Days[dayIndex.Value]);
+        return saved.Object!;
+    }
+
+    /// <summary>
+    /// The trip as the server has it now, as a reload of the page would show it.
+    /// </summary>
+    public static Task<Trip> ReloadedAsync(this ClientContext ctx, Trip trip) => ctx.ApiService().GetTrip(trip.Guid);
+
+    /// <summary>
+    /// The messages of the notifications the page has raised.
+    /// </summary>
+    public static List<string> Messages(this ClientContext ctx) =>
+        (ctx.Services.GetRequiredService<INotificationService>().Notifications ?? [])
+            .SelectMany(g => g.Notifications.Select(n => n.Title + ": " + n.Message)).ToList();
+
+    /// <summary>
+    /// The button, link or menu entry whose text is exactly the given one (the first, or the
+    /// index-th).
+    /// </summary>
+    public static IElement Click(this IRenderedComponent<CascadingAuthenticationState> page, string text, int index = 0)
+    {
+        IElement? found = null;
+        page.WaitForAssertion(() =>
+        {
+            found = page.FindAll("button, a").Where(e => e.TextContent.Trim() == text).ElementAtOrDefault(index);
+            Assert.NotNull(found);
+        });
+        found!.Click();
+        return found;
+    }
+}
