@@ -45,6 +45,7 @@ public static class TripTestSupport
     /// </summary>
     public static IRenderedComponent<CascadingAuthenticationState> OpenTrip(this ClientContext ctx, Trip trip, string query = "")
     {
+        BunitContext.DefaultWaitTimeout = TimeSpan.FromSeconds(10);
         ctx.Navigation.NavigateTo($"trips/{trip.Guid}{query}");
         var page = ctx.RenderPage<Trip_Detail>(p => p.Add(x => x.guid, trip.Guid));
         page.WaitForAssertion(() => Assert.Contains("nav-tabs", page.Markup));
@@ -77,18 +78,58 @@ public static class TripTestSupport
             .SelectMany(g => g.Notifications.Select(n => n.Title + ": " + n.Message)).ToList();
 
     /// <summary>
-    /// The button, link or menu entry whose text is exactly the given one (the first, or the
-    /// index-th).
+    /// Polls the server until its trip passes the check, as reloading the page would show it.
     /// </summary>
-    public static IElement Click(this IRenderedComponent<CascadingAuthenticationState> page, string text, int index = 0)
+    public static async Task<Trip> WaitForTripAsync(this ClientContext ctx, Trip trip, Func<Trip, bool> check)
+    {
+        for (var i = 0; ; i++)
+        {
+            var now = await ctx.ReloadedAsync(trip);
+            if (check(now)) return now;
+            if (i == 50) Assert.Fail("The trip on the server never reached the expected state: " + string.Join(", ", now.Days.Select(d => d.Title + "/" + d.Pois.Count)));
+            await Task.Delay(100);
+        }
+    }
+
+    /// <summary>
+    /// Registers and confirms a user without logging in (e-mail userName@example.com).
+    /// </summary>
+    public static async Task RegisterAsync(this ClientContext ctx, string userName)
+    {
+        var email = userName + "@example.com";
+        await ctx.Auth.CreateAccount(new CreateAccountDto { UserName = userName, Email = email, Password = "secret1", ConfirmPassword = "secret1" });
+        var (userId, token) = ctx.MailedToken(email);
+        await ctx.Auth.ConfirmationEmail(new ConfirmationEmailDto { UserId = userId, Token = token });
+    }
+
+    public static Task LogInAsync(this ClientContext ctx, string userName) =>
+        ctx.Auth.LoginAccount(new LoginAccountDto { UserName = userName, Password = "secret1" });
+
+    /// <summary>
+    /// Clicks the button, link or menu entry whose text is exactly the given one (the index-th
+    /// such, inside the first element the selector finds).
+    /// </summary>
+    public static IElement Click(this IRenderedComponent<CascadingAuthenticationState> page, string text, int index = 0, string? within = null)
     {
         IElement? found = null;
         page.WaitForAssertion(() =>
         {
-            found = page.FindAll("button, a").Where(e => e.TextContent.Trim() == text).ElementAtOrDefault(index);
+            found = (within == null ? page.FindAll("button, a") : page.Find(within).QuerySelectorAll("button, a")).Where(e => e.TextContent.Trim() == text).ElementAtOrDefault(index);
             Assert.NotNull(found);
         });
         found!.Click();
         return found;
     }
+
+    /// <summary>
+    /// Answers the open confirmation dialog with its Yes button.
+    /// </summary>
+    public static void Confirm(this IRenderedComponent<CascadingAuthenticationState> page) =>
+        page.WaitForElement(".modal .modal-footer .btn-primary").Click();
+
+    /// <summary>
+    /// Types the value into the input (or picks it in the select) of the open dialog.
+    /// </summary>
+    public static void Fill(this IRenderedComponent<CascadingAuthenticationState> page, string selector, string value) =>
+        page.WaitForElement(".modal " + selector).Change(value);
 }

@@ -138,8 +138,9 @@ public class Trip_Itinerary : JSComponentBase
 
     private void OnReloadTrip()
     {
-        SyncActiveTabWithSelectedDayAsync();
+        // Rendered first, so a day count that changed has rebuilt the tabs before one is shown.
         StateHasChanged();
+        SyncActiveTabWithSelectedDayAsync();
     }
 
     private async Task SyncActiveTabWithSelectedDayAsync()
