@@ -1,4 +1,7 @@
 using Bunit;
+using TalriNo.Shared.Models;
+using TalriNo.SharedUI.Pages.Trips.Components;
+using TalriNo.SharedUI.Services;
 using TalriNo.Tests.Support;
 
 namespace TalriNo.Tests.Trips;
@@ -11,7 +14,7 @@ public class TripPageTests
     [Fact]
     public async Task Opens_on_the_tab_and_day_of_the_address_remembers_the_trip_and_unloads_it_on_leave()
     {
-        using var ctx = new ClientContext();
+        using var ctx = TripTestSupport.NewContext();
         var trip = await ctx.NewTripAsync(days: 3);
         await ctx.AddPoiAsync(trip, 1, "Rovinj");
 
@@ -22,5 +25,102 @@ public class TripPageTests
         Assert.Equal(trip.Guid, (await ctx.ApiService().UserSettingGetAsync()).LastTrip);
         await ctx.DisposeComponentsAsync();
         Assert.Null(ctx.TripService().Trip);
+    }
+
+    private static List<string> Menu(Bunit.IRenderedComponent<Microsoft.AspNetCore.Components.Authorization.CascadingAuthenticationState> page) =>
+        page.FindAll(".dropdown-menu")[0].QuerySelectorAll("a").Select(a => a.TextContent.Trim()).ToList();
+
+    [Fact]
+    public async Task The_owner_gets_the_editing_menu_and_another_user_joins_a_public_trip()
+    {
+        using var ctx = TripTestSupport.NewContext();
+        await ctx.RegisterAsync("bert");
+        var trip = await ctx.PublicTripAsync();
+        var page = ctx.OpenTrip(trip);
+        // No offline store here: saving for offline use is not offered.
+        Assert.Equal(["Edit trip", "Share", "Import places from GPX", "Delete trip"], Menu(page));
+        await ctx.DisposeComponentsAsync();
+
+        await ctx.LogInAsync("bert");
+        page = ctx.OpenTrip(trip);
+        page.WaitForAssertion(() => Assert.Equal(["Share", "Join the trip"], Menu(page)));
+        page.Click("Join the trip");
+
+        page.WaitForAssertion(() => Assert.Equal(["Share"], Menu(page)));
+        Assert.Equal(enmPermissionRole.Trip_Reader, ctx.TripService().Trip!.Role);
+    }
+
+    [Fact]
+    public async Task Delete_trip_removes_it_after_confirmation_and_goes_to_the_trips()
+    {
+        using var ctx = TripTestSupport.NewContext();
+        var trip = await ctx.NewTripAsync();
+        var page = ctx.OpenTrip(trip);
+
+        page.Click("Delete trip");
+        page.Confirm();
+
+        page.WaitForAssertion(() => Assert.Equal("http://localhost/trips", ctx.Navigation.Uri));
+        var trips = await ctx.ApiService().GetTrips(new() { Filter = new(), PageIndex = 1, PageSize = 10 });
+        Assert.Empty(trips.Data);
+    }
+
+    [Fact]
+    public async Task Add_place_here_on_the_map_opens_the_new_place_at_that_position()
+    {
+        using var ctx = TripTestSupport.NewContext();
+        var trip = await ctx.NewTripAsync();
+        var page = ctx.OpenTrip(trip);
+
+        await page.InvokeAsync(() => ctx.TripService().AddPoiFromMap(new GPS(45.08, 13.64)));
+        page.Fill("#title", "Rovinj");
+        page.Click("Save", within: ".modal");
+
+        var saved = await ctx.WaitForTripAsync(trip, t => t.Pois.Count == 1);
+        Assert.Equal((45.08, 13.64, (int?)null), (saved.Pois[0].Latitude, saved.Pois[0].Longitude, saved.Pois[0].DayId));
+    }
+
+    [Fact]
+    public async Task A_new_place_for_a_day_opens_with_that_day_chosen()
+    {
+        using var ctx = TripTestSupport.NewContext();
+        var trip = await ctx.NewTripAsync(days: 3);
+        var page = ctx.OpenTrip(trip);
+
+        await page.InvokeAsync(() => ctx.TripService().AddNewPoiToDay(trip.Days[2].Id, new GPS(45.3, 13.9)));
+
+        page.WaitForAssertion(() => Assert.Equal(trip.Days[2].Id.ToString(), page.Find(".modal select#selDay").GetAttribute("value")));
+    }
+
+    [Fact]
+    public async Task A_marker_clicked_on_the_map_shows_its_day_and_scrolls_to_the_place()
+    {
+        using var ctx = TripTestSupport.NewContext();
+        var trip = await ctx.NewTripAsync(days: 2);
+        var poi = await ctx.AddPoiAsync(trip, 1, "Opatija");
+        var page = ctx.OpenTrip(trip);
+
+        await page.InvokeAsync(() => ctx.TripService().HighlightPoi(poi.Id, HighlightType.Marker));
+
+        page.WaitForAssertion(() => Assert.Contains("Opatija", page.Find(".tab-pane.active").TextContent));
+        Assert.Equal("Itinerary", page.Find(".nav-link.active").TextContent.Trim());
+        page.WaitForAssertion(() => Assert.Contains(ctx.JSInterop.Invocations, i => i.Identifier == "window.sharedui.scrollToElement" && (string)i.Arguments[0]! == "poi-" + poi.Id));
+    }
+
+    [Fact]
+    public async Task Leaving_the_trip_is_refused_while_a_dialog_is_open()
+    {
+        using var ctx = TripTestSupport.NewContext();
+        var trip = await ctx.NewTripAsync();
+        var page = ctx.OpenTrip(trip);
+        page.Click("Edit trip");
+
+        ctx.Navigation.NavigateTo("trips");
+
+        page.WaitForAssertion(() => Assert.Contains(ctx.Messages(), m => m.Contains("Save or close the open dialog first.")));
+        Assert.Contains("/trips/" + trip.Guid, ctx.Navigation.Uri);
+        page.Click("Cancel", within: ".modal");
+        ctx.Navigation.NavigateTo("trips");
+        page.WaitForAssertion(() => Assert.Equal("http://localhost/trips", ctx.Navigation.Uri));
     }
 }

@@ -17,6 +17,18 @@ namespace TalriNo.Tests.Trips;
 /// </summary>
 public static class TripTestSupport
 {
+    /// <summary>
+    /// A client context whose scopes each get their own HttpClient, as Program.cs registers it:
+    /// the harness hands every scope the one client, and the configuration service's own scope
+    /// (opened when a dialog's map loads) would dispose it.
+    /// </summary>
+    public static ClientContext NewContext()
+    {
+        var ctx = new ClientContext();
+        ctx.Services.AddScoped(sp => ctx.Api.CreateClient());
+        return ctx;
+    }
+
     public static iTalriNoService ApiService(this ClientContext ctx) => ctx.Services.GetRequiredService<iTalriNoService>();
 
     public static ICurrentTripService TripService(this ClientContext ctx) => ctx.Services.GetRequiredService<ICurrentTripService>();
@@ -37,7 +49,28 @@ public static class TripTestSupport
             RouteNewlyAddedPois = true,
             ApplicationUserId = userId,
         });
-        return saved.Object!;
+        return await ctx.ReloadedAsync(saved.Object!);
+    }
+
+    /// <summary>
+    /// A new trip of anna's that anyone may open and join.
+    /// </summary>
+    public static async Task<Trip> PublicTripAsync(this ClientContext ctx)
+    {
+        var trip = await ctx.NewTripAsync();
+        await ctx.ApiService().TripUpdateAsync(new TripUpdate { Id = trip.Id, ConcurrencyCheck = trip.ConcurrencyCheck, Name = trip.Name, Description = trip.Description, DateOfStart = trip.DateOfStart, Status = trip.Status, UseRouteForTrip = true, Publication = enmTripPublication.tpPublic });
+        return await ctx.ReloadedAsync(trip);
+    }
+
+    /// <summary>
+    /// The user joins the trip in their own name; then anna is logged in again.
+    /// </summary>
+    public static async Task JoinAsAsync(this ClientContext ctx, string userName, Trip trip)
+    {
+        await ctx.LogInAsync(userName);
+        var userId = (await ctx.Services.GetRequiredService<AuthenticationStateProvider>().GetAuthenticationStateAsync()).User.GetUserId();
+        await ctx.ApiService().SetRole(new PermissionToObjectSetRoleDto { ObjectType = enmObjectType.Trip, ObjectId = trip.Id, UserId = userId, Role = enmPermissionRole.Invited });
+        await ctx.LogInAsync("anna");
     }
 
     /// <summary>

@@ -46,7 +46,7 @@ namespace TalriNo.SharedUI.Pages.Trips
         private ConfirmDialog confirmDialog = default!;
 
         private string? loadedGuid;
-        private bool canJoin;
+        private bool isUserLogin;
         private bool mapNeedsUpdate;
         private string? scrollToElementId;
         private IDisposable? locationChangingRegistration;
@@ -93,10 +93,7 @@ namespace TalriNo.SharedUI.Pages.Trips
             };
 
             await UserSettingService.SetLastTripGuid(trip.Guid);
-            // Joining is offered to a signed-in user who was invited, or who opens a shared trip.
-            canJoin = CurrentTripService.LoadedOfflineVersion == false
-                && (trip.Role == enmPermissionRole.None || trip.Role == enmPermissionRole.Trip_ConfirmedPassiveCompanion)
-                && await UserSettingService.IsUserLogin();
+            isUserLogin = await UserSettingService.IsUserLogin();
             mapNeedsUpdate = true;
         }
 
@@ -116,6 +113,12 @@ namespace TalriNo.SharedUI.Pages.Trips
             }
             await base.OnAfterRenderAsync(firstRender);
         }
+
+        /// <summary>
+        /// Joining is offered to a signed-in user who was invited, or who opens a shared trip.
+        /// </summary>
+        private bool CanJoin => isUserLogin && CurrentTripService.LoadedOfflineVersion == false
+            && CurrentTripService.Trip?.Role is enmPermissionRole.None or enmPermissionRole.Trip_ConfirmedPassiveCompanion;
 
         private bool IsTab(enmTripTabIndex tabIndex) => CurrentTripService.TripUIParams.tripTabIndex == tabIndex;
 
@@ -202,15 +205,18 @@ namespace TalriNo.SharedUI.Pages.Trips
         /// </summary>
         private void OnHighLightPoi(int poiId, HighlightType highlightType)
         {
-            var poi = CurrentTripService.Trip?.Pois.FirstOrDefault(p => p.Id == poiId);
-            if (poi == null)
+            var trip = CurrentTripService.Trip;
+            var poi = trip?.Pois.FirstOrDefault(p => p.Id == poiId);
+            if (trip == null || poi == null)
                 return;
+            // The trip's own list of places carries the day only by its id.
+            var day = trip.Days.FirstOrDefault(d => d.Id == poi.DayId);
             var uiParams = CurrentTripService.TripUIParams;
             uiParams.SelectedPoiId = poiId;
             scrollToElementId = (highlightType == HighlightType.Geometry ? "poiroute-" : "poi-") + poiId;
             InvokeAsync(async () =>
             {
-                var dayIndex = poi.Day?.OrderIndex();
+                var dayIndex = day?.OrderIndex();
                 await tabs.ShowTabByIndexAsync((int)(dayIndex != null ? enmTripTabIndex.Itinerary : enmTripTabIndex.PoisWithoutDay));
                 if (dayIndex != null && dayIndex != uiParams.SelectDayIndex && tripItinerary != null)
                     await tripItinerary.SetTabToActiveDay(dayIndex.Value);
