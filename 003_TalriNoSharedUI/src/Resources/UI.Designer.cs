@@ -840,6 +840,15 @@ namespace TalriNo.SharedUI.Resources {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Back to the home page.
+        /// </summary>
+        public static string Error_GoHome {
+            get {
+                return ResourceManager.GetString("Error_GoHome", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to The request could not be sent.
         /// </summary>
         public static string ForgotPassword_Error {
@@ -1227,6 +1236,24 @@ namespace TalriNo.SharedUI.Resources {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to The page or item you are looking for does not exist, or it has been deleted..
+        /// </summary>
+        public static string NotFound_Text {
+            get {
+                return ResourceManager.GetString("NotFound_Text", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Page not found.
+        /// </summary>
+        public static string NotFound_Title {
+            get {
+                return ResourceManager.GetString("NotFound_Title", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to There is no place to open..
         /// </summary>
         public static string OpenPoiOnWeb_Error_NoPOI {
@@ -1461,11 +1488,74 @@ namespace TalriNo.SharedUI.Resources {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to The account could not be created.
+        /// </summary>
+        public static string Register_Error {
+            get {
+                return ResourceManager.GetString("Register_Error", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Your account has been created. We have sent you an e-mail with a link to confirm your address; then ....
+        /// </summary>
+        public static string Register_Success {
+            get {
+                return ResourceManager.GetString("Register_Success", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Registration.
+        /// </summary>
+        public static string Register_Title {
+            get {
+                return ResourceManager.GetString("Register_Title", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Leave out of the trip overview.
         /// </summary>
         public static string RemovePoiFromTripOverview {
             get {
                 return ResourceManager.GetString("RemovePoiFromTripOverview", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to We have sent you the confirmation e-mail again..
+        /// </summary>
+        public static string ResendConfirmationEmail_Success {
+            get {
+                return ResourceManager.GetString("ResendConfirmationEmail_Success", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Enter your user name or e-mail and we will send you the link to confirm your e-mail address again..
+        /// </summary>
+        public static string ResendConfirmationEmail_Text {
+            get {
+                return ResourceManager.GetString("ResendConfirmationEmail_Text", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Resend confirmation e-mail.
+        /// </summary>
+        public static string ResendConfirmationEmail_Title {
+            get {
+                return ResourceManager.GetString("ResendConfirmationEmail_Title", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Set a new password.
+        /// </summary>
+        public static string ResetPassword_Title {
+            get {
+                return ResourceManager.GetString("ResetPassword_Title", resourceCulture);
             }
         }
         
@@ -1547,6 +1637,24 @@ namespace TalriNo.SharedUI.Resources {
         public static string SelectRoleForUser_UserRoleLabel {
             get {
                 return ResourceManager.GetString("SelectRoleForUser_UserRoleLabel", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The server could not handle the request. Try again later..
+        /// </summary>
+        public static string ServerError_Text {
+            get {
+                return ResourceManager.GetString("ServerError_Text", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Something went wrong.
+        /// </summary>
+        public static string ServerError_Title {
+            get {
+                return ResourceManager.GetString("ServerError_Title", resourceCulture);
             }
         }
         
@@ -2438,6 +2546,24 @@ namespace TalriNo.SharedUI.Resources {
         public static string Trips_Title {
             get {
                 return ResourceManager.GetString("Trips_Title", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to You do not have permission for this page or action..
+        /// </summary>
+        public static string Unauthorized_Text {
+            get {
+                return ResourceManager.GetString("Unauthorized_Text", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Access denied.
+        /// </summary>
+        public static string Unauthorized_Title {
+            get {
+                return ResourceManager.GetString("Unauthorized_Title", resourceCulture);
             }
         }
         

@@ -17,12 +17,14 @@ public class HomeTests
         using var ctx = new ClientContext();
         await ctx.LogInNewUserAsync("anna");
         var home = ctx.RenderPage<Home>();
-        home.WaitForAssertion(() => Assert.Contains("href=\"trips\"", home.Markup));
+        // The spinner of the last-trip button goes once the check and the setting are read.
+        home.WaitForAssertion(() => Assert.DoesNotContain("spinner-border", home.Markup), ClientContext.Wait);
+        Assert.Contains("href=\"trips\"", home.Markup);
         Assert.Equal("http://localhost/", ctx.Navigation.Uri);
 
         using var newer = new ClientContext(api => api.ConfigureServices(s => s.AddSingleton<IStartupFilter>(new NewerApi())));
         var outdated = newer.RenderPage<Home>();
-        outdated.WaitForAssertion(() => Assert.Equal("http://localhost/badversion", newer.Navigation.Uri));
+        outdated.WaitForAssertion(() => Assert.Equal("http://localhost/badversion", newer.Navigation.Uri), ClientContext.Wait);
     }
 
     /// <summary>A server that asks for an API version above the client's.</summary>

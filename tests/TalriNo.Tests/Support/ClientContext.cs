@@ -13,6 +13,7 @@ using Microsoft.AspNetCore.WebUtilities;
 using Microsoft.IdentityModel.Tokens;
 using TalriNo.Shared.DTOs;
 using TalriNo.Shared.DTOs.ServiceResponses;
+using TalriNo.Shared.Notifications;
 using TalriNo.SharedUI.Authentication;
 using TalriNo.SharedUI.Services;
 
@@ -75,6 +76,11 @@ public class ClientContext : BunitContext
 
     private readonly LocalStorageGet storage = new();
 
+    /// <summary>
+    /// This context's offline store, a temporary file deleted on dispose.
+    /// </summary>
+    public string OfflineDatabasePath { get; } = Path.Combine(Path.GetTempPath(), $"talrino-offline-{Guid.NewGuid():N}.db3");
+
     public ClientContext() : this(null)
     {
     }
@@ -91,7 +97,7 @@ public class ClientContext : BunitContext
         Services.AddSingleton(sp => new ConnectivityService(Api.CreateClient()));
         Services.AddSingleton<IFileSaver>(FileSaver.Default);
         Services.AddScoped<iClientService, ClientService>();
-        Services.AddScoped<iOfflineService, NotOfflineService>();
+        Services.AddSingleton<iOfflineService>(sp => new OfflineService(OfflineDatabasePath));
         UIServiceInit.Init(Services);
 
         JSInterop.Mode = JSRuntimeMode.Loose;
@@ -100,6 +106,11 @@ public class ClientContext : BunitContext
         JSInterop.SetupVoid("localStorage.setItem", inv => { LocalStorage[(string)inv.Arguments[0]!] = (string)inv.Arguments[1]!; return true; }).SetVoidResult();
         JSInterop.SetupVoid("localStorage.removeItem", inv => LocalStorage.Remove((string)inv.Arguments[0]!) || true).SetVoidResult();
     }
+
+    /// <summary>
+    /// A WaitFor timeout for steps that go through the API host (bunit's default is one second).
+    /// </summary>
+    public static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
 
     public NavigationManager Navigation => Services.GetRequiredService<NavigationManager>();
 
@@ -120,11 +131,10 @@ public class ClientContext : BunitContext
     }
 
     /// <summary>
-    /// Registers a user (e-mail userName@example.com), confirms the address with the mailed link's
-    /// values and logs in, all through the client's AuthenticationService; the tokens land in
-    /// <see cref="LocalStorage"/>.
+    /// Registers a user (e-mail userName@example.com) and confirms the address with the mailed
+    /// link's values, through the client's AuthenticationService.
     /// </summary>
-    public async Task<LoginResponse> LogInNewUserAsync(string userName, string password = "secret1")
+    public async Task RegisterAsync(string userName, string password = "secret1")
     {
         var email = userName + "@example.com";
         var created = await Auth.CreateAccount(new CreateAccountDto { UserName = userName, Email = email, Password = password, ConfirmPassword = password });
@@ -132,10 +142,25 @@ public class ClientContext : BunitContext
         var (userId, token) = MailedToken(email);
         var confirmed = await Auth.ConfirmationEmail(new ConfirmationEmailDto { UserId = userId, Token = token });
         if (!confirmed.Flag) throw new InvalidOperationException(confirmed.Message);
+    }
+
+    /// <summary>
+    /// <see cref="RegisterAsync"/>, then logs in through the client's AuthenticationService; the
+    /// tokens land in <see cref="LocalStorage"/>.
+    /// </summary>
+    public async Task<LoginResponse> LogInNewUserAsync(string userName, string password = "secret1")
+    {
+        await RegisterAsync(userName, password);
         var login = await Auth.LoginAccount(new LoginAccountDto { UserName = userName, Password = password });
         if (!login.Flag) throw new InvalidOperationException(login.Message);
         return login;
     }
+
+    /// <summary>
+    /// The titles and messages of the notifications the pages raised, one a line.
+    /// </summary>
+    public string Notices => string.Join("\n", (Services.GetRequiredService<INotificationService>().Notifications ?? new())
+        .SelectMany(g => g.Notifications.Select(n => $"{g.Title}: {n.Title} {n.Message}")));
 
     /// <summary>
     /// Renders a page inside the cascading authentication state, as Routes.razor does.
@@ -150,7 +175,10 @@ public class ClientContext : BunitContext
     {
         base.Dispose(disposing);
         if (disposing)
+        {
             Api.Dispose();
+            File.Delete(OfflineDatabasePath);
+        }
     }
 
     /// <summary>
