@@ -20,7 +20,7 @@ builder.Services.AddSingleton(sp => new ConnectivityService(
     new HttpClient { BaseAddress = apiBaseAddress }, sp.GetService<ILogger<ConnectivityService>>()));
 builder.Services.AddSingleton<IFileSaver>(FileSaver.Default);
 builder.Services.AddScoped<iClientService, ClientService>();
-builder.Services.AddScoped<iOfflineService, NotOfflineService>();
+builder.Services.AddSingleton<iOfflineService>(sp => new OfflineService(builder.Configuration["OfflineDatabasePath"]));
 UIServiceInit.Init(builder.Services);
 
 // ClientService saves the chosen language under "blazorCulture" and reloads the app.

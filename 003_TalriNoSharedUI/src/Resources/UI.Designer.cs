@@ -1227,6 +1227,33 @@ namespace TalriNo.SharedUI.Resources {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Saved {0:d}.
+        /// </summary>
+        public static string OfflineTrips_DateOfCopy {
+            get {
+                return ResourceManager.GetString("OfflineTrips_DateOfCopy", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to No trips are saved on this device. Open a trip while online and choose &quot;Save for offline use&quot; in its menu.
+        /// </summary>
+        public static string OfflineTrips_NoTrips {
+            get {
+                return ResourceManager.GetString("OfflineTrips_NoTrips", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to There are no public trips yet.
+        /// </summary>
+        public static string PublicTrips_NoTrips {
+            get {
+                return ResourceManager.GetString("PublicTrips_NoTrips", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Settings.
         /// </summary>
         public static string Navbar_Settings {

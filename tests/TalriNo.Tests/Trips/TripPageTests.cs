@@ -37,16 +37,15 @@ public class TripPageTests
         await ctx.RegisterAsync("bert");
         var trip = await ctx.PublicTripAsync();
         var page = ctx.OpenTrip(trip);
-        // No offline store here: saving for offline use is not offered.
-        Assert.Equal(["Edit trip", "Share", "Import places from GPX", "Delete trip"], Menu(page));
+        Assert.Equal(["Edit trip", "Share", "Import places from GPX", "Save for offline use", "Delete trip"], Menu(page));
         await ctx.DisposeComponentsAsync();
 
         await ctx.LogInAsync("bert");
         page = ctx.OpenTrip(trip);
-        page.WaitForAssertion(() => Assert.Equal(["Share", "Join the trip"], Menu(page)));
+        page.WaitForAssertion(() => Assert.Equal(["Share", "Join the trip", "Save for offline use"], Menu(page)));
         page.Click("Join the trip");
 
-        page.WaitForAssertion(() => Assert.Equal(["Share"], Menu(page)));
+        page.WaitForAssertion(() => Assert.Equal(["Share", "Save for offline use"], Menu(page)));
         Assert.Equal(enmPermissionRole.Trip_Reader, ctx.TripService().Trip!.Role);
     }
 
