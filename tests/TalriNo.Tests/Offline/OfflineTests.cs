@@ -122,6 +122,19 @@ public class OfflineTests
         Assert.Empty((await Store(ctx).GetOfflineCheckListsByTripGuidAsync(trip.Guid))!);
     }
 
+    /// <summary>
+    /// The setting on the device once it remembers the trip; the page saves it after it shows the trip.
+    /// </summary>
+    private static async Task<UserSetting> SettingWithLastTripAsync(ClientContext ctx, string guid)
+    {
+        for (var i = 0; ; i++)
+        {
+            var setting = await Store(ctx).GetUserSettingAsync();
+            if (setting?.LastTrip == guid || i == 50) return setting!;
+            await Task.Delay(100);
+        }
+    }
+
     [Fact]
     public async Task The_users_setting_is_kept_on_the_device_and_changed_there_while_offline()
     {
@@ -129,15 +142,15 @@ public class OfflineTests
         var (saved, _, _) = await SavedTripAsync(ctx);
         var other = (await ctx.ApiService().TripInsertAsync(new TripInsert { Name = "Krk" })).Object!;
         ctx.OpenTrip(other);
-        await ctx.DisposeComponentsAsync();
         var userId = (await ctx.Services.GetRequiredService<AuthenticationStateProvider>().GetAuthenticationStateAsync()).User.GetUserId();
-        var setting = (await Store(ctx).GetUserSettingAsync())!;
+        var setting = await SettingWithLastTripAsync(ctx, other.Guid);
         Assert.Equal((userId, other.Guid), (setting.ApplicationUserId, setting.LastTrip));
+        await ctx.DisposeComponentsAsync();
 
         GoOffline(ctx);
         ctx.OpenTrip(saved, "?offline=1");
 
-        Assert.Equal(saved.Guid, (await Store(ctx).GetUserSettingAsync())!.LastTrip);
+        Assert.Equal(saved.Guid, (await SettingWithLastTripAsync(ctx, saved.Guid)).LastTrip);
         Assert.Equal(other.Guid, (await ctx.ApiService().UserSettingGetAsync()).LastTrip);
     }
 
