@@ -86,12 +86,12 @@ public static class TripTestSupport
     }
 
     /// <summary>
-    /// Adds a place through the API: to the day at dayIndex, or without a day.
+    /// Adds a routed place (by car) through the API: to the day at dayIndex, or without a day.
     /// </summary>
     public static async Task<Poi> AddPoiAsync(this ClientContext ctx, Trip trip, int? dayIndex, string title, double lat = 45.1, double lon = 13.6)
     {
         trip = await ctx.ApiService().GetTrip(trip.Guid);
-        var insert = new PoiInsert { TripId = trip.Id, Title = title, Latitude = lat, Longitude = lon, DayId = dayIndex == null ? null : trip.Days[dayIndex.Value].Id };
+        var insert = new PoiInsert { TripId = trip.Id, Title = title, Latitude = lat, Longitude = lon, DayId = dayIndex == null ? null : trip.Days[dayIndex.Value].Id, RouteTransportType = enmPoiRouteTransportType.Car, RouteType = enmPoiRouteType.car_fast };
         var saved = dayIndex == null
             ? await ctx.ApiService().PoiInsertToTripAsync(insert, trip)
             : await ctx.ApiService().PoiInsertToDayAsync(insert, trip, trip.Days[dayIndex.Value]);
@@ -122,6 +122,19 @@ public static class TripTestSupport
             if (i == 50) Assert.Fail("The trip on the server never reached the expected state: " + string.Join(", ", now.Days.Select(d => d.Title + "/" + d.Pois.Count)));
             await Task.Delay(100);
         }
+    }
+
+    /// <summary>
+    /// Does the action and waits until the page has reloaded its trip from the server.
+    /// </summary>
+    public static async Task AfterReloadAsync(this ClientContext ctx, Action action)
+    {
+        var reloaded = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
+        Action handler = () => reloaded.TrySetResult();
+        ctx.TripService().TripReloaded += handler;
+        action();
+        await reloaded.Task.WaitAsync(TimeSpan.FromSeconds(10));
+        ctx.TripService().TripReloaded -= handler;
     }
 
     /// <summary>

@@ -57,12 +57,7 @@ namespace TalriNo.SharedUI.Pages.Trips.Components
             builder.AddAttribute(3, "BodyTemplate", (RenderFragment)(body =>
             {
                 body.OpenComponent<LoadingBox>(4);
-                // The Input components need the EditContext of a form around them.
-                body.AddAttribute(5, "ChildContent", (RenderFragment)(form =>
-                {
-                    form.OpenComponent<EditForm>(0);
-                    form.AddComponentParameter(1, "Model", pi);
-                    form.AddComponentParameter(2, "ChildContent", (RenderFragment<EditContext>)(_ => content =>
+                body.AddAttribute(5, "ChildContent", (RenderFragment)(content =>
                 {
                     content.OpenElement(6, "div");
                     content.AddAttribute(7, "class", "mb-3");
@@ -227,8 +222,6 @@ namespace TalriNo.SharedUI.Pages.Trips.Components
                     content.CloseElement();
                     content.CloseElement();
                     content.CloseElement();
-                }));
-                    form.CloseComponent();
                 }));
                 body.AddComponentReferenceCapture(118, reference => loadingBox = (LoadingBox)reference);
                 body.CloseComponent();
