@@ -79,6 +79,7 @@ public class OfflineTests
         GoOffline(ctx);
         var tripPage = ctx.OpenTrip(trip, "?tab=3&offline=1");
         tripPage.WaitForElement($"a[href='checklists/{checkList.Id}?offline=1']");
+        Assert.DoesNotContain("The trip has no checklists yet", tripPage.Markup);
         await ctx.DisposeComponentsAsync();
 
         ctx.Navigation.NavigateTo($"checklists/{checkList.Id}?offline=1");
