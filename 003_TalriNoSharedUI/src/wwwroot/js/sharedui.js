@@ -101,7 +101,7 @@ window.unregisterClickOutside = function (element) {
         }
     });
 
-    // The latitude/longitude pairs of a POI's marker and, when asked, of its route and GPX lines.
+    // The bounds of a POI's marker (-1: the selection marker) and, when asked, of its route and GPX lines.
     function extentOf(state, poiId, withLines) {
         const bounds = L.latLngBounds([]);
         if (poiId === -1 && state.selection) bounds.extend(state.selection.getLatLng());
@@ -130,6 +130,7 @@ window.unregisterClickOutside = function (element) {
     }
 
     sharedui.mapcomponent = {
+        // The layers' tile URLs carry the API key already; the mode only changes the .NET side.
         initialize: function (objRef, id, apiKey, translations, sourceSwitchControlEnabled, fullpageControlEnabled, layers, lastLayerIndex, mode) {
             const queued = maps[id] ? maps[id].queue : [];
             const map = L.map(id, { contextmenu: true, contextmenuWidth: 180 }).setView([49.8, 15.5], 7);
