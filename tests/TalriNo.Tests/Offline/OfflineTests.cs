@@ -156,6 +156,18 @@ public class OfflineTests
     }
 
     [Fact]
+    public async Task Offline_my_trips_send_to_the_offline_control()
+    {
+        using var ctx = new ClientContext();
+        await ctx.LogInNewUserAsync("anna");
+        GoOffline(ctx);
+
+        ctx.RenderPage<TalriNo.SharedUI.Pages.Trips.Trips>();
+
+        Assert.Equal("http://localhost/offlineControl?httpexception=true", ctx.Navigation.Uri);
+    }
+
+    [Fact]
     public async Task Public_trips_lists_the_public_trips_of_other_users()
     {
         using var ctx = new ClientContext();
