@@ -37,6 +37,8 @@ if (!app.Environment.IsDevelopment())
 {
     app.UseExceptionHandler("/500", createScopeForErrors: true);
 }
+// An address that no page answers, loaded directly, shows the 404 page (Routes' NotFoundPage).
+app.UseStatusCodePagesWithReExecute("/404", createScopeForStatusCodePages: true);
 app.UseStaticFiles(new StaticFileOptions
 {
     FileProvider = new PhysicalFileProvider(Path.Combine(app.Environment.ContentRootPath, "node_modules")),
