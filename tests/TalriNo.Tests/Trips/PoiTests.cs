@@ -4,6 +4,7 @@ using Bunit;
 using TalriNo.Shared.DTOs;
 using TalriNo.Shared.Models;
 using TalriNo.SharedUI.Components;
+using TalriNo.SharedUI.Pages.Trips.Components;
 using TalriNo.Tests.Support;
 
 namespace TalriNo.Tests.Trips;
@@ -130,16 +131,13 @@ public class PoiTests
         var poi = await ctx.AddPoiAsync(trip, 0, "Pula");
         var page = ctx.OpenTrip(trip, "?tab=1");
 
-        // The menu learns that there is another trip once the card has rendered again, as
-        // when the pointer comes to it.
-        page.WaitForAssertion(() =>
-        {
-            page.Find(Card(poi) + " .poi-item").MouseEnter();
-            Assert.Contains("Copy to another trip", page.Find(Card(poi)).TextContent);
-        });
+        // Once the day knows of the user's trips, the menu offers the copy when the card renders
+        // again, as it does when the pointer comes to it.
+        page.WaitForAssertion(() => Assert.True(page.FindComponent<Poi_Item>().Instance.CanCopyPoi));
+        page.Find(Card(poi) + " .poi-item").MouseEnter();
         page.Click("Copy to another trip", within: Card(poi));
         page.WaitForElement(".modal button.form-select").Click();
-        page.FindAll(".modal a.dropdown-item").Single(a => a.TextContent == "Porec").Click();
+        page.Click("Porec", within: ".modal .dropdown-menu");
         page.WaitForAssertion(() => Assert.Equal(3, page.FindAll(".modal select#selDay option").Count));
         page.Fill("select#selDay", "1");
         page.Click("Copy place", within: ".modal");

@@ -113,6 +113,7 @@ public class TripPageTests
         var trip = await ctx.NewTripAsync();
         var page = ctx.OpenTrip(trip);
         page.Click("Edit trip");
+        page.WaitForAssertion(() => Assert.Contains(page.FindComponents<TalriNo.SharedUI.Components.DefaultModal>(), m => m.Instance.IsModalVisible));
 
         ctx.Navigation.NavigateTo("trips");
 
