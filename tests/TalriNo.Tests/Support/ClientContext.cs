@@ -108,9 +108,15 @@ public class ClientContext : BunitContext
     }
 
     /// <summary>
-    /// A WaitFor timeout for steps that go through the API host (bunit's default is one second).
+    /// A WaitFor timeout for steps that go through the API host (bunit's default is one second);
+    /// also the default of every WaitFor, as a loaded machine runs many hosts at once.
     /// </summary>
     public static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
+
+    static ClientContext()
+    {
+        DefaultWaitTimeout = Wait;
+    }
 
     public NavigationManager Navigation => Services.GetRequiredService<NavigationManager>();
 
