@@ -177,8 +177,8 @@ public static class PoiEndpoints
             }
         }).RequireAuthorization();
 
-        // The GPX file: stored as the poi's Geometry_Document, its text as the poi's Geometry,
-        // and its length, duration and start read from the track.
+        // The GPX file: stored as the poi's Geometry_Document, its text as the poi's Geometry
+        // (the poi becomes a track), and its length, duration and start read from the track.
         pois.MapPut("/UpdateGeometry", (PoiGeometryUpdateDto dto, ClaimsPrincipal caller, Store store) =>
         {
             var track = Store.Track(dto.Data) ?? throw new Failure("The file is not a valid GPX file.");
@@ -193,6 +193,7 @@ public static class PoiEndpoints
                     MimeType = string.IsNullOrWhiteSpace(dto.MimeType) ? "application/gpx+xml" : dto.MimeType,
                 });
                 poi.Geometry = dto.Data;
+                poi.PoiType = enmPoiType.Geometry;
                 poi.GeometryUsing = dto.GeometryUsing;
                 poi.GeometryRouteTransportType = dto.GeometryRouteTransportType;
                 (poi.GeometryRouteToPrevPoi_Length, poi.GeometryRouteToPrevPoi_Duration, poi.GeometryStart) = track;
@@ -254,6 +255,7 @@ public static class PoiEndpoints
                 var trip = store.EditableTrip(poi.TripId, caller.UserId());
                 store.GeometryDocuments.Remove(poi.Id);
                 poi.Geometry = null;
+                poi.PoiType = enmPoiType.ptBasic;
                 poi.GeometryUsing = null;
                 poi.GeometryRouteTransportType = null;
                 poi.GeometryRouteToPrevPoi_Length = null;
