@@ -122,8 +122,6 @@ namespace TalriNo.SharedUI.Pages.Trips.Components
             // EditComment calls ShowModal on this reference, so the edit component is always
             // rendered, whatever the edit permission.
             builder.OpenComponent<Comment_Edit>(52);
-            builder.AddComponentParameter(53, "UpdateComment", "UpdatePOI");
-            builder.AddComponentParameter(54, "CancelComment", "CancelComment");
             builder.AddComponentReferenceCapture(55, value => editComment = (Comment_Edit)value);
             builder.CloseComponent();
         }

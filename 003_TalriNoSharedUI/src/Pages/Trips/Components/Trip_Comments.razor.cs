@@ -87,7 +87,6 @@ public class Trip_Comments : JSComponentBase
                         // Only the comment whose id equals editCommentId renders in edit mode. A
                         // null value means none does.
                         itemBuilder.AddComponentParameter(24, "Edit", context.Id == editCommentId);
-                        itemBuilder.AddComponentParameter(25, "EditShowGPS", "editShowGPS");
                         itemBuilder.AddComponentReferenceCapture(26, value => commentItem = (Comment_Item)value);
                         itemBuilder.CloseComponent();
                     }));
