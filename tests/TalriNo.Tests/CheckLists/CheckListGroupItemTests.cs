@@ -1,6 +1,7 @@
 using AngleSharp.Dom;
 using Bunit;
 using BlazorBootstrap;
+using Microsoft.AspNetCore.Components.Authorization;
 using TalriNo.Shared.Models;
 using TalriNo.Shared.Notifications;
 using TalriNo.Tests.Support;
@@ -11,7 +12,7 @@ namespace TalriNo.Tests.CheckLists;
 public class CheckListGroupItemTests
 {
     private static string Names(IElement scope) => string.Join(",", scope.QuerySelectorAll(".poi-item .flex-grow-1").Select(e => e.TextContent));
-    private static string Groups(IRenderedComponent<Microsoft.AspNetCore.Components.Authorization.CascadingAuthenticationState> page) =>
+    private static string Groups(IRenderedComponent<CascadingAuthenticationState> page) =>
         string.Join(",", page.FindAll(".checklistgroup h5").Select(e => e.TextContent));
 
     [Fact]

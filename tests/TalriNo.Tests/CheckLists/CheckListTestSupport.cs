@@ -47,7 +47,7 @@ public static class CheckListTestSupport
     {
         ctx.Navigation.NavigateTo($"checklists/{id}");
         var page = ctx.RenderPage<CheckList_Detail>(p => p.Add(c => c.checklistId, id));
-        page.UntilState(() => ctx.Services.GetRequiredService<ICurrentCheckListService>().CheckList?.Id == id);
+        page.Until(() => page.Find("h2"));
         return page;
     }
 
@@ -64,9 +64,6 @@ public static class PageActions
 {
     public static void Until<T>(this IRenderedComponent<T> page, Action assertion) where T : IComponent =>
         page.WaitForAssertion(assertion, ClientContext.Wait);
-
-    public static void UntilState<T>(this IRenderedComponent<T> page, Func<bool> state) where T : IComponent =>
-        page.WaitForState(state, ClientContext.Wait);
 
     /// <summary>Clicks the first link or button with this text, inside <paramref name="within"/> when given.</summary>
     public static void Click(this IRenderedComponent<CascadingAuthenticationState> page, string text, string within = "*")
