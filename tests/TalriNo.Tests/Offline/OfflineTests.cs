@@ -40,8 +40,9 @@ public class OfflineTests
 
     private static void GoOffline(ClientContext ctx)
     {
-        ctx.RenderPage<OfflineControl>().Find("#offlineMode").Change("offline");
-        Assert.False(ctx.Services.GetRequiredService<iClientService>().IsOnline());
+        var page = ctx.RenderPage<OfflineControl>();
+        page.Find("#offlineMode").Change("offline");
+        page.WaitForAssertion(() => Assert.False(ctx.Services.GetRequiredService<iClientService>().IsOnline()));
     }
 
     [Fact]
