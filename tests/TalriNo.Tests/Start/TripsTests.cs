@@ -34,12 +34,15 @@ public class TripsTests
 
         await page.InvokeAsync(() => page.Find($"input[value=\"{enmStatusFilter.sfArchive}\"]").Change(enmStatusFilter.sfArchive.ToString()));
         page.WaitForAssertion(() => Assert.Equal(new[] { "Old" }, Cards(page)), ClientContext.Wait);
-        page.WaitForAssertion(() =>
+        // The page saves the filter without waiting, so the setting is read until it arrives.
+        var filter = new OnlineTripListFilter();
+        for (var started = DateTime.Now; filter.TripStatus != enmStatusFilter.sfArchive && DateTime.Now - started < ClientContext.Wait; await Task.Delay(100))
         {
-            var filter = new OnlineTripListFilter();
-            filter.FromJson(Api(ctx).UserSettingGetAsync().GetAwaiter().GetResult().LastOnlineTripListFilter);
-            Assert.Equal(enmStatusFilter.sfArchive, filter.TripStatus);
-        }, ClientContext.Wait);
+            var saved = (await Api(ctx).UserSettingGetAsync()).LastOnlineTripListFilter;
+            if (saved != null)
+                filter.FromJson(saved);
+        }
+        Assert.Equal(enmStatusFilter.sfArchive, filter.TripStatus);
     }
 
     [Fact]
