@@ -69,7 +69,8 @@ public static class PageActions
     public static void Click(this IRenderedComponent<CascadingAuthenticationState> page, string text, string within = "*")
     {
         page.Until(() => Assert.Contains(page.FindAll($"{within} a, {within} button"), e => e.TextContent.Trim() == text));
-        page.FindAll($"{within} a, {within} button").First(e => e.TextContent.Trim() == text).Click();
+        // Found and clicked in one step, so no render comes between them.
+        page.InvokeAsync(() => page.FindAll($"{within} a, {within} button").First(e => e.TextContent.Trim() == text).Click()).Wait();
     }
 
     /// <summary>Opens the select of the open dialog and picks the option with this text.</summary>
