@@ -108,13 +108,11 @@ namespace TalriNo.Shared.Models
         ptBasic = 0x01,
         [Display(Name = "PoiType_Route", ResourceType = typeof(Resources.Model))]
         ptRoute = 0x02,
-        /// <summary>
-        /// Helper point whose geometry the map draws apart from the trip's pois.
-        /// </summary>
-        Auxiliary = 0x03,
 
-        // Name the UI uses, alias of the member above.
+        // Names the UI uses for a poi that carries a route (a GPX track), aliases of the member
+        // above.
         Geometry = ptRoute,
+        Auxiliary = ptRoute,
     }
 
     /// <summary>

@@ -28,7 +28,7 @@ public class MapTests
     [Fact]
     public async Task Add_place_here_in_the_maps_menu_opens_the_new_place_there_but_not_from_the_dialogs_map()
     {
-        using var ctx = TripTestSupport.NewContext();
+        using var ctx = new ClientContext();
         var trip = await ctx.NewTripAsync();
         var page = ctx.OpenTrip(trip);
         // The page's map, as the layout's map section holds it.
@@ -48,7 +48,7 @@ public class MapTests
     [Fact]
     public async Task A_picked_address_names_and_places_the_new_place()
     {
-        using var ctx = TripTestSupport.NewContext();
+        using var ctx = new ClientContext();
         var trip = await ctx.NewTripAsync(days: 1);
         var page = ctx.OpenTrip(trip, "?tab=1&page=0");
         page.Click("Add place", within: ".tab-pane.active");
@@ -69,7 +69,7 @@ public class MapTests
     [Fact]
     public async Task The_chosen_map_layer_is_saved_and_the_next_map_starts_on_it()
     {
-        using var ctx = TripTestSupport.NewContext();
+        using var ctx = new ClientContext();
         await ctx.NewTripAsync();
         var map = ctx.RenderPage<MapComponent>();
         Assert.Equal(0, (await CallAsync(ctx, "window.sharedui.mapcomponent.initialize")).Arguments[7]);
@@ -84,7 +84,7 @@ public class MapTests
     [Fact]
     public async Task A_swipe_across_the_itinerary_shows_the_next_day()
     {
-        using var ctx = TripTestSupport.NewContext();
+        using var ctx = new ClientContext();
         var trip = await ctx.NewTripAsync(days: 2);
         await ctx.AddPoiAsync(trip, 1, "Motovun");
         var page = ctx.OpenTrip(trip, "?tab=1&page=0");
@@ -122,7 +122,7 @@ public class MapTests
     [Fact]
     public async Task Photos_uploaded_to_the_trip_and_to_a_place_show_in_their_galleries_when_the_zone_closes()
     {
-        using var ctx = TripTestSupport.NewContext();
+        using var ctx = new ClientContext();
         var trip = await ctx.NewTripAsync(days: 1);
         var poi = await ctx.AddPoiAsync(trip, 0, "Rovinj");
         var page = ctx.OpenTrip(trip);

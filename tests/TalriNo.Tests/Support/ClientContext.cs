@@ -92,8 +92,8 @@ public class ClientContext : BunitContext
         // bunit's stand-ins for authorization give way to the real services that Init adds.
         Services.RemoveAll<IAuthorizationService>();
         Services.RemoveAll<IAuthorizationPolicyProvider>();
-        var http = Api.CreateClient();
-        Services.AddScoped(sp => http);
+        // One client per scope, as Program.cs registers it; a scope disposes the client it made.
+        Services.AddScoped(sp => Api.CreateClient());
         Services.AddSingleton(sp => new ConnectivityService(Api.CreateClient()));
         Services.AddSingleton<IFileSaver>(FileSaver.Default);
         Services.AddScoped<iClientService, ClientService>();

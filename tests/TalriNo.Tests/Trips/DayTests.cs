@@ -14,7 +14,7 @@ public class DayTests
     [Fact]
     public async Task Add_day_appends_a_day_and_shows_it()
     {
-        using var ctx = TripTestSupport.NewContext();
+        using var ctx = new ClientContext();
         var trip = await ctx.NewTripAsync(days: 2);
         var page = ctx.OpenTrip(trip, "?tab=1");
 
@@ -27,7 +27,7 @@ public class DayTests
     [Fact]
     public async Task Add_day_before_and_after_a_day_insert_it_on_that_side()
     {
-        using var ctx = TripTestSupport.NewContext();
+        using var ctx = new ClientContext();
         var trip = await ctx.NewTripAsync(days: 1);
         await ctx.AddPoiAsync(trip, 0, "Pula");
         var page = ctx.OpenTrip(trip, "?tab=1");
@@ -43,7 +43,7 @@ public class DayTests
     [Fact]
     public async Task Edit_day_saves_its_title_and_a_stale_day_is_refused()
     {
-        using var ctx = TripTestSupport.NewContext();
+        using var ctx = new ClientContext();
         var trip = await ctx.NewTripAsync(days: 1);
         var page = ctx.OpenTrip(trip, "?tab=1");
 
@@ -66,7 +66,7 @@ public class DayTests
     [Fact]
     public async Task Move_day_right_and_left_swaps_it_with_its_neighbour()
     {
-        using var ctx = TripTestSupport.NewContext();
+        using var ctx = new ClientContext();
         var trip = await ctx.NewTripAsync(days: 2);
         await ctx.AddPoiAsync(trip, 0, "Pula");
         var page = ctx.OpenTrip(trip, "?tab=1&page=0");
@@ -82,7 +82,7 @@ public class DayTests
     [Fact]
     public async Task Delete_day_removes_it_after_confirmation()
     {
-        using var ctx = TripTestSupport.NewContext();
+        using var ctx = new ClientContext();
         var trip = await ctx.NewTripAsync(days: 2);
         var page = ctx.OpenTrip(trip, "?tab=1&page=1");
 

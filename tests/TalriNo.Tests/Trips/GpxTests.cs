@@ -37,7 +37,7 @@ public class GpxTests
     [Fact]
     public async Task Upload_track_makes_the_place_a_track_but_a_file_that_is_no_GPX_is_refused()
     {
-        using var ctx = TripTestSupport.NewContext();
+        using var ctx = new ClientContext();
         var trip = await ctx.NewTripAsync();
         var poi = await ctx.AddPoiAsync(trip, 0, "Pula");
         var page = ctx.OpenTrip(trip, "?tab=1");
@@ -56,7 +56,7 @@ public class GpxTests
     [Fact]
     public async Task Track_properties_save_the_length_of_the_track()
     {
-        using var ctx = TripTestSupport.NewContext();
+        using var ctx = new ClientContext();
         var (trip, poi) = await TripWithTrackAsync(ctx);
         var page = ctx.OpenTrip(trip, "?tab=1");
 
@@ -70,7 +70,7 @@ public class GpxTests
     [Fact]
     public async Task Download_track_hands_the_file_to_the_browser()
     {
-        using var ctx = TripTestSupport.NewContext();
+        using var ctx = new ClientContext();
         var (trip, poi) = await TripWithTrackAsync(ctx);
         var page = ctx.OpenTrip(trip, "?tab=1");
 
@@ -82,7 +82,7 @@ public class GpxTests
     [Fact]
     public async Task Remove_track_makes_it_a_plain_place_again_after_confirmation()
     {
-        using var ctx = TripTestSupport.NewContext();
+        using var ctx = new ClientContext();
         var (trip, poi) = await TripWithTrackAsync(ctx);
         var page = ctx.OpenTrip(trip, "?tab=1");
 
@@ -95,7 +95,7 @@ public class GpxTests
     [Fact]
     public async Task Import_of_waypoints_adds_them_to_the_chosen_day_a_file_without_any_is_not_imported()
     {
-        using var ctx = TripTestSupport.NewContext();
+        using var ctx = new ClientContext();
         var trip = await ctx.NewTripAsync(days: 2);
         var page = ctx.OpenTrip(trip);
         page.Click("Import places from GPX");

@@ -24,7 +24,7 @@ public class PoiTests
     [Fact]
     public async Task Add_place_saves_it_to_the_day_but_not_without_a_position_or_a_name()
     {
-        using var ctx = TripTestSupport.NewContext();
+        using var ctx = new ClientContext();
         var trip = await ctx.NewTripAsync(days: 2);
         var page = ctx.OpenTrip(trip, "?tab=1&page=1");
 
@@ -45,7 +45,7 @@ public class PoiTests
     [Fact]
     public async Task Edit_place_saves_title_and_description()
     {
-        using var ctx = TripTestSupport.NewContext();
+        using var ctx = new ClientContext();
         var trip = await ctx.NewTripAsync();
         var poi = await ctx.AddPoiAsync(trip, 0, "Pula");
         var page = ctx.OpenTrip(trip, "?tab=1");
@@ -62,7 +62,7 @@ public class PoiTests
     [Fact]
     public async Task Edit_position_moves_the_place_to_the_spot_picked_on_the_map()
     {
-        using var ctx = TripTestSupport.NewContext();
+        using var ctx = new ClientContext();
         var trip = await ctx.NewTripAsync();
         var poi = await ctx.AddPoiAsync(trip, 0, "Pula");
         var page = ctx.OpenTrip(trip, "?tab=1");
@@ -77,7 +77,7 @@ public class PoiTests
     [Fact]
     public async Task Move_down_and_up_change_the_order_of_the_day()
     {
-        using var ctx = TripTestSupport.NewContext();
+        using var ctx = new ClientContext();
         var trip = await ctx.NewTripAsync();
         var pula = await ctx.AddPoiAsync(trip, 0, "Pula");
         await ctx.AddPoiAsync(trip, 0, "Rovinj");
@@ -94,7 +94,7 @@ public class PoiTests
     [Fact]
     public async Task Dragging_a_place_of_the_list_moves_it_there()
     {
-        using var ctx = TripTestSupport.NewContext();
+        using var ctx = new ClientContext();
         var trip = await ctx.NewTripAsync();
         await ctx.AddPoiAsync(trip, null, "Pula");
         await ctx.AddPoiAsync(trip, null, "Rovinj");
@@ -110,7 +110,7 @@ public class PoiTests
     [Fact]
     public async Task Move_to_another_day_puts_the_place_there()
     {
-        using var ctx = TripTestSupport.NewContext();
+        using var ctx = new ClientContext();
         var trip = await ctx.NewTripAsync(days: 3);
         var poi = await ctx.AddPoiAsync(trip, null, "Pula");
         var page = ctx.OpenTrip(trip, "?tab=2");
@@ -125,7 +125,7 @@ public class PoiTests
     [Fact]
     public async Task Copy_to_another_trip_puts_a_copy_into_the_chosen_day()
     {
-        using var ctx = TripTestSupport.NewContext();
+        using var ctx = new ClientContext();
         var trip = await ctx.NewTripAsync();
         var other = (await ctx.ApiService().TripInsertAsync(new TripInsert { Name = "Porec", NumberOfDays = 2, ApplicationUserId = trip.ApplicationUserId })).Object!;
         var poi = await ctx.AddPoiAsync(trip, 0, "Pula");
@@ -149,7 +149,7 @@ public class PoiTests
     [Fact]
     public async Task Delete_place_removes_it_after_confirmation()
     {
-        using var ctx = TripTestSupport.NewContext();
+        using var ctx = new ClientContext();
         var trip = await ctx.NewTripAsync();
         var poi = await ctx.AddPoiAsync(trip, 0, "Pula");
         var page = ctx.OpenTrip(trip, "?tab=1");
@@ -164,7 +164,7 @@ public class PoiTests
     [Fact]
     public async Task Routing_is_turned_off_and_on_again_with_a_transport_type()
     {
-        using var ctx = TripTestSupport.NewContext();
+        using var ctx = new ClientContext();
         var trip = await ctx.NewTripAsync();
         await ctx.AddPoiAsync(trip, 0, "Pula");
         var rovinj = await ctx.AddPoiAsync(trip, 0, "Rovinj");
@@ -182,7 +182,7 @@ public class PoiTests
     [Fact]
     public async Task Own_route_values_are_saved_with_the_route_note()
     {
-        using var ctx = TripTestSupport.NewContext();
+        using var ctx = new ClientContext();
         var trip = await ctx.NewTripAsync();
         await ctx.AddPoiAsync(trip, 0, "Pula");
         var rovinj = await ctx.AddPoiAsync(trip, 0, "Rovinj");
@@ -201,7 +201,7 @@ public class PoiTests
     [Fact]
     public async Task Open_on_the_web_lists_links_to_the_place_and_to_the_route_of_the_day()
     {
-        using var ctx = TripTestSupport.NewContext();
+        using var ctx = new ClientContext();
         var trip = await ctx.NewTripAsync();
         var poi = await ctx.AddPoiAsync(trip, 0, "Pula", 44.87, 13.85);
         await ctx.AddPoiAsync(trip, 0, "Rovinj", 45.08, 13.64);

@@ -44,7 +44,7 @@ public class TripContentTests
     [Fact]
     public async Task Edit_photos_saves_order_caption_and_deletion()
     {
-        using var ctx = TripTestSupport.NewContext();
+        using var ctx = new ClientContext();
         var trip = await TripWithPhotosAsync(ctx);
         var (a, b, c) = (trip.PhotoGallery!.Photos[0].FileGuid, trip.PhotoGallery.Photos[1].FileGuid, trip.PhotoGallery.Photos[2].FileGuid);
         var page = ctx.OpenTrip(trip);
@@ -63,7 +63,7 @@ public class TripContentTests
     [Fact]
     public async Task A_photo_is_set_as_the_main_photo_of_the_trip()
     {
-        using var ctx = TripTestSupport.NewContext();
+        using var ctx = new ClientContext();
         var trip = await TripWithPhotosAsync(ctx);
         var page = ctx.OpenTrip(trip);
 
@@ -77,7 +77,7 @@ public class TripContentTests
     [Fact]
     public async Task Add_document_uploads_the_chosen_file()
     {
-        using var ctx = TripTestSupport.NewContext();
+        using var ctx = new ClientContext();
         var trip = await ctx.NewTripAsync();
         var page = ctx.OpenTrip(trip, "?tab=3");
 
@@ -92,7 +92,7 @@ public class TripContentTests
     [Fact]
     public async Task Download_document_saves_the_file()
     {
-        using var ctx = TripTestSupport.NewContext();
+        using var ctx = new ClientContext();
         var fileName = Guid.NewGuid().ToString("N") + ".pdf";
         var (trip, document) = await TripWithDocumentAsync(ctx, fileName);
         var page = ctx.OpenTrip(trip, "?tab=3");
@@ -113,7 +113,7 @@ public class TripContentTests
     [Fact]
     public async Task Edit_document_saves_its_name()
     {
-        using var ctx = TripTestSupport.NewContext();
+        using var ctx = new ClientContext();
         var (trip, document) = await TripWithDocumentAsync(ctx);
         var page = ctx.OpenTrip(trip, "?tab=3");
 
@@ -128,7 +128,7 @@ public class TripContentTests
     [Fact]
     public async Task Delete_document_removes_it_after_confirmation()
     {
-        using var ctx = TripTestSupport.NewContext();
+        using var ctx = new ClientContext();
         var (trip, document) = await TripWithDocumentAsync(ctx);
         var page = ctx.OpenTrip(trip, "?tab=3");
 
@@ -141,7 +141,7 @@ public class TripContentTests
     [Fact]
     public async Task Add_comment_saves_it_but_not_without_a_title()
     {
-        using var ctx = TripTestSupport.NewContext();
+        using var ctx = new ClientContext();
         var trip = await ctx.NewTripAsync();
         var page = ctx.OpenTrip(trip, "?tab=3");
 
@@ -160,7 +160,7 @@ public class TripContentTests
     [Fact]
     public async Task Edit_comment_saves_its_text()
     {
-        using var ctx = TripTestSupport.NewContext();
+        using var ctx = new ClientContext();
         var trip = await TripWithCommentsAsync(ctx, "Ferry");
         var page = ctx.OpenTrip(trip, "?tab=3");
 
@@ -174,7 +174,7 @@ public class TripContentTests
     [Fact]
     public async Task Dragging_a_comment_reorders_the_comments()
     {
-        using var ctx = TripTestSupport.NewContext();
+        using var ctx = new ClientContext();
         var trip = await TripWithCommentsAsync(ctx, "Ferry", "Food", "Weather");
         var page = ctx.OpenTrip(trip, "?tab=3");
 
@@ -187,7 +187,7 @@ public class TripContentTests
     [Fact]
     public async Task Delete_comment_removes_it_after_confirmation()
     {
-        using var ctx = TripTestSupport.NewContext();
+        using var ctx = new ClientContext();
         var trip = await TripWithCommentsAsync(ctx, "Ferry");
         var page = ctx.OpenTrip(trip, "?tab=3");
 

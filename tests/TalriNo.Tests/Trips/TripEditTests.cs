@@ -13,7 +13,7 @@ public class TripEditTests
     [Fact]
     public async Task Overview_shows_days_description_and_the_hint_for_a_trip_without_places()
     {
-        using var ctx = TripTestSupport.NewContext();
+        using var ctx = new ClientContext();
         var trip = await ctx.NewTripAsync(days: 3, description: "Coast and hills");
 
         var page = ctx.OpenTrip(trip);
@@ -27,7 +27,7 @@ public class TripEditTests
     [Fact]
     public async Task A_day_of_the_day_list_opens_the_itinerary_at_that_day()
     {
-        using var ctx = TripTestSupport.NewContext();
+        using var ctx = new ClientContext();
         var trip = await ctx.NewTripAsync(days: 3);
         await ctx.AddPoiAsync(trip, 2, "Motovun");
         var page = ctx.OpenTrip(trip);
@@ -42,7 +42,7 @@ public class TripEditTests
     [Fact]
     public async Task Edit_trip_saves_the_name_and_a_stale_trip_is_answered_with_a_message()
     {
-        using var ctx = TripTestSupport.NewContext();
+        using var ctx = new ClientContext();
         var trip = await ctx.NewTripAsync();
         var page = ctx.OpenTrip(trip);
 
@@ -65,7 +65,7 @@ public class TripEditTests
     [Fact]
     public async Task Share_changes_the_publication_and_then_the_right_of_new_users()
     {
-        using var ctx = TripTestSupport.NewContext();
+        using var ctx = new ClientContext();
         var trip = await ctx.NewTripAsync();
         var page = ctx.OpenTrip(trip);
 
@@ -83,7 +83,7 @@ public class TripEditTests
     [Fact]
     public async Task Invite_by_email_lists_the_user_with_a_future_role_an_unknown_address_is_refused()
     {
-        using var ctx = TripTestSupport.NewContext();
+        using var ctx = new ClientContext();
         await ctx.RegisterAsync("bert");
         var trip = await ctx.PublicTripAsync();
         var page = ctx.OpenTrip(trip);
@@ -104,7 +104,7 @@ public class TripEditTests
     [Fact]
     public async Task Change_role_of_a_user_who_joined_from_visitor_to_editor()
     {
-        using var ctx = TripTestSupport.NewContext();
+        using var ctx = new ClientContext();
         await ctx.RegisterAsync("bert");
         var trip = await ctx.PublicTripAsync();
         await ctx.JoinAsAsync("bert", trip);
@@ -121,7 +121,7 @@ public class TripEditTests
     [Fact]
     public async Task Remove_user_takes_the_access_away_after_confirmation()
     {
-        using var ctx = TripTestSupport.NewContext();
+        using var ctx = new ClientContext();
         await ctx.RegisterAsync("bert");
         var trip = await ctx.PublicTripAsync();
         await ctx.JoinAsAsync("bert", trip);

@@ -14,7 +14,7 @@ public class TripPageTests
     [Fact]
     public async Task Opens_on_the_tab_and_day_of_the_address_remembers_the_trip_and_unloads_it_on_leave()
     {
-        using var ctx = TripTestSupport.NewContext();
+        using var ctx = new ClientContext();
         var trip = await ctx.NewTripAsync(days: 3);
         await ctx.AddPoiAsync(trip, 1, "Rovinj");
 
@@ -33,7 +33,7 @@ public class TripPageTests
     [Fact]
     public async Task The_owner_gets_the_editing_menu_and_another_user_joins_a_public_trip()
     {
-        using var ctx = TripTestSupport.NewContext();
+        using var ctx = new ClientContext();
         await ctx.RegisterAsync("bert");
         var trip = await ctx.PublicTripAsync();
         var page = ctx.OpenTrip(trip);
@@ -52,7 +52,7 @@ public class TripPageTests
     [Fact]
     public async Task Delete_trip_removes_it_after_confirmation_and_goes_to_the_trips()
     {
-        using var ctx = TripTestSupport.NewContext();
+        using var ctx = new ClientContext();
         var trip = await ctx.NewTripAsync();
         var page = ctx.OpenTrip(trip);
 
@@ -67,7 +67,7 @@ public class TripPageTests
     [Fact]
     public async Task Add_place_here_on_the_map_opens_the_new_place_at_that_position()
     {
-        using var ctx = TripTestSupport.NewContext();
+        using var ctx = new ClientContext();
         var trip = await ctx.NewTripAsync();
         var page = ctx.OpenTrip(trip);
 
@@ -82,7 +82,7 @@ public class TripPageTests
     [Fact]
     public async Task A_new_place_for_a_day_opens_with_that_day_chosen()
     {
-        using var ctx = TripTestSupport.NewContext();
+        using var ctx = new ClientContext();
         var trip = await ctx.NewTripAsync(days: 3);
         var page = ctx.OpenTrip(trip);
 
@@ -94,7 +94,7 @@ public class TripPageTests
     [Fact]
     public async Task A_marker_clicked_on_the_map_shows_its_day_and_scrolls_to_the_place()
     {
-        using var ctx = TripTestSupport.NewContext();
+        using var ctx = new ClientContext();
         var trip = await ctx.NewTripAsync(days: 2);
         var poi = await ctx.AddPoiAsync(trip, 1, "Opatija");
         var page = ctx.OpenTrip(trip);
@@ -109,7 +109,7 @@ public class TripPageTests
     [Fact]
     public async Task Leaving_the_trip_is_refused_while_a_dialog_is_open()
     {
-        using var ctx = TripTestSupport.NewContext();
+        using var ctx = new ClientContext();
         var trip = await ctx.NewTripAsync();
         var page = ctx.OpenTrip(trip);
         page.Click("Edit trip");

@@ -17,18 +17,6 @@ namespace TalriNo.Tests.Trips;
 /// </summary>
 public static class TripTestSupport
 {
-    /// <summary>
-    /// A client context whose scopes each get their own HttpClient, as Program.cs registers it:
-    /// the harness hands every scope the one client, and the configuration service's own scope
-    /// (opened when a dialog's map loads) would dispose it.
-    /// </summary>
-    public static ClientContext NewContext()
-    {
-        var ctx = new ClientContext();
-        ctx.Services.AddScoped(sp => ctx.Api.CreateClient());
-        return ctx;
-    }
-
     public static iTalriNoService ApiService(this ClientContext ctx) => ctx.Services.GetRequiredService<iTalriNoService>();
 
     public static ICurrentTripService TripService(this ClientContext ctx) => ctx.Services.GetRequiredService<ICurrentTripService>();
