@@ -394,6 +394,35 @@ window.unregisterClickOutside = function (element) {
     };
 })(window.sharedui);
 
+// UploadPhotoOld (the older upload dialog): images pasted while it is open go to OnPaste as
+// {clipboardData: {items: [{kind, type, name, size, base64}]}}.
+(function (sharedui) {
+    let onPaste = null;
+
+    const read = item => new Promise(resolve => {
+        const file = item.kind === 'file' ? item.getAsFile() : null;
+        if (!file) return resolve({ kind: item.kind, type: item.type, name: '', size: 0, base64: '' });
+        const reader = new FileReader();
+        reader.onload = () => resolve({ kind: item.kind, type: item.type, name: file.name, size: file.size, base64: reader.result.split(',')[1] });
+        reader.readAsDataURL(file);
+    });
+
+    sharedui.dropZone = {
+        initialize: function (objRef) {
+            sharedui.dropZone.dispose();
+            onPaste = async event => {
+                const items = await Promise.all(Array.from(event.clipboardData ? event.clipboardData.items : []).map(read));
+                objRef.invokeMethodAsync('OnPaste', { clipboardData: { items: items } });
+            };
+            document.addEventListener('paste', onPaste);
+        },
+        dispose: function () {
+            if (onPaste) document.removeEventListener('paste', onPaste);
+            onPaste = null;
+        }
+    };
+})(window.sharedui);
+
 // AutoCompletePoi: suggestions of the address search under the input; a pick goes to
 // HandleOnSelection as {name, label, position {lon, lat}, type, location}. The host page may
 // point the search at another service (window.sharedui.suggestUrl).
