@@ -50,9 +50,11 @@ public class TripContentTests
         var page = ctx.OpenTrip(trip);
 
         page.Click("Edit photos");
-        page.WaitForElements(".modal .img_container")[0].QuerySelector("button:nth-of-type(2)")!.Click();
-        page.FindAll(".modal .img_container input")[0].Change("Harbour");
-        page.FindAll(".modal .img_container")[2].QuerySelector("button.delete")!.Click();
+        page.WaitForElements(".modal .img_container");
+        // Each step finds and acts on the renderer, as the reloaded trip may render in between.
+        await page.InvokeAsync(() => page.FindAll(".modal .img_container")[0].QuerySelector("button:nth-of-type(2)")!.Click());
+        await page.InvokeAsync(() => page.FindAll(".modal .img_container input")[0].Change("Harbour"));
+        await page.InvokeAsync(() => page.FindAll(".modal .img_container")[2].QuerySelector("button.delete")!.Click());
         page.Click("Save", within: ".modal");
 
         var saved = await ctx.WaitForTripAsync(trip, t => t.PhotoGallery!.Photos.Count == 2);
