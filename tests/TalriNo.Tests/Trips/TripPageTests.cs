@@ -22,6 +22,7 @@ public class TripPageTests
 
         page.WaitForAssertion(() => Assert.Contains("Rovinj", page.Find(".tab-pane.active").TextContent));
         Assert.Equal("Itinerary", page.Find(".nav-link.active").TextContent.Trim());
+        for (var i = 0; i < 50 && (await ctx.ApiService().UserSettingGetAsync()).LastTrip != trip.Guid; i++) await Task.Delay(100);
         Assert.Equal(trip.Guid, (await ctx.ApiService().UserSettingGetAsync()).LastTrip);
         await ctx.DisposeComponentsAsync();
         Assert.Null(ctx.TripService().Trip);
