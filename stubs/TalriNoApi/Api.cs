@@ -5,6 +5,7 @@ using System.Text;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 using TalriNo.Shared;
+using TalriNo.Shared.DataViews;
 using TalriNo.Shared.Models;
 
 namespace TalriNoApi;
@@ -44,6 +45,21 @@ public static class Api
     /// </summary>
     public static IResult Reply(object value, int status = StatusCodes.Status200OK) =>
         Results.Text(JsonSerializer.Serialize(value, value.GetType(), Json), "application/json", Encoding.UTF8, status);
+
+    /// <summary>
+    /// One page of a list's sorted rows (the first page for an index under 1, the default size
+    /// for a size under 1), with the totals the client pages by.
+    /// </summary>
+    public static IResult Page<T>(DataViewRequest request, List<T> rows)
+    {
+        var pageSize = request.PageSize < 1 ? DataViewRequest.DefaultPageSize : request.PageSize;
+        return Reply(new DataViewResult<T>
+        {
+            Data = rows.Skip((Math.Max(request.PageIndex, 1) - 1) * pageSize).Take(pageSize).ToList(),
+            TotalCount = rows.Count,
+            TotalPages = (rows.Count + pageSize - 1) / pageSize,
+        });
+    }
 
     public static List<ValidationMessage> Messages(string message) => [new ValidationMessage(message)];
 

@@ -27,7 +27,6 @@ public static class CheckListEndpoints
             var filter = request.Filter ?? new CheckListFilter();
             var userId = caller.UserId();
             filter.ApplicationUserId = [userId ?? ""];
-            var pageSize = request.PageSize < 1 ? DataViewRequest.DefaultPageSize : request.PageSize;
             lock (store.Sync)
             {
                 var rows = (filter.TripId == null && userId == null ? Enumerable.Empty<CheckList>() : store.CheckLists.AsQueryable().FilterCheckLists(filter).AsEnumerable())
@@ -40,12 +39,7 @@ public static class CheckListEndpoints
                         Order = c.Order,
                         NameWithTrip = c.Trip == null ? c.Name : $"{c.Name} ({c.Trip.Name})",
                     }).AsQueryable().OrderCheckLists(request.SortName, request.SortAsc).ToList();
-                return Api.Reply(new DataViewResult<CheckListRow>
-                {
-                    Data = rows.Skip((Math.Max(request.PageIndex, 1) - 1) * pageSize).Take(pageSize).ToList(),
-                    TotalCount = rows.Count,
-                    TotalPages = (rows.Count + pageSize - 1) / pageSize,
-                });
+                return Api.Page(request, rows);
             }
         });
 

@@ -26,7 +26,6 @@ public static class PermissionEndpoints
         permissions.MapPost("/List", (DataViewRequestFilter<PermissionToObjectFilter>? request, ClaimsPrincipal caller, Store store) =>
         {
             request ??= new();
-            var pageSize = request.PageSize < 1 ? DataViewRequest.DefaultPageSize : request.PageSize;
             lock (store.Sync)
             {
                 var trip = store.Trip(request.Filter?.Id?.FirstOrDefault() ?? 0);
@@ -43,12 +42,7 @@ public static class PermissionEndpoints
                         Role = p.Row.Role,
                         FutureRole = p.Row.FutureRole,
                     }).AsQueryable().OrderPermissionToObjects(request.SortName, request.SortAsc).ToList();
-                return Api.Reply(new DataViewResult<PermissionToObjectRow>
-                {
-                    Data = rows.Skip((Math.Max(request.PageIndex, 1) - 1) * pageSize).Take(pageSize).ToList(),
-                    TotalCount = rows.Count,
-                    TotalPages = (rows.Count + pageSize - 1) / pageSize,
-                });
+                return Api.Page(request, rows);
             }
         });
 

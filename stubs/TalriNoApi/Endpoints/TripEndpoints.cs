@@ -27,7 +27,6 @@ public static class TripEndpoints
             var userId = caller.UserId();
             filter.ApplicationUserId = userId == null ? null : [userId];
             filter.Publication ??= enmPublicationFilter.pfOwnAndVisitor;
-            var pageSize = request.PageSize < 1 ? DataViewRequest.DefaultPageSize : request.PageSize;
             lock (store.Sync)
             {
                 List<TripRow> rows;
@@ -51,12 +50,7 @@ public static class TripEndpoints
                 {
                     rows = [];
                 }
-                return Api.Reply(new DataViewResult<TripRow>
-                {
-                    Data = rows.Skip((Math.Max(request.PageIndex, 1) - 1) * pageSize).Take(pageSize).ToList(),
-                    TotalCount = rows.Count,
-                    TotalPages = (rows.Count + pageSize - 1) / pageSize,
-                });
+                return Api.Page(request, rows);
             }
         });
 
