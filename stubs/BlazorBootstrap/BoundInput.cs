@@ -13,31 +13,46 @@ namespace BlazorBootstrap;
 /// reports the change to the EditContext and takes its validation classes; without one it just
 /// binds.
 /// </summary>
-internal static class BoundInput
+public abstract class BoundInput<TValue> : ComponentBase
 {
-    public static void Render<TValue>(RenderTreeBuilder builder, ComponentBase owner, string type, string? id, string? cssClass,
-        string? placeholder, string? value, EditContext? editContext, Expression<Func<TValue>>? valueExpression,
-        Func<TValue?, Task> setValue)
+    [CascadingParameter] private EditContext? EditContext { get; set; }
+
+    [Parameter] public string? Id { get; set; }
+    [Parameter] public string? Class { get; set; }
+    [Parameter] public TValue? Value { get; set; }
+    [Parameter] public EventCallback<TValue> ValueChanged { get; set; }
+    [Parameter] public Expression<Func<TValue>>? ValueExpression { get; set; }
+
+    /// <summary>The input's type attribute.</summary>
+    protected abstract string InputType { get; }
+
+    /// <summary>The value as the input shows it.</summary>
+    protected abstract string? FormattedValue { get; }
+
+    protected virtual string? PlaceholderText => null;
+
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         var css = "form-control";
-        if (!string.IsNullOrEmpty(cssClass) && cssClass != css)
-            css += " " + cssClass;
-        if (editContext != null && valueExpression != null)
-            css += " " + editContext.FieldCssClass(FieldIdentifier.Create(valueExpression));
+        if (!string.IsNullOrEmpty(Class) && Class != css)
+            css += " " + Class;
+        if (EditContext != null && ValueExpression != null)
+            css += " " + EditContext.FieldCssClass(FieldIdentifier.Create(ValueExpression));
         builder.OpenElement(0, "input");
-        builder.AddAttribute(1, "type", type);
-        builder.AddAttribute(2, "id", id);
+        builder.AddAttribute(1, "type", InputType);
+        builder.AddAttribute(2, "id", Id);
         builder.AddAttribute(3, "class", css.TrimEnd());
-        builder.AddAttribute(4, "placeholder", placeholder);
-        builder.AddAttribute(5, "value", value);
-        builder.AddAttribute(6, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(owner, async e =>
+        builder.AddAttribute(4, "placeholder", PlaceholderText);
+        builder.AddAttribute(5, "value", FormattedValue);
+        builder.AddAttribute(6, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, async e =>
         {
             // Text that does not convert leaves the value as it was.
             if (!BindConverter.TryConvertTo<TValue>(e.Value?.ToString(), CultureInfo.InvariantCulture, out var newValue))
                 return;
-            await setValue(newValue);
-            if (editContext != null && valueExpression != null)
-                editContext.NotifyFieldChanged(FieldIdentifier.Create(valueExpression));
+            Value = newValue;
+            await ValueChanged.InvokeAsync(newValue!);
+            if (EditContext != null && ValueExpression != null)
+                EditContext.NotifyFieldChanged(FieldIdentifier.Create(ValueExpression));
         }));
         builder.CloseElement();
     }
