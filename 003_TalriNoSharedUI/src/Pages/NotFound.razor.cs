@@ -1,5 +1,5 @@
 using Microsoft.AspNetCore.Components;
-using Microsoft.AspNetCore.Components.Rendering;
+using TalriNo.SharedUI.Pages.Base;
 using TalriNo.SharedUI.Resources;
 
 namespace TalriNo.SharedUI.Pages
@@ -10,23 +10,9 @@ namespace TalriNo.SharedUI.Pages
     /// </summary>
     [Route("/404")]
     [Layout(typeof(Layout.SystemLayout))]
-    public class NotFound : ComponentBase
+    public class NotFound : SystemMessagePage
     {
-        protected override void BuildRenderTree(RenderTreeBuilder builder)
-        {
-            builder.OpenElement(0, "h2");
-            builder.AddContent(1, UI.NotFound_Title);
-            builder.CloseElement();
-
-            builder.OpenElement(2, "p");
-            builder.AddContent(3, UI.NotFound_Text);
-            builder.CloseElement();
-
-            builder.OpenElement(4, "a");
-            builder.AddAttribute(5, "class", "btn btn-primary");
-            builder.AddAttribute(6, "href", "./");
-            builder.AddContent(7, UI.Error_GoHome);
-            builder.CloseElement();
-        }
+        protected override string Title => UI.NotFound_Title;
+        protected override string Text => UI.NotFound_Text;
     }
 }

@@ -1,5 +1,5 @@
 using Microsoft.AspNetCore.Components;
-using Microsoft.AspNetCore.Components.Rendering;
+using TalriNo.SharedUI.Pages.Base;
 using TalriNo.SharedUI.Resources;
 
 namespace TalriNo.SharedUI.Pages
@@ -9,23 +9,9 @@ namespace TalriNo.SharedUI.Pages
     /// </summary>
     [Route("/unauthorized")]
     [Layout(typeof(Layout.SystemLayout))]
-    public class Unauthorized : ComponentBase
+    public class Unauthorized : SystemMessagePage
     {
-        protected override void BuildRenderTree(RenderTreeBuilder builder)
-        {
-            builder.OpenElement(0, "h2");
-            builder.AddContent(1, UI.Unauthorized_Title);
-            builder.CloseElement();
-
-            builder.OpenElement(2, "p");
-            builder.AddContent(3, UI.Unauthorized_Text);
-            builder.CloseElement();
-
-            builder.OpenElement(4, "a");
-            builder.AddAttribute(5, "class", "btn btn-primary");
-            builder.AddAttribute(6, "href", "./");
-            builder.AddContent(7, UI.Error_GoHome);
-            builder.CloseElement();
-        }
+        protected override string Title => UI.Unauthorized_Title;
+        protected override string Text => UI.Unauthorized_Text;
     }
 }
