@@ -11,7 +11,7 @@ namespace Microsoft.Maui.Storage
         private static readonly object sync = new();
 
         private static string FilePath => Path.Combine(
-            Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "TalriNo", "preferences.json");
+            Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create), "TalriNo", "preferences.json");
 
         public static string Get(string key, string defaultValue)
         {

@@ -72,7 +72,7 @@ public class SettingsTests
         var trip = (await ctx.Services.GetRequiredService<iTalriNoService>().TripInsertAsync(new TripInsert { Name = "Alps" })).Object!;
         // Where the phone's Downloads folder stands here (stubs/MauiPlatform).
         var file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "Downloads", "TalriNo_export.zip");
-        File.Delete(file);
+        if (File.Exists(file)) File.Delete(file);
         try
         {
             var page = ctx.RenderPage<Settings>();
@@ -85,7 +85,7 @@ public class SettingsTests
         }
         finally
         {
-            File.Delete(file);
+            if (File.Exists(file)) File.Delete(file);
         }
     }
 }

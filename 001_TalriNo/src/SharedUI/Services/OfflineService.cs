@@ -16,7 +16,7 @@ namespace TalriNo.SharedUI.Services
 
         public OfflineService(string? databasePath = null)
         {
-            databasePath ??= Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "TalriNo", "offline.db3");
+            databasePath ??= Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create), "TalriNo", "offline.db3");
             Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(databasePath))!);
             _database = new SQLiteAsyncConnection(databasePath);
             _tablesCreated = new Lazy<Task>(() => _database.CreateTablesAsync<OfflineTrip, OfflineDocument, OfflineCheckList, OfflineUserSetting>());
