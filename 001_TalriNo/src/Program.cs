@@ -47,8 +47,14 @@ app.UseStaticFiles(new StaticFileOptions
 app.UseAntiforgery();
 
 app.MapStaticAssets();
+// As in the phone's web view, a page's [Authorize] is checked by the router (Routes' AuthorizeRouteView),
+// not by the endpoint: the host has no authentication of its own.
 app.MapRazorComponents<App>()
+    .AllowAnonymous()
     .AddInteractiveServerRenderMode()
     .AddAdditionalAssemblies(typeof(TalriNo.SharedUI.Layout.MainLayout).Assembly);
 
 app.Run();
+
+/// <summary>Visible to WebApplicationFactory in the tests.</summary>
+public partial class Program { }
