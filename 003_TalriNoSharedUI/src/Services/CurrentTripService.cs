@@ -832,7 +832,8 @@ namespace TalriNo.SharedUI.Services
                 try
                 {
                     // The target order is one more than the current order, and the selection
-                    // follows the day to its new index.
+                    // follows the day to its new index. Selection is clamped to the last day, so a
+                    // day already last stays selected there.
                     var OldIndex = day.OrderIndex().Value;
 
                     var DayMoveToPosition = new DayMoveToPosition
@@ -851,7 +852,7 @@ namespace TalriNo.SharedUI.Services
                             new TripUIParams
                             {
                                 tripTabIndex = enmTripTabIndex.Itinerary,
-                                SelectDayIndex = OldIndex + 1
+                                SelectDayIndex = OldIndex == _trip.Days.Count - 1 ? OldIndex : OldIndex + 1
                             }
                         );
                     }

@@ -80,6 +80,20 @@ public class DayTests
     }
 
     [Fact]
+    public async Task Move_day_right_on_the_last_day_keeps_it_shown_and_selected()
+    {
+        using var ctx = new ClientContext();
+        var trip = await ctx.NewTripAsync(days: 2);
+        await ctx.AddPoiAsync(trip, 1, "Pula");
+        var page = ctx.OpenTrip(trip, "?tab=1&page=1");
+
+        await ctx.AfterReloadAsync(() => page.Click("Move right", within: Itinerary));
+
+        page.WaitForAssertion(() => Assert.Equal("Day 2", page.Find(".daytabs .nav-link.active .day-label").TextContent));
+        Assert.Contains("Pula", page.Find(".daytabs + .tab-content " + Itinerary).TextContent);
+    }
+
+    [Fact]
     public async Task Delete_day_removes_it_after_confirmation()
     {
         using var ctx = new ClientContext();
