@@ -62,6 +62,7 @@ public partial class MapComponent : JSComponentBase
         CurrentTripService.MapUpdate += MapUpdate;
         CurrentTripService.MapZoom += MapZoom;
         CurrentTripService.OnMapHighlight += OnMapHighlight;
+        ClientService.UseMapsChanged += UseMapsChanged;
 
         // The keys are looked up by the script's context menu and layer controls, so they must
         // match there.
@@ -88,6 +89,21 @@ public partial class MapComponent : JSComponentBase
         {
             HighlightGeometry(poiId, highlight);
         }
+    }
+
+    /// <summary>
+    /// Maps turned off (offline control): the script's map goes with its tiles and none is shown.
+    /// Turned on again: the next render builds the map anew.
+    /// </summary>
+    private async void UseMapsChanged()
+    {
+        if (!ClientService.UseMaps && mapWasInitialized)
+        {
+            mapWasInitialized = false;
+            mapPending = true;
+            await JSRuntime.InvokeVoidAsync("window.sharedui.mapcomponent.dispose", Id);
+        }
+        await InvokeAsync(StateHasChanged);
     }
 
     private async void MapUpdate(Trip trip)
@@ -135,6 +151,7 @@ public partial class MapComponent : JSComponentBase
             CurrentTripService.MapUpdate -= MapUpdate;
             CurrentTripService.MapZoom -= MapZoom;
             CurrentTripService.OnMapHighlight -= OnMapHighlight;
+            ClientService.UseMapsChanged -= UseMapsChanged;
 
             try
             {
@@ -164,14 +181,20 @@ public partial class MapComponent : JSComponentBase
     }
 
     private bool mapWasInitialized = false;
+    /// <summary>
+    /// The map is built at the first render that shows it: the first, or the first after maps are
+    /// turned on again.
+    /// </summary>
+    private bool mapPending = true;
     protected override async Task OnAfterRenderAsync(bool firstRender)
     {
-        // Runs on every render, but the value is only used for the first-render initialization. A
+        // Runs on every render, but the value is only used for the map's initialization. A
         // missing setting falls back to layer 0.
         int? lml = await UserSettingService.GetLastMapLayer() ?? 0;
 
-        if (firstRender)
+        if (mapPending && ClientService.UseMaps)
         {
+            mapPending = false;
             if (objRef == null) return;
 
             // Load API key from configuration service
@@ -207,6 +230,12 @@ public partial class MapComponent : JSComponentBase
                 // This is set only after the script call returns. A disconnect or a disposed
                 // component during initialization leaves it false.
                 mapWasInitialized = true;
+                // A map shown again after maps were off gets the open trip back.
+                if (!firstRender && CurrentTripService.Trip != null)
+                {
+                    await UpdateTrip(CurrentTripService.Trip);
+                    await ZoomToTrip(CurrentTripService.Trip);
+                }
             }
             catch (JSDisconnectedException)
             {
@@ -449,12 +478,16 @@ public partial class MapComponent : JSComponentBase
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         // Sequence numbers are fixed literals so the diff can match elements across renders.
-        builder.OpenElement(0, "div");
-        // The script locates the map container by this `Id`.
-        builder.AddAttribute(1, "id", Id);
-        builder.AddAttribute(2, "style", "background: #e9e9e9; height: 100%; ");
-        builder.AddElementReferenceCapture(3, element => Element = element);
-        builder.CloseElement();
+        // With maps off there is no map container, so nothing loads a map or its tiles.
+        if (ClientService.UseMaps)
+        {
+            builder.OpenElement(0, "div");
+            // The script locates the map container by this `Id`.
+            builder.AddAttribute(1, "id", Id);
+            builder.AddAttribute(2, "style", "background: #e9e9e9; height: 100%; ");
+            builder.AddElementReferenceCapture(3, element => Element = element);
+            builder.CloseElement();
+        }
         builder.AddMarkupContent(4, "\r\n");
         builder.OpenComponent<OpenPoiOnWeb>(5);
         // The modal reference is needed by `OnShareToOtherApps`. It stays null until the first

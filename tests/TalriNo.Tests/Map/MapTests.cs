@@ -2,6 +2,7 @@ using System.Net.Http.Headers;
 using Bunit;
 using Microsoft.AspNetCore.Components.Authorization;
 using TalriNo.SharedUI.Components;
+using TalriNo.SharedUI.Pages.Offline;
 using TalriNo.SharedUI.Pages.Trips.Components;
 using TalriNo.Tests.Support;
 using TalriNo.Tests.Trips;
@@ -94,6 +95,31 @@ public class MapTests
 
         page.WaitForAssertion(() => Assert.Contains("Motovun", page.Find(".daytabs + .tab-content .tab-pane.active").TextContent));
         Assert.Equal(1, (await CallAsync(ctx, "window.sharedui.trip_itinerary.selectIndex")).Arguments[0]);
+    }
+
+    [Fact]
+    public async Task Maps_turned_off_in_the_offline_control_show_no_map_until_turned_on_again()
+    {
+        using var ctx = new ClientContext();
+        var trip = await ctx.NewTripAsync(days: 1);
+        var poi = await ctx.AddPoiAsync(trip, 0, "Pula");
+        var control = ctx.RenderPage<OfflineControl>();
+        control.Find("#notuse").Change("notuse");
+
+        var map = ctx.RenderPage<MapComponent>();
+        ctx.OpenTrip(trip);
+        var id = map.FindComponent<MapComponent>().Instance.Id;
+        // The trip is handed on to the script, which keeps it for a map that isn't made.
+        await CallAsync(ctx, "window.sharedui.mapcomponent.UpdateTrip");
+        Assert.Empty(map.FindAll("#" + id));
+        Assert.Empty(ctx.JSInterop.Invocations["window.sharedui.mapcomponent.initialize"]);
+        var updates = ctx.JSInterop.Invocations["window.sharedui.mapcomponent.UpdateTrip"].Count;
+
+        control.Find("#use").Change("use");
+        map.WaitForElement("#" + id);
+        await CallAsync(ctx, "window.sharedui.mapcomponent.initialize");
+        var update = await CallAsync(ctx, "window.sharedui.mapcomponent.UpdateTrip", updates + 1);
+        Assert.Equal(poi.Id, Assert.Single((IEnumerable<MapComponent.POI>)update.Arguments[0]!).Id);
     }
 
     /// <summary>A 1×1 PNG.</summary>
