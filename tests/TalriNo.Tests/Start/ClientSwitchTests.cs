@@ -5,6 +5,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.Storage;
 using TalriNo.SharedUI.Components;
 using TalriNo.SharedUI.Pages.Offline;
+using TalriNo.SharedUI.Pages.Trips;
 using TalriNo.SharedUI.Resources;
 using TalriNo.SharedUI.Services;
 using TalriNo.Tests.Support;
@@ -45,6 +46,27 @@ public class LanguageSwitchTests
         {
             Preferences.Set("blazorCulture", saved);
             (CultureInfo.DefaultThreadCurrentCulture, CultureInfo.DefaultThreadCurrentUICulture, CultureInfo.CurrentCulture) = (culture, uiCulture, current);
+        }
+    }
+
+    [Fact]
+    public async Task In_the_culture_cs_a_page_shows_its_Czech_texts()
+    {
+        var uiCulture = CultureInfo.CurrentUICulture;
+        CultureInfo.CurrentUICulture = new CultureInfo("cs");
+        try
+        {
+            using var ctx = new ClientContext();
+            await ctx.LogInNewUserAsync("anna");
+            var page = ctx.RenderPage<Trip_Create>();
+
+            // The title from UI.cs.resx (003), a means of transport from Model.cs.resx (002).
+            Assert.Equal("Nový výlet", page.Find("h3").TextContent);
+            Assert.Contains(page.FindAll("option"), o => o.TextContent == "Autem");
+        }
+        finally
+        {
+            CultureInfo.CurrentUICulture = uiCulture;
         }
     }
 }
