@@ -157,7 +157,7 @@ public static class TextHelper
 		if (value == null) {
 			return "";	
 		}
-		return value.Replace("\n", "<br />");
+		return System.Net.WebUtility.HtmlEncode(value).Replace("\n", "<br />");
 	}
 
 	/// <summary>

@@ -46,16 +46,15 @@ namespace TalriNo.Shared.Filters;
 
                 if (filter.IgnorId != null) list = list.Where(f => !filter.IgnorId.Contains(f.Id));
 
-                // With TripId set, ApplicationUserId is read without a null check, and the owner
-                // filter of the else branch is skipped; access is then decided through the trip
-                // instead.
+                // With TripId set, the owner filter of the else branch is skipped; access is then
+                // decided through the trip instead, and a null ApplicationUserId leaves only what is public.
                 if (filter.TripId != null)
                 {
                     list = list.Where(f => f.TripId != null && f.TripId == filter.TripId) // přímý test ID výletu
-                        .Where(f => filter.ApplicationUserId.Contains(f.Trip.ApplicationUserId) // test: přihlášený uživatel je vlastník který výlet
+                        .Where(f => (filter.ApplicationUserId != null && filter.ApplicationUserId.Contains(f.Trip.ApplicationUserId)) // test: přihlášený uživatel je vlastník který výlet
                                     || (f.IsPublic == true && (f.Trip.Publication == enmTripPublication.tpPublic || f.Trip.Publication == enmTripPublication.tpWithLink)) // test: záznam je veřejný a výlet je veřejný nebo s linkem
-                                    || (f.IsPublic == true && f.Trip.PermissionToObjects.Where(p => p.Role == enmPermissionRole.prVisitor && filter.ApplicationUserId.Contains(p.UserId)).Count() > 0) // test: záznam je veřejný a objekt výlet je do tohoto záznamu přidán s rolí Visitnor = může všemu pouze prohlížet
-                                    || (f.IsPublic == true && f.Trip.PermissionToObjects.Where(p => p.Role == enmPermissionRole.prEditor && filter.ApplicationUserId.Contains(p.UserId)).Count() > 0)); // test: záznam je veřejný a objekt výlet je do tohoto záznamu přidán s rolí Editotr = může všemu prohlížet i měnit
+                                    || (f.IsPublic == true && f.Trip.PermissionToObjects.Where(p => p.Role == enmPermissionRole.prVisitor && filter.ApplicationUserId != null && filter.ApplicationUserId.Contains(p.UserId)).Count() > 0) // test: záznam je veřejný a objekt výlet je do tohoto záznamu přidán s rolí Visitnor = může všemu pouze prohlížet
+                                    || (f.IsPublic == true && f.Trip.PermissionToObjects.Where(p => p.Role == enmPermissionRole.prEditor && filter.ApplicationUserId != null && filter.ApplicationUserId.Contains(p.UserId)).Count() > 0)); // test: záznam je veřejný a objekt výlet je do tohoto záznamu přidán s rolí Editotr = může všemu prohlížet i měnit
                 }
                 else if (filter.ApplicationUserId != null && filter.ApplicationUserId.Count > 0) list = list.Where(f => filter.ApplicationUserId.Contains(f.ApplicationUserId));
 

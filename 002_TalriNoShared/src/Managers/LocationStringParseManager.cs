@@ -160,14 +160,15 @@ namespace TalriNo.Shared.Managers
                 if (first.StartsWith(first_NS)) // N
                 {
                     first = first.Substring(1).Trim();
-                    // The longitude letter is assumed to lead as well, so it is stripped without
-                    // being checked.
-                    second = second.Substring(1).Trim();
+                    // The longitude letter, where it has one, leads as well.
+                    if (second.StartsWith(second_EW))
+                        second = second.Substring(1).Trim();
                 }
                 else if (first.EndsWith(first_NS)) // 50 5' N
                 {
                     first = first.Substring(0, first.Length - 1).Trim();
-                    second = second.Substring(0, second.Length - 1).Trim();
+                    if (second.EndsWith(second_EW))
+                        second = second.Substring(0, second.Length - 1).Trim();
                     // With the letter at the end, a trailing degree sign is also stripped from
                     // both halves.
                     if (first.EndsWith("°"))
@@ -319,13 +320,12 @@ namespace TalriNo.Shared.Managers
 
 
         /// <summary>
-        /// Seconds are folded into minutes first; the degree sign is not applied, so negative
-        /// degrees give wrong minutes.
+        /// Seconds are folded into minutes first; minutes take the sign of negative degrees.
         /// </summary>
         private static double ConvertDegreeToDecimal(int degree, double minute, double second)
         {
             minute += second / 60.0;
-            return degree + (minute / 60.0);
+            return degree < 0 ? degree - (minute / 60.0) : degree + (minute / 60.0);
         }
 
         /// <summary>

@@ -17,7 +17,7 @@ namespace TalriNo.Shared.Models
         /// <summary>
         /// Zero-based position in Trip.Comments; -1 when this comment is not in the list.
         /// </summary>
-        public int? OrderIndex() => Trip.Comments.IndexOf(Trip.Comments.FirstOrDefault(d => d.Id == Id));
+        public int? OrderIndex() => Trip?.Comments?.IndexOf(Trip.Comments.FirstOrDefault(d => d.Id == Id));
 
         public bool IsPublic { get; set; }
 

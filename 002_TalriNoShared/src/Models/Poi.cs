@@ -83,7 +83,7 @@ namespace TalriNo.Shared.Models
         /// </summary>
         enmPoiRouteTransportType IRoutingInfo.TransportType => RouteTransportType;
 
-        [ForeignKey("Poi")]
+        [ForeignKey("RoutToPrevPoi")]
         public int? RoutToPrevPoiId { get; set; }
         [JsonIgnore]
         public Poi? RoutToPrevPoi { get; set; }

@@ -25,6 +25,17 @@ public class SharedRulesTests
         Assert.Equal(50.0875, gps!.Latitude, 3);
         Assert.Equal(14.4214, gps.Longitude, 3);
 
+        // A hemisphere letter on the latitude alone leaves the longitude whole.
+        gps = null;
+        Assert.True(LocationStringParseManager.ParseString("n50.0875 14.4213", ref gps, ref search));
+        Assert.Equal(14.4213, gps!.Longitude, 6);
+
+        // Minutes of a negative degree lead further from zero.
+        gps = null;
+        Assert.True(LocationStringParseManager.ParseString("-50 30 -14 30", ref gps, ref search));
+        Assert.Equal(-50.5, gps!.Latitude, 6);
+        Assert.Equal(-14.5, gps.Longitude, 6);
+
         gps = null;
         Assert.False(LocationStringParseManager.ParseString("nowhere", ref gps, ref search));
         Assert.Null(gps);
@@ -50,6 +61,9 @@ public class SharedRulesTests
         list.Insert(5, a);
         Assert.Equal(new[] { c, b, a }, list);
         Assert.Equal(list.Select(i => i.Order).OrderBy(o => o, StringComparer.Ordinal), list.Select(i => i.Order));
+
+        // A comment without its trip loaded has no index.
+        Assert.Null(new Comment { Id = 1 }.OrderIndex());
     }
 
     [Fact]
@@ -71,6 +85,25 @@ public class SharedRulesTests
 
         Assert.Throws<ArgumentException>(() => trips.FilterTrips(new TripFilter()));
         Assert.Throws<ArgumentException>(() => trips.FilterTrips(new TripFilter { Publication = enmPublicationFilter.pfOwn }));
+    }
+
+    [Fact]
+    public void FilterCheckLists_OfATripWithoutAUser_ListsItsPublicLists()
+    {
+        var trip = new Trip { Id = 1, ApplicationUserId = "u1", Publication = enmTripPublication.tpPublic, PermissionToObjects = new List<PermissionToObject>() };
+        var checkLists = new List<CheckList>
+        {
+            new() { Id = 1, TripId = 1, Trip = trip, IsPublic = true },
+            new() { Id = 2, TripId = 1, Trip = trip, IsPublic = false },
+        }.AsQueryable();
+
+        Assert.Equal(new[] { 1 }, checkLists.FilterCheckLists(new CheckListFilter { TripId = 1 }).Select(c => c.Id));
+    }
+
+    [Fact]
+    public void FormatHtml_EncodesMarkupAndBreaksLines()
+    {
+        Assert.Equal("a &lt;b&gt;<br />c", TextHelper.FormatHtml("a <b>\nc"));
     }
 
     [Fact]
