@@ -112,9 +112,8 @@ public class ClientService : iClientService
             string lat = latitude.ToString("G",CultureInfo.InvariantCulture);
             string lon = longitude.ToString("G", CultureInfo.InvariantCulture);
 
-            // The q part places a labelled pin at the same coordinates; the title is inserted
-            // without escaping.
-            var geoUri = Android.Net.Uri.Parse($"geo:{lat},{lon}?q={lat},{lon}({title})");
+            // The q part places a labelled pin at the same coordinates; the title is escaped.
+            var geoUri = Android.Net.Uri.Parse($"geo:{lat},{lon}?q={lat},{lon}({Uri.EscapeDataString(title ?? "")})");
             var intent = Intent.CreateChooser(new Intent(Intent.ActionView, geoUri), "Choose a map app");
             // NewTask is needed because the activity is started from the application context, not
             // from an activity.
@@ -165,7 +164,15 @@ public class ClientService : iClientService
     public async Task<bool?> CheckAPIVersion()
     {
         // A relative path, so the HttpClient needs a BaseAddress.
-        var response = await _httpClient.GetAsync("/api/Version/GetRequestedAPIVersion");
+        HttpResponseMessage response;
+        try
+        {
+            response = await _httpClient.GetAsync("/api/Version/GetRequestedAPIVersion");
+        }
+        catch (HttpRequestException)
+        {
+            return null;
+        }
         // If the service is not running do nothing
         if (!response.IsSuccessStatusCode)
         {

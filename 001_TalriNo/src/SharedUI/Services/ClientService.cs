@@ -330,7 +330,7 @@ namespace TalriNo.SharedUI.Services
             // The query repeats the coordinates with the title in brackets so map apps drop a
             // labelled pin, for example geo:50.08,14.42?q=50.08,14.42(Hotel).
             var geoUri = Android.Net.Uri.Parse(
-                $"geo:{lat},{lon}?q={lat},{lon}({title})");
+                $"geo:{lat},{lon}?q={lat},{lon}({System.Uri.EscapeDataString(title ?? "")})");
 
             var intent = Intent.CreateChooser(
                 new Intent(Intent.ActionView, geoUri),
@@ -412,7 +412,16 @@ namespace TalriNo.SharedUI.Services
         /// </summary>
         public async Task<bool?> CheckAPIVersion()
         {
-            var response = await _httpClient.GetAsync("/api/Version/GetRequestedAPIVersion");
+            HttpResponseMessage response;
+            try
+            {
+                response = await _httpClient.GetAsync("/api/Version/GetRequestedAPIVersion");
+            }
+            catch (HttpRequestException)
+            {
+                // The service is down or there is no network.
+                return null;
+            }
             if (!response.IsSuccessStatusCode)
                 return null;
 
@@ -501,6 +510,8 @@ namespace TalriNo.SharedUI.Services
 
             try
             {
+                // Read before CheckConnectivityStatus, which refreshes the cached validated flag.
+                bool previousValidated = _cachedValidatedStatus;
                 bool localOnlineStatus = CheckConnectivityStatus();
                 bool validated = GetValidatedStatusInternal();
 
@@ -517,7 +528,7 @@ namespace TalriNo.SharedUI.Services
                 // Listeners are notified only when the online or validated state actually differs
                 // from the cached values. Clearing the timed cache makes the next IsOnlineEnable
                 // call read the platform again.
-                if (_cachedOnlineStatus != localOnlineStatus || _cachedValidatedStatus != validated)
+                if (_cachedOnlineStatus != localOnlineStatus || previousValidated != validated)
                 {
                     _cachedOnlineStatus = localOnlineStatus;
                     _cachedValidatedStatus = validated;
