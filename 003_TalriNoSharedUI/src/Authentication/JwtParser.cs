@@ -46,7 +46,7 @@ namespace TalriNo.SharedUI.Authentication
                 else
                 {
                     //Role claim is added
-                    claims.Add(new Claim(ClaimTypes.Role, parsedRoles[0]));
+                    claims.Add(new Claim(ClaimTypes.Role, parsedRoles[0].Trim('"')));
                 }
 
                 //Remove the old role_s key/value so the duplicate doesn't appear

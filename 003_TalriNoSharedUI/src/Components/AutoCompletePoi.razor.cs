@@ -64,6 +64,17 @@ public class AutoCompletePoi : JSComponentBase
 
         await base.OnInitializedAsync();
     }
+
+    protected override async ValueTask DisposeAsyncCore(bool disposing)
+    {
+        if (disposing)
+        {
+            objRef?.Dispose();
+            objRef = null;
+        }
+
+        await base.DisposeAsyncCore(disposing);
+    }
     [JSInvokable]
     public async Task HandleOnSelection(AddressData data)
     {

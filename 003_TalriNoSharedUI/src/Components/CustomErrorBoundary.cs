@@ -30,10 +30,14 @@ public class CustomErrorBoundary : ErrorBoundary
 
     protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder builder)
     {
-        // Replaces the base rendering, so ChildContent is still rendered after an error and the
-        // navigation below is what removes it.
-        builder.AddContent(0, ChildContent);
+        // Replaces the base rendering with no error markup: after an error nothing is rendered,
+        // so the failing content is not rendered again, until the navigation below brings new
+        // content (OnParametersSet).
+        if (CurrentException == null)
+            builder.AddContent(0, ChildContent);
     }
+
+    protected override void OnParametersSet() => Recover();
 
     protected override async Task OnErrorAsync(Exception exception)
     {

@@ -11,11 +11,12 @@ namespace TalriNo.SharedUI.Components;
 /// Dropdown over untyped options. The caller supplies IdSelector and TextSelector, and filtering is
 /// left to the caller through OnFiltering, which is expected to replace Options.
 /// </summary>
-public class CustomSelect : ComponentBase
+public class CustomSelect : ComponentBase, IAsyncDisposable
 {
     [Inject]
     protected IJSRuntime JSRuntime { get; set; }
     private ElementReference dropdownElement;
+    private DotNetObjectReference<CustomSelect>? dotNetReference;
 
     [Parameter]
     public IEnumerable<object> Options { get; set; } = new List<object>();
@@ -147,7 +148,7 @@ public class CustomSelect : ComponentBase
         if (firstRender)
         {
             // Register the click outside event handler
-            await JSRuntime.InvokeVoidAsync("registerClickOutside", dropdownElement, DotNetObjectReference.Create(this));
+            await JSRuntime.InvokeVoidAsync("registerClickOutside", dropdownElement, dotNetReference = DotNetObjectReference.Create(this));
         }
     }
 
@@ -160,9 +161,10 @@ public class CustomSelect : ComponentBase
         StateHasChanged();
     }
 
-    public ValueTask DisposeAsync()
+    public async ValueTask DisposeAsync()
     {
         // Unregister the event handler when the component is disposed
-        return JSRuntime.InvokeVoidAsync("unregisterClickOutside", dropdownElement);
+        await JSRuntime.InvokeVoidAsync("unregisterClickOutside", dropdownElement);
+        dotNetReference?.Dispose();
     }
 }

@@ -50,25 +50,29 @@ namespace TalriNo.SharedUI.Components
         private async Task UpdateDocumentPrivate()
         {
             loadingBox.Start();
+            try
+            {
+                // Only the trip owner sees the public checkbox; for other editors the flag is forced
+                // to true.
+                if (!CurrentTripService.UserOwnTrip())
+                    du.IsPublic = true;
 
-            // Only the trip owner sees the public checkbox; for other editors the flag is forced
-            // to true.
-            if (!CurrentTripService.UserOwnTrip())
-                du.IsPublic = true;
 
 
-
-            await CurrentTripService.UpdateDocument(du);
+                await CurrentTripService.UpdateDocument(du);
 
       
 
-            // Edit mode is closed before the trip reloads, so the list re-renders with the updated
-            // document as a normal row.
-            await CancelEdit.InvokeAsync();
+                // Edit mode is closed before the trip reloads, so the list re-renders with the updated
+                // document as a normal row.
+                await CancelEdit.InvokeAsync();
 
-            CurrentTripService.ReloadTrip(new TripUIParams { tripTabIndex = enmTripTabIndex.Other });
-
-            loadingBox.Stop();
+                CurrentTripService.ReloadTrip(new TripUIParams { tripTabIndex = enmTripTabIndex.Other });
+            }
+            finally
+            {
+                loadingBox.Stop();
+            }
 
         }
 

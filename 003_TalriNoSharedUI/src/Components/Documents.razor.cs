@@ -83,7 +83,7 @@ namespace TalriNo.SharedUI.Components
         {
             if (ClientService.IsOnline())
             {
-                var downloadStream = await TalriNoService.DocumentAsync(document.FileGuid, objectWithDocumentBinder.Trip.Id);
+                using var downloadStream = await TalriNoService.DocumentAsync(document.FileGuid, objectWithDocumentBinder.Trip.Id);
 
                 if (OperatingSystem.IsBrowser())
                 {

@@ -212,7 +212,7 @@ namespace TalriNo.SharedUI.Components
             // The modal is hidden before the parent is notified.
             await HideModal();
 
-            Thread.Sleep(300);
+            await Task.Delay(300);
             await UpdateGeometry.InvokeAsync(_geometry);
         }
 
@@ -229,30 +229,40 @@ namespace TalriNo.SharedUI.Components
                 isUploadingFile = true;
                 StateHasChanged();
 
-                // OpenReadStream throws once more than maxFileSize bytes (10 MB) are read.
-                using var fileStream = e.File.OpenReadStream(maxFileSize);
-                // The buffer is sized to the reported file size. The int cast cannot overflow
-                // under the 10 MB limit.
-                var fileBytes = new byte[e.File.Size];
-                await fileStream.ReadExactlyAsync(fileBytes, 0, (int)e.File.Size);
-
-                // Convert byte array to string
-                using var ms = new MemoryStream(fileBytes);
-                // StreamReader honours a byte order mark, otherwise it decodes as UTF-8.
-                using var reader = new StreamReader(ms);
-                _geometry.Data = await reader.ReadToEndAsync();
-
-                _geometry.FileName = e.File.Name;
-                _geometry.MimeType = e.File.ContentType;
-                // A browser may report no content type for a .gpx file, so the GPX media type is
-                // used then.
-                if (string.IsNullOrEmpty(_geometry.MimeType))
+                try
                 {
-                    _geometry.MimeType = "application/gpx+xml";
-                }
+                    // OpenReadStream throws once more than maxFileSize bytes (10 MB) are read.
+                    using var fileStream = e.File.OpenReadStream(maxFileSize);
+                    // The buffer is sized to the reported file size. The int cast cannot overflow
+                    // under the 10 MB limit.
+                    var fileBytes = new byte[e.File.Size];
+                    await fileStream.ReadExactlyAsync(fileBytes, 0, (int)e.File.Size);
 
-                isUploadingFile = false;
-                StateHasChanged();
+                    // Convert byte array to string
+                    using var ms = new MemoryStream(fileBytes);
+                    // StreamReader honours a byte order mark, otherwise it decodes as UTF-8.
+                    using var reader = new StreamReader(ms);
+                    _geometry.Data = await reader.ReadToEndAsync();
+
+                    _geometry.FileName = e.File.Name;
+                    _geometry.MimeType = e.File.ContentType;
+                    // A browser may report no content type for a .gpx file, so the GPX media type is
+                    // used then.
+                    if (string.IsNullOrEmpty(_geometry.MimeType))
+                    {
+                        _geometry.MimeType = "application/gpx+xml";
+                    }
+                }
+                catch (Exception ex)
+                {
+                    // A file over the limit or a failed read is reported, and another file can be chosen.
+                    NotificationService.AddNotification(enmNotificationType.Error, UI.EditGeometry_ErrorTitle, ex.Message);
+                }
+                finally
+                {
+                    isUploadingFile = false;
+                    StateHasChanged();
+                }
             }
         }
 

@@ -249,7 +249,7 @@ namespace TalriNo.SharedUI.Components
 
             await HideModal();
 
-            Thread.Sleep(300);
+            await Task.Delay(300);
             await UpdateGeometryProperties.InvokeAsync(_geometryProperties);
         }
 

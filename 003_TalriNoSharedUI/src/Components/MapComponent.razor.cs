@@ -440,7 +440,7 @@ public partial class MapComponent : JSComponentBase
         System.Console.WriteLine($"Clicked marker with POI ID: {poiId}");
 
         CurrentTripService.HighlightPoi(poiId, HighlightType.Marker);
-        HideFullPage();
+        await HideFullPage();
     }
 
     [JSInvokable]
@@ -449,7 +449,7 @@ public partial class MapComponent : JSComponentBase
         System.Console.WriteLine($"Clicked geometry with POI ID: {poiId}");
 
         CurrentTripService.HighlightPoi(poiId, HighlightType.Geometry);
-        HideFullPage();
+        await HideFullPage();
     }
 
     public async Task SetPositionAndZoom(double lng, double lat, double zoom)

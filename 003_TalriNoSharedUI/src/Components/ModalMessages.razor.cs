@@ -16,7 +16,7 @@ namespace TalriNo.SharedUI.Components
     /// Shows one notification group at a time as a list in a modal. It is driven by the service's
     /// RefreshRequested event.
     /// </summary>
-    public class ModalMessages : ComponentBase
+    public class ModalMessages : ComponentBase, IDisposable
     {
         [Inject] private INotificationService NotificationService { get; set; } = default!;
 
@@ -62,6 +62,8 @@ namespace TalriNo.SharedUI.Components
             base.OnInitialized();
             NotificationService.RefreshRequested += Refresh;
         }
+
+        public void Dispose() => NotificationService.RefreshRequested -= Refresh;
 
         /// <summary>
         /// Takes the oldest queued group and removes it before showing, so each group is shown

@@ -108,7 +108,7 @@ namespace TalriNo.SharedUI.Components
 
         PhotoGallery_Edit photoGallery_Edit = default!;
         /// <summary>
-        /// If both Poi and Trip are set, the editor is opened for Poi and then for Trip. With only
+        /// If both Poi and Trip are set, the editor is opened for Poi. With only
         /// PhotosForWholeTrip set, nothing opens.
         /// </summary>
         public async Task EditPhotoGallery()
@@ -118,7 +118,7 @@ namespace TalriNo.SharedUI.Components
                 await photoGallery_Edit.ShowModal(Poi);
 
             }
-            if (this.Trip != null)
+            else if (this.Trip != null)
             {
                 await photoGallery_Edit.ShowModal(Trip);
             }

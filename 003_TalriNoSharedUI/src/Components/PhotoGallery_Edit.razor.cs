@@ -36,6 +36,7 @@ public partial class PhotoGallery_Edit : BaseAPIComponent
 	public async Task ShowModal(Trip trip)
 	{
 		_trip = trip;
+		_poi = null;
 		objectWithPhotoGallery = trip;
 		photoGalleryUpdateDto = new PhotoGalleryUpdateDto() { TripId = trip.Id };
 		foreach (Photo photo in trip.PhotoGallery.Photos)

@@ -116,7 +116,7 @@ public partial class PlainText : ComponentBase
 		if (string.IsNullOrEmpty(input)) return null;
 
 		var regex = new Regex(
-			@"(?:https?:\/\/)?(?:www\.)?(?:youtube\.com\/(?:watch\?(?:.*&)?v=|embed\/|shorts\/)|youtu\.be\/)([A-Za-z0-9_-]{11})(?:[^\s]*)?",
+			@"^(?:https?:\/\/)?(?:www\.)?(?:youtube\.com\/(?:watch\?(?:.*&)?v=|embed\/|shorts\/)|youtu\.be\/)([A-Za-z0-9_-]{11})(?:[^\s]*)?$",
 			RegexOptions.IgnoreCase);
 
 		var match = regex.Match(input);

@@ -4,6 +4,7 @@ using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
 using TalriNo.Shared.DTOs;
 using TalriNo.Shared.Models;
+using TalriNo.Shared.Notifications;
 using TalriNo.SharedUI.Pages.Base;
 using TalriNo.SharedUI.Resources;
 
@@ -95,38 +96,46 @@ public class UploadDocument:BaseAPIComponent
     private async Task Upload(InputFileChangeEventArgs e)
     {
         isUploading = true;
-        if (e.File != null)
+        try
         {
-            byte[] fileBytes;
-            // OpenReadStream throws when the file is larger than maxFileSize.
-            using (var fileStream = e.File.OpenReadStream(maxFileSize))
+            if (e.File != null)
             {
-                fileBytes = new byte[e.File.Size];
-                // The buffer is exactly File.Size long. ReadExactlyAsync fills it completely or
-                // throws when the stream ends early.
-                await fileStream.ReadExactlyAsync(fileBytes);
-            }
+                byte[] fileBytes;
+                // OpenReadStream throws when the file is larger than maxFileSize.
+                using (var fileStream = e.File.OpenReadStream(maxFileSize))
+                {
+                    fileBytes = new byte[e.File.Size];
+                    // The buffer is exactly File.Size long. ReadExactlyAsync fills it completely or
+                    // throws when the stream ends early.
+                    await fileStream.ReadExactlyAsync(fileBytes);
+                }
 
-            di.Data = fileBytes;
-            di.FileName = e.File.Name;
-            di.ContentType = e.File.ContentType;
-            if (objectWithDocumentBinder.DocumentBinder == null)
-            {
-                // The new document is ordered last. With no binder that is 0; with three documents
-                // it is 3.
-                di.Order = 0;
-            }
-            else
-            {
-                di.Order = objectWithDocumentBinder.DocumentBinder.Documents.Count;
-            }
+                di.Data = fileBytes;
+                di.FileName = e.File.Name;
+                di.ContentType = e.File.ContentType;
+                if (objectWithDocumentBinder.DocumentBinder == null)
+                {
+                    // The new document is ordered last. With no binder that is 0; with three documents
+                    // it is 3.
+                    di.Order = 0;
+                }
+                else
+                {
+                    di.Order = objectWithDocumentBinder.DocumentBinder.Documents.Count;
+                }
 
-            await InsertDocument.InvokeAsync(di);
+                await InsertDocument.InvokeAsync(di);
+            }
         }
-
-        // isUploading is only reset when the upload path finishes. If the read or the callback
-        // throws, it stays true.
-        isUploading = false;
+        catch (Exception ex)
+        {
+            // A file over the limit or a failed insert is reported, and the file input comes back.
+            NotificationService.AddNotification(enmNotificationType.Error, UI.UploadDocument_Title, ex.Message);
+        }
+        finally
+        {
+            isUploading = false;
+        }
     }
 
 }

@@ -18,7 +18,7 @@ using TalriNo.SharedUI.Resources;
 
 namespace TalriNo.SharedUI.Components
 {
-    public class UploadPhotoOld : BaseAPIComponent
+    public class UploadPhotoOld : BaseAPIComponent, IAsyncDisposable
     {
         [Parameter] public EventCallback<PhotoInsert> InsertPhoto { get; set; }
         private DotNetObjectReference<UploadPhotoOld> objRef;
@@ -352,7 +352,7 @@ namespace TalriNo.SharedUI.Components
         }
 
 
-        private async void AddFilesToQueue(InputFileChangeEventArgs e)
+        private async Task AddFilesToQueue(InputFileChangeEventArgs e)
         {
             dropClass = string.Empty;
             ErrorMessage = string.Empty;
@@ -373,7 +373,8 @@ namespace TalriNo.SharedUI.Components
                         // The whole file is read into memory here, so uploading later needs no
                         // second read from the browser. OpenReadStream throws for a file larger
                         // than maxFileSize.
-                        await file.OpenReadStream(maxFileSize).CopyToAsync(memoryStream);
+                        using var readStream = file.OpenReadStream(maxFileSize);
+                        await readStream.CopyToAsync(memoryStream);
                         byte[] bytes = memoryStream.ToArray();
                         progress.Data = bytes;
                         // Base64 is kept only for the preview data URL in ImageSrc.
@@ -572,6 +573,8 @@ namespace TalriNo.SharedUI.Components
 
             StateHasChanged();
         }
+
+        public ValueTask DisposeAsync() => DisposeAsyncCore(true);
 
         protected async ValueTask DisposeAsyncCore(bool disposing)
         {

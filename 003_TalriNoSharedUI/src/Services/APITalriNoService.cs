@@ -415,8 +415,9 @@ namespace TalriNo.SharedUI.Services
             // endpoint with the same parameters.
             var code = TextHelper.GetDeterministicHashCode(tripId.ToString() + fileGuid);
             HttpResponseMessage response = await client.GetAsync($"/api/Document/Doc?fileGuid={fileGuid}&tripId={tripId}&code={code}");
-            // The body is read whatever the status code, because no CheckResponse call comes
-            // before it, so the bytes returned may be an error payload rather than the document.
+            // An error status throws, as GetStreamAsync does in DocumentAsync, so an error payload
+            // is never returned as the document.
+            response.EnsureSuccessStatusCode();
             var u = await response.Content.ReadAsByteArrayAsync();
             return u;
         }

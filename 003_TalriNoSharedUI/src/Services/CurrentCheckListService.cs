@@ -193,8 +193,8 @@ namespace TalriNo.SharedUI.Services
             {
                 try
                 {
-                    // Exceptions from the delete call are swallowed, so the caller gets false with
-                    // no notification.
+                    // An exception from the delete call is reported as a notification, and the
+                    // caller gets false.
                     DeleteResultWithValidation deleteResultWithValidation = await TalriNoService.CheckListDeleteAsync(_checkList.Id);
                     if (deleteResultWithValidation.IsDeleted)
                     {
@@ -208,7 +208,7 @@ namespace TalriNo.SharedUI.Services
                 }
                 catch(Exception ex)
                 {
-
+                    NotificationService.AddNotification(enmNotificationType.Error, "Errors", ex.Message);
                 }
                 
             }
@@ -333,8 +333,8 @@ namespace TalriNo.SharedUI.Services
 
             try
             {
-                // Throws when the group has no order index; the catch below swallows it and the
-                // move is silently dropped.
+                // Throws when the group has no order index; the catch below reports it and the
+                // move is dropped.
                 var oldIndex = checkListGroup.OrderIndex()!.Value;
 
                 if (newIndex < 0 || newIndex == oldIndex)
@@ -360,7 +360,7 @@ namespace TalriNo.SharedUI.Services
             }
             catch(Exception ex)
             {
-
+                NotificationService.AddNotification(enmNotificationType.Error, "Errors", ex.Message);
             }
         }
 
@@ -383,7 +383,7 @@ namespace TalriNo.SharedUI.Services
                 }
                 catch(Exception ex)
                 {
-
+                    NotificationService.AddNotification(enmNotificationType.Error, "Errors", ex.Message);
                 }
             }
         }
@@ -535,8 +535,8 @@ namespace TalriNo.SharedUI.Services
 
             try
             {
-                // Throws when the item has no order index; the swallowed exception turns the move
-                // into a no-op.
+                // Throws when the item has no order index; the exception is reported and the move
+                // is dropped.
                 var oldIndex = checkListItem.OrderIndex()!.Value;
 
                 if (newIndex < 0)
@@ -562,7 +562,7 @@ namespace TalriNo.SharedUI.Services
             }
             catch(Exception ex)
             {
-
+                NotificationService.AddNotification(enmNotificationType.Error, "Errors", ex.Message);
             }
         }
 
@@ -585,7 +585,7 @@ namespace TalriNo.SharedUI.Services
                 }
                 catch(Exception ex)
                 {
-
+                    NotificationService.AddNotification(enmNotificationType.Error, "Errors", ex.Message);
                 }
             }
         }

@@ -85,6 +85,7 @@ namespace TalriNo.SharedUI.Services
         {
             _trip = null;
             _userCanEditTrip = false;
+            _userOwnTrip = false;
             _loadedOfflineVersion = null;
             _tripUIParams = new TripUIParams();
         }
@@ -732,6 +733,7 @@ namespace TalriNo.SharedUI.Services
                 }
                 catch (Exception ex)
                 {
+                    NotificationService.AddNotification(enmNotificationType.Error, "Errors", ex.Message);
                 }
             }
         }
@@ -1091,8 +1093,8 @@ namespace TalriNo.SharedUI.Services
 
                     await ReloadTrip(tripUIParams);
 
-                    // Zooms to the reloaded day at poiDay's index, as in UpdatePoi.
-                    ZoomMap(new ZoomParam { Type = ZoomType.Day, Object = _trip.Days[poiDay.OrderIndex().Value] });
+                    // Zooms to the reloaded day at poiDay's index, or with no day to the trip, as in UpdatePoi.
+                    ZoomMap(new ZoomParam { Type = ZoomType.Day, Object = poiDay != null ? _trip.Days[poiDay.OrderIndex().Value] : null });
                 }
 
                 else
@@ -1298,7 +1300,7 @@ namespace TalriNo.SharedUI.Services
             }
             catch (Exception ex)
             {
-                // zachovat logický tok, bez GUI notifikací
+                NotificationService.AddNotification(enmNotificationType.Error, "Errors", ex.Message);
             }
         }
 
@@ -2054,7 +2056,7 @@ namespace TalriNo.SharedUI.Services
             }
             catch (Exception ex)
             {
-                // zachovat logický tok, bez GUI notifikací
+                NotificationService.AddNotification(enmNotificationType.Error, "Errors", ex.Message);
             }
         }
 

@@ -134,6 +134,12 @@ namespace TalriNo.SharedUI.Components.ResponsiveMenu
             this.StateHasChanged();
         }
 
+        public void RemoveMenuItem(ResponsiveMenuItem item)
+        {
+            this.MenuItems.Remove(item);
+            this.StateHasChanged();
+        }
+
         public void NotifyStateChanged()
         {
             Console.WriteLine("Notifify");

@@ -7,7 +7,7 @@ namespace TalriNo.SharedUI.Components.ResponsiveMenu
     /// Renders nothing itself; its parameters are read by the parent ResponsiveMenu when that menu
     /// renders.
     /// </summary>
-    public class ResponsiveMenuItem : ComponentBase
+    public class ResponsiveMenuItem : ComponentBase, IDisposable
     {
         [CascadingParameter] public ResponsiveMenu? ParentMenu { get; set; }
 
@@ -31,5 +31,8 @@ namespace TalriNo.SharedUI.Components.ResponsiveMenu
             // nowhere.
             ParentMenu?.AddMenuItem(this);
         }
+
+        // An item taken off the page leaves the menu, so shown again it is listed once.
+        public void Dispose() => ParentMenu?.RemoveMenuItem(this);
     }
 }

@@ -134,8 +134,8 @@ namespace TalriNo.SharedUI.Pages.CheckLists
         }
 
         /// <summary>
-        /// Exceptions are caught and only their text is kept in message. checkListTemplates then
-        /// keeps its previous value, which is null on the first load.
+        /// Exceptions are caught and only their text is kept in message, which is shown while there
+        /// is no list. checkListTemplates then keeps its previous value, which is null on the first load.
         /// </summary>
         private async Task LoadCheckListTemplatesOnline()
         {
@@ -196,9 +196,16 @@ namespace TalriNo.SharedUI.Pages.CheckLists
             if (clientService.IsOnline())
             {
                 // Null means no response has been stored yet. That covers the first load, an
-                // unauthenticated user and a failed request. In each case the loader is shown
-                // instead of the table.
-                if (checkListTemplates == null || checkListTemplates.Data == null)
+                // unauthenticated user and a failed request. A failed request shows its message,
+                // the others the loader, instead of the table.
+                if ((checkListTemplates == null || checkListTemplates.Data == null) && !string.IsNullOrEmpty(message))
+                {
+                    builder.OpenElement(41, "div");
+                    builder.AddAttribute(42, "class", "alert alert-danger");
+                    builder.AddContent(43, message);
+                    builder.CloseElement();
+                }
+                else if (checkListTemplates == null || checkListTemplates.Data == null)
                 {
                     builder.OpenComponent<LoadingBox>(10);
                     builder.AddAttribute(11, "start", true);

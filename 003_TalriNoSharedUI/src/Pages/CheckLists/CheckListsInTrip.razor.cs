@@ -136,8 +136,9 @@ public partial class CheckListsInTrip : JSComponentBaseWithService
                 NotificationService.AddNotificationGroup(result);
             }
         }
-        catch (Exception)
+        catch (Exception ex)
         {
+            NotificationService.AddNotification(enmNotificationType.Error, "Errors", ex.Message);
         }
     }
 

@@ -47,16 +47,25 @@ namespace TalriNo.SharedUI.Pages.Login
                 // Runs after the first render so the loading box shows while the call is made; the
                 // token arrives Base64Url-encoded from the query string and is decoded before
                 // sending.
-                confirmationEmailDto = new ConfirmationEmailDto() { UserId = userId, Token = Microsoft.IdentityModel.Tokens.Base64UrlEncoder.Decode(token) };
-                // call service to get the result 
-                var responseResult = await AccountService.ConfirmationEmail(confirmationEmailDto);
-                if (responseResult.Flag)
+                try
                 {
-                    successSend = true;
+                    confirmationEmailDto = new ConfirmationEmailDto() { UserId = userId, Token = Microsoft.IdentityModel.Tokens.Base64UrlEncoder.Decode(token) };
+                    // call service to get the result 
+                    var responseResult = await AccountService.ConfirmationEmail(confirmationEmailDto);
+                    if (responseResult.Flag)
+                    {
+                        successSend = true;
+                    }
+                    else
+                    {
+                        Error = responseResult.Message;
+                        ShowAuthError = true;
+                    }
                 }
-                else
+                catch (Exception ex)
                 {
-                    Error = responseResult.Message;
+                    // A damaged link or a failed call is shown as the error.
+                    Error = ex.Message;
                     ShowAuthError = true;
                 }
 

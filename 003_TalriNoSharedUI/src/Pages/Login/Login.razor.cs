@@ -70,9 +70,9 @@ namespace TalriNo.SharedUI.Pages.Login
                 if (!string.IsNullOrEmpty(ReturnUrl))
                 {
                     // local relative urls like "trip/details/3"
-                    // external urls are not allowed
+                    // external urls are not allowed, nor scheme-relative ones like "//host/path"
 
-                    if (Uri.IsWellFormedUriString(ReturnUrl, UriKind.Relative)) NavManager.NavigateTo(ReturnUrl, false, false);
+                    if (Uri.IsWellFormedUriString(ReturnUrl, UriKind.Relative) && !ReturnUrl.StartsWith("//")) NavManager.NavigateTo(ReturnUrl, false, false);
                     else NavManager.NavigateTo("./", false, false);
                 }
                 else NavManager.NavigateTo("./", false, false);

@@ -247,7 +247,9 @@ public class OfflineControl : ComponentBase, IDisposable
         // app into offline mode.
         if (clientService.IsOnlineEnable() == false && clientService.UseOfflineVariant == false)
         {
-            SetOfflineVersionOn();
+            // Set here rather than through SetOfflineVersionOn, whose StateHasChanged would run
+            // off the renderer's sync context; the InvokeAsync below renders.
+            clientService.UseOfflineVariant = true;
         }
 
         connectionType = clientService.GetConnectionType();

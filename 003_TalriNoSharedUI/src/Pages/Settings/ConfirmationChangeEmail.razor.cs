@@ -82,25 +82,34 @@ namespace TalriNo.SharedUI.Pages.Settings
             {
                 // The link carries the token base64url encoded so it survives in a URL; it is
                 // decoded back before being sent.
-                confirmationNewEmailDto = new ConfirmationNewEmailDto()
+                try
                 {
-                    UserId = userId,
-                    NewEmail = newEmail,
-                    Token = Base64UrlEncoder.Decode(token),
+                    confirmationNewEmailDto = new ConfirmationNewEmailDto()
+                    {
+                        UserId = userId,
+                        NewEmail = newEmail,
+                        Token = Base64UrlEncoder.Decode(token),
 
-                };
+                    };
 
-                // Runs only on the first render, so later re-renders do not confirm the same token
-                // again.
-                var result = await AccountService.ConfirmationNewEmail(confirmationNewEmailDto);
+                    // Runs only on the first render, so later re-renders do not confirm the same token
+                    // again.
+                    var result = await AccountService.ConfirmationNewEmail(confirmationNewEmailDto);
 
-                if (result.Flag)
-                {
-                    successSend = true;
+                    if (result.Flag)
+                    {
+                        successSend = true;
+                    }
+                    else
+                    {
+                        Error = result.Message;
+                        ShowAuthError = true;
+                    }
                 }
-                else
+                catch (Exception ex)
                 {
-                    Error = result.Message;
+                    // A damaged link or a failed call is shown as the error.
+                    Error = ex.Message;
                     ShowAuthError = true;
                 }
 

@@ -182,6 +182,9 @@ namespace TalriNo.SharedUI.Pages.Trips.Components
         /// </summary>
         public async Task ShowModal(int? skipTripIndex = -1, Trip trip = null, int? skipDayIndex = null)
         {
+            _skipTripIndex = skipTripIndex;
+            _skipDayIndex = skipDayIndex;
+            _skipDayIndexTripId = trip?.Id;
             if (CurrentTripService.UserCanEditTrip())
             {
                 // The row for the passed trip is looked up separately from the list, so it can be
@@ -198,8 +201,10 @@ namespace TalriNo.SharedUI.Pages.Trips.Components
 
             selTrip = actTripRow?.Id;
 
-            // LoadActTrip only fetches when _actTrip is null, so a trip loaded earlier is kept
-            // until a new trip is selected.
+            // LoadActTrip only fetches when _actTrip is null, so a trip loaded at an earlier opening
+            // and its chosen day are dropped first.
+            _actTrip = null;
+            selDay = null;
             await LoadActTrip();
 
             await modal.ShowAsync();
@@ -229,8 +234,9 @@ namespace TalriNo.SharedUI.Pages.Trips.Components
 
             actTripRow = await GetTripRowForId(value.Value);
             // The cached trip is reset first, because LoadActTrip skips loading while _actTrip is
-            // set.
+            // set; a day chosen in the former trip is dropped with it.
             _actTrip = null;
+            selDay = null;
             await LoadActTrip();
 
         }

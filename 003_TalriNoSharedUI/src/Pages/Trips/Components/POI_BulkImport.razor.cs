@@ -8,6 +8,7 @@ using System.Linq.Expressions;
 using System.Xml.Linq;
 using TalriNo.Shared.DTOs;
 using TalriNo.Shared.Models;
+using TalriNo.Shared.Notifications;
 using TalriNo.SharedUI.Components;
 using TalriNo.SharedUI.Pages.Base;
 using TalriNo.SharedUI.Resources;
@@ -199,22 +200,30 @@ namespace TalriNo.SharedUI.Pages.Trips.Components
                 : currentTrip.Days.FirstOrDefault(d => d.Id == selDayId.Value);
 
             // Places are inserted one at a time and in file order. If an insert throws, the loop
-            // stops, the places already inserted stay, and the loading box is not stopped.
-            foreach (var wp in parsedPoints)
+            // stops with an error notice; the places already inserted stay and the reload below
+            // shows them.
+            try
             {
-                PoiInsert insertData = new()
+                foreach (var wp in parsedPoints)
                 {
-                    TripId = currentTrip.Id,
-                    DayId = targetDay?.Id,
-                    Title = wp.Name,
-                    Description = wp.Desc,
-                    Latitude = wp.Lat,
-                    Longitude = wp.Lon,
-                    RouteTransportType = Shared.Models.enmPoiRouteTransportType.None,
-                    RouteType = Shared.Models.enmPoiRouteType.None
-                };
+                    PoiInsert insertData = new()
+                    {
+                        TripId = currentTrip.Id,
+                        DayId = targetDay?.Id,
+                        Title = wp.Name,
+                        Description = wp.Desc,
+                        Latitude = wp.Lat,
+                        Longitude = wp.Lon,
+                        RouteTransportType = Shared.Models.enmPoiRouteTransportType.None,
+                        RouteType = Shared.Models.enmPoiRouteType.None
+                    };
 
-                await CurrentTripService.InsertPoi(insertData, targetDay);
+                    await CurrentTripService.InsertPoi(insertData, targetDay);
+                }
+            }
+            catch (Exception ex)
+            {
+                NotificationService.AddNotification(enmNotificationType.Error, "Hromadný import míst", ex.Message);
             }
 
             // The modal is hidden before the reload so the trip view is not rebuilt under an open

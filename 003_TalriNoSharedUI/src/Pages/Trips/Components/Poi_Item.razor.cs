@@ -692,7 +692,7 @@ public class Poi_Item : JSComponentBaseWithService
 	{
 		// This check mirrors the condition that renders the gallery, so photoGallery is set before
 		// use.
-		if (Poi.PhotoGallery?.Photos?.Count > 0)
+		if (CurrentTripService.LoadedOfflineVersion != true && Poi.PhotoGallery?.Photos?.Count > 0)
 			await photoGallery.EditPhotoGallery();
 	}
 

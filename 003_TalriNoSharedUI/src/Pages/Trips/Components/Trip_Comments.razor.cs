@@ -29,9 +29,9 @@ public class Trip_Comments : JSComponentBase
 
     /// <summary>
     /// This property can only be set. Each reference capture in the item template appends to
-    /// commentItems, and nothing here removes entries.
+    /// commentItems in place of an earlier item of the same comment.
     /// </summary>
-    private Comment_Item commentItem { set { commentItems.Add(value); } }
+    private Comment_Item commentItem { set { commentItems.RemoveAll(c => c.Comment.Id == value.Comment.Id); commentItems.Add(value); } }
 
     private Comment_Item GetCommentItemByCommentId(int commentId)
     {
@@ -165,8 +165,8 @@ public class Trip_Comments : JSComponentBase
     {
         get
         {
-            // Requires Trip to be non-null. An empty comment list gives false.
-            return CurrentTripService.Trip!.Comments.Any();
+            // No trip, no comment list or an empty one gives false.
+            return CurrentTripService.Trip?.Comments?.Any() == true;
         }
     }
 }

@@ -70,7 +70,7 @@ public class Trip_Itinerary : JSComponentBase
         builder.AddAttribute(26, "ChildContent", (RenderFragment)RenderDayTabs);
         // The key is the day count, so adding or removing a day recreates the Tabs component and
         // its tab list instead of patching the old one.
-        builder.SetKey(CurrentTripService.Trip.Days.Count);
+        builder.SetKey(CurrentTripService.Trip?.Days.Count);
         // tabs stays unset until this component has rendered once, so it cannot be used before the
         // first render.
         builder.AddComponentReferenceCapture(45, value => tabs = (Tabs)value);
@@ -180,7 +180,7 @@ public class Trip_Itinerary : JSComponentBase
         CurrentTripService.TripUIParams.SelectDayIndex = DayNumber;
         LogToBrowserConsole($"OnDayChange {DayNumber}");
         RefreshURLParams();
-        JSRuntime.InvokeVoidAsync("window.sharedui.trip_itinerary.selectIndex", DayNumber);
+        await JSRuntime.InvokeVoidAsync("window.sharedui.trip_itinerary.selectIndex", DayNumber);
 
         ZoomToDayPois();
     }

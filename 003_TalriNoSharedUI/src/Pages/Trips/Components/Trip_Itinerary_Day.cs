@@ -40,13 +40,14 @@ namespace TalriNo.SharedUI.Pages.Trips.Components
 
         /// <summary>
         /// Write-only property that is the target of the reference capture in the item template.
-        /// Each capture appends the Poi_Item, so poiItems collects every item instance rendered for
-        /// this day.
+        /// Each capture appends the Poi_Item in place of an earlier item of the same POI, so poiItems
+        /// holds the live item of each POI rendered for this day.
         /// </summary>
         Poi_Item poiItem
         {
             set
             {
+                this.poiItems.RemoveAll(p => p.Poi.Id == value.Poi.Id);
                 this.poiItems.Add(value);
             }
         }
@@ -470,9 +471,14 @@ namespace TalriNo.SharedUI.Pages.Trips.Components
             // The POI is looked up by its old index before MovePoi runs, because the move changes
             // the order of Day.Pois.
             var poi = Day.Pois[args.OldIndex];
-            await this.CurrentTripService.MovePoi(poi, args.NewIndex);
-
-            this.loadingBox.Stop();
+            try
+            {
+                await this.CurrentTripService.MovePoi(poi, args.NewIndex);
+            }
+            finally
+            {
+                this.loadingBox.Stop();
+            }
         }
 
         async Task EditDay()

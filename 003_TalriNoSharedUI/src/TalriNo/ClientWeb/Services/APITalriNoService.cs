@@ -634,6 +634,7 @@ namespace TalriNo.ClientWeb.Services
             var httpClient = await sr.GetServerAuthorizedHttpClientAsync();
             var code = TextHelper.GetDeterministicHashCode(tripId.ToString() + fileGuid);
             var response = await httpClient.GetAsync($"/api/Document/Doc?fileGuid={fileGuid}&tripId={tripId}&code={code}");
+            response.EnsureSuccessStatusCode();
 
             return await response.Content.ReadAsByteArrayAsync();
         }
