@@ -4,6 +4,9 @@ using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.Extensions.DependencyInjection;
 using TalriNo.Shared.DTOs;
+using Microsoft.IdentityModel.Tokens;
+using System.Security.Claims;
+using TalriNo.SharedUI.Authentication;
 using TalriNo.SharedUI.Layout;
 using TalriNo.SharedUI.Pages.Login;
 using TalriNo.SharedUI.Resources;
@@ -41,6 +44,11 @@ public class AccountTests
         confirmation.WaitForAssertion(() => Assert.Contains("href=\"login?returnUrl=trips\"", confirmation.Markup), ClientContext.Wait);
         Assert.DoesNotContain(UI.ConfirmationEmail_Error, confirmation.Markup);
         Assert.True((await ctx.Auth.LoginAccount(new LoginAccountDto { UserName = "anna", Password = "secret1" })).Flag);
+
+        // A link cut short shows the error.
+        ctx.Navigation.NavigateTo("login/confirmationemail?userid=x&token=a");
+        confirmation = ctx.RenderPage<ConfirmationEmail>();
+        confirmation.WaitForAssertion(() => Assert.Contains(UI.ConfirmationEmail_Error, confirmation.Markup), ClientContext.Wait);
     }
 
     [Fact]
@@ -95,6 +103,31 @@ public class AccountTests
         page.WaitForAssertion(() => Assert.Equal("http://localhost/trips", ctx.Navigation.Uri), ClientContext.Wait);
         var state = await ctx.Services.GetRequiredService<AuthenticationStateProvider>().GetAuthenticationStateAsync();
         Assert.Equal("anna", state.User.FindFirst("username")?.Value);
+
+        // A return address to another host ("//host/path") leads home instead.
+        ctx.Navigation.NavigateTo("login?returnUrl=%2F%2Fexample.org%2Ftrips");
+        page = ctx.RenderPage<Login>();
+        Fill(page, UI.Login_UserName_Label, "anna");
+        Fill(page, UI.Login_Password_Label, "secret1");
+        page.Find("form").Submit();
+        page.WaitForAssertion(() => Assert.Equal("http://localhost/", ctx.Navigation.Uri), ClientContext.Wait);
+    }
+
+    [Fact]
+    public void Login_shows_its_form_when_the_version_check_cannot_reach_the_server()
+    {
+        using var ctx = new ClientContext(Unreachable.At("/api/Version"));
+        var page = ctx.RenderPage<Login>();
+        page.WaitForAssertion(() => Assert.NotNull(page.Find("form")), ClientContext.Wait);
+        Assert.Equal("http://localhost/", ctx.Navigation.Uri);
+    }
+
+    [Fact]
+    public void A_role_claim_holding_one_role_gives_that_role()
+    {
+        var payload = Base64UrlEncoder.Encode("{\"http://schemas.microsoft.com/ws/2008/06/identity/claims/role\":[\"Admin\"],\"username\":\"anna\"}");
+        var claims = JwtParser.ParseClaimsFromJwt("e30." + payload + ".x");
+        Assert.Equal("Admin", claims.Single(c => c.Type == ClaimTypes.Role).Value);
     }
 
     [Fact]

@@ -36,4 +36,13 @@ public class CheckListTemplatesTests
         var winter = Assert.Single(templates.Data, t => t.Name == "Winter");
         Assert.Equal($"http://localhost/checklists/{winter.Id}", ctx.Navigation.Uri);
     }
+
+    [Fact]
+    public async Task A_failed_request_shows_its_error_in_place_of_the_loader()
+    {
+        using var ctx = new ClientContext(Unreachable.At("/api/CheckList/List"));
+        await ctx.LogInNewUserAsync("anna");
+        var page = ctx.RenderPage<CheckListTemplates>();
+        page.WaitForAssertion(() => Assert.Contains("The server can't be reached.", page.Find(".alert-danger").TextContent), ClientContext.Wait);
+    }
 }

@@ -2,6 +2,7 @@ extern alias api;
 using Bunit;
 using CommunityToolkit.Maui.Storage;
 using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.AspNetCore.Hosting;
@@ -62,6 +63,27 @@ public sealed class ApiFactory : WebApplicationFactory<api::Program>
         }
         public void Dispose() { }
     }
+}
+
+/// <summary>
+/// An API host whose answers on one path fail as an unreachable server's do: the client's call
+/// throws an HttpRequestException.
+/// </summary>
+public sealed class Unreachable(string path) : IStartupFilter
+{
+    public Action<IApplicationBuilder> Configure(Action<IApplicationBuilder> next) => app =>
+    {
+        app.Use(async (context, go) =>
+        {
+            if (context.Request.Path.StartsWithSegments(path))
+                throw new HttpRequestException("The server can't be reached.");
+            await go();
+        });
+        next(app);
+    };
+
+    /// <summary>The change to a <see cref="ClientContext"/>'s API host.</summary>
+    public static Action<IWebHostBuilder> At(string path) => api => api.ConfigureServices(s => s.AddSingleton<IStartupFilter>(new Unreachable(path)));
 }
 
 /// <summary>

@@ -43,6 +43,11 @@ public class GpxTests
         var page = ctx.OpenTrip(trip, "?tab=1");
         page.Click("Edit track (GPX)", within: Card(poi));
 
+        // A file over the limit (10 MB) is reported, and the dialog takes another file.
+        page.WaitForComponent<InputFile>().UploadFiles(InputFileContent.CreateFromBinary(new byte[10 * 1024 * 1024 + 1], "big.gpx"));
+        page.WaitForAssertion(() => Assert.Contains(ctx.Messages(), m => m.Contains("exceeds")));
+        Assert.Empty(page.FindAll(".modal .spinner-border"));
+
         page.WaitForComponent<InputFile>().UploadFiles(InputFileContent.CreateFromText("no track", "notes.txt"));
         page.Click("Save track", within: ".modal");
         page.WaitForAssertion(() => Assert.Contains(ctx.Messages(), m => m.Contains("not a valid GPX file")));
@@ -109,5 +114,21 @@ public class GpxTests
         var saved = await ctx.WaitForTripAsync(trip, t => t.Days[1].Pois.Count == 2);
         Assert.Equal(["Rovinj", "Porec"], saved.Days[1].Pois.Select(p => p.Title));
         page.WaitForAssertion(() => Assert.Contains("Rovinj", page.Find(".tab-pane.active").TextContent));
+    }
+
+    [Fact]
+    public async Task Import_that_cannot_reach_the_server_stops_with_a_notice()
+    {
+        using var ctx = new ClientContext(Unreachable.At("/api/Poi/InsertToDay"));
+        var trip = await ctx.NewTripAsync(days: 2);
+        var page = ctx.OpenTrip(trip);
+        page.Click("Import places from GPX");
+
+        page.WaitForComponent<InputFile>().UploadFiles(InputFileContent.CreateFromText(Track, "istria.gpx"));
+        page.Fill("#selDay", trip.Days[1].Id.ToString());
+        page.Click("Importuj místa", within: ".modal");
+
+        page.WaitForAssertion(() => Assert.Contains(ctx.Messages(), m => m.Contains("can't be reached")));
+        page.WaitForAssertion(() => Assert.Empty(page.FindAll(".modal .spinner-border")));
     }
 }

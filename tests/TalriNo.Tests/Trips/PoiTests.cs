@@ -136,7 +136,10 @@ public class PoiTests
         page.WaitForAssertion(() => Assert.True(page.FindComponent<Poi_Item>().Instance.CanCopyPoi));
         page.Find(Card(poi) + " .poi-item").MouseEnter();
         page.Click("Copy to another trip", within: Card(poi));
+        // The place's own trip is not listed, and its own day is not offered.
+        page.WaitForAssertion(() => Assert.Equal(2, page.FindAll(".modal select#selDay option").Count));
         page.WaitForElement(".modal button.form-select").Click();
+        Assert.DoesNotContain(page.FindAll(".modal .dropdown-menu a"), a => a.TextContent == "Istria");
         page.Click("Porec", within: ".modal .dropdown-menu");
         page.WaitForAssertion(() => Assert.Equal(3, page.FindAll(".modal select#selDay option").Count));
         page.Fill("select#selDay", "1");
@@ -144,6 +147,24 @@ public class PoiTests
 
         await ctx.WaitForTripAsync(other, t => t.Days[1].Pois.SingleOrDefault()?.Title == "Pula");
         Assert.Single((await ctx.ReloadedAsync(trip)).Pois);
+
+        // Opened again, the dialog lists the days of the preselected trip; a day chosen in one
+        // trip is not carried over to the next trip chosen.
+        var rovinj = (await ctx.ApiService().TripInsertAsync(new TripInsert { Name = "Rovinj", NumberOfDays = 1, ApplicationUserId = trip.ApplicationUserId })).Object!;
+        page.Find(Card(poi) + " .poi-item").MouseEnter();
+        page.Click("Copy to another trip", within: Card(poi));
+        page.WaitForAssertion(() => Assert.Equal(2, page.FindAll(".modal select#selDay option").Count));
+        page.WaitForElement(".modal button.form-select").Click();
+        page.Click("Porec", within: ".modal .dropdown-menu");
+        page.WaitForAssertion(() => Assert.Equal(3, page.FindAll(".modal select#selDay option").Count));
+        page.Fill("select#selDay", "1");
+        page.WaitForElement(".modal button.form-select").Click();
+        page.Click("Rovinj", within: ".modal .dropdown-menu");
+        page.WaitForAssertion(() => Assert.Equal(2, page.FindAll(".modal select#selDay option").Count));
+        page.Click("Copy place", within: ".modal");
+
+        var copied = await ctx.WaitForTripAsync(rovinj, t => t.Pois.Count == 1);
+        Assert.Null(copied.Pois[0].DayId);
     }
 
     [Fact]
@@ -177,6 +198,11 @@ public class PoiTests
         page.Click(TalriNo.SharedUI.Pages.Base.TransportHelper.GetDisplayName(enmPoiRouteTransportType.Walk), within: "#poiroute-" + rovinj.Id);
 
         await ctx.WaitForTripAsync(trip, t => t.Days[0].Pois[1].RouteTransportType == enmPoiRouteTransportType.Walk);
+
+        // A place without a day is set the same way, as the menu of its card sets it.
+        var porec = await ctx.AddPoiAsync(trip, null, "Porec");
+        await page.InvokeAsync(() => ctx.TripService().SetPoiRouting(new PoiRouting { Id = porec.Id, ConcurrencyCheck = porec.ConcurrencyCheck, Routable = false }, null));
+        Assert.Equal(enmPoiRouteType.None, (await ctx.ReloadedAsync(trip)).PoisWithoutDay.Single().RouteType);
     }
 
     [Fact]

@@ -84,6 +84,9 @@ public class TripContentTests
         var page = ctx.OpenTrip(trip, "?tab=3");
 
         page.Click("Add document");
+        // A file over the limit (10 MB) is reported, and the dialog takes another file.
+        page.WaitForComponent<InputFile>().UploadFiles(InputFileContent.CreateFromBinary(new byte[10 * 1024 * 1024 + 1], "big.pdf"));
+        page.WaitForAssertion(() => Assert.Contains("exceeds", ctx.Notices));
         page.WaitForComponent<InputFile>().UploadFiles(InputFileContent.CreateFromBinary([1, 2, 3], "tickets.pdf", contentType: "application/pdf"));
 
         var saved = await ctx.WaitForTripAsync(trip, t => t.DocumentBinder?.Documents.Count == 1);
@@ -110,6 +113,9 @@ public class TripContentTests
         {
             File.Delete(saved);
         }
+
+        // As bytes (the offline copy), a document the server doesn't give is an error, not its bytes.
+        await Assert.ThrowsAsync<HttpRequestException>(() => ctx.ApiService().DocumentByteAsync("missing", trip.Id));
     }
 
     [Fact]
@@ -148,15 +154,18 @@ public class TripContentTests
         var page = ctx.OpenTrip(trip, "?tab=3");
 
         page.Click("Add comment");
-        page.Fill("#description", "Book the ferry early.");
+        page.Fill("#description", "Book the ferry early, see https://youtu.be/abcdefghijk");
         page.Find("#insertCommentForm").Submit();
         page.WaitForElement(".modal .validation-errors li");
         page.Fill("#title", "Ferry");
         page.Find("#insertCommentForm").Submit();
 
         var saved = await ctx.WaitForTripAsync(trip, t => t.Comments.Count == 1);
-        Assert.Equal(("Ferry", "Book the ferry early."), (saved.Comments[0].Title, saved.Comments[0].Description));
+        Assert.Equal(("Ferry", "Book the ferry early, see https://youtu.be/abcdefghijk"), (saved.Comments[0].Title, saved.Comments[0].Description));
         page.WaitForAssertion(() => Assert.Contains("Ferry", page.Find("#comment-" + saved.Comments[0].Id).TextContent));
+        // A video link among words stays a link, with the words kept.
+        Assert.Contains("Book the ferry early, see", page.Find("#comment-" + saved.Comments[0].Id).TextContent);
+        Assert.Empty(page.FindAll("#comment-" + saved.Comments[0].Id + " iframe"));
     }
 
     [Fact]

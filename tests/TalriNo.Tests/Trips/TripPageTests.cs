@@ -1,5 +1,8 @@
 using Bunit;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
 using TalriNo.Shared.Models;
+using TalriNo.SharedUI.Components.ResponsiveMenu;
 using TalriNo.SharedUI.Pages.Trips.Components;
 using TalriNo.SharedUI.Services;
 using TalriNo.Tests.Support;
@@ -26,6 +29,46 @@ public class TripPageTests
         Assert.Equal(trip.Guid, (await ctx.ApiService().UserSettingGetAsync()).LastTrip);
         await ctx.DisposeComponentsAsync();
         Assert.Null(ctx.TripService().Trip);
+        // The itinerary renders with no trip loaded, as its guards mean it to.
+        ctx.Render<Trip_Itinerary>();
+    }
+
+    [Fact]
+    public void A_menu_item_taken_off_and_shown_again_is_listed_once()
+    {
+        using var ctx = new ClientContext();
+        var menu = ctx.Render<MenuHost>(p => p.Add(h => h.ShowJoin, true));
+        Assert.Single(menu.FindAll("a"), a => a.TextContent.Trim() == "Join the trip");
+
+        menu.Render(p => p.Add(h => h.ShowJoin, false));
+        Assert.DoesNotContain(menu.FindAll("a"), a => a.TextContent.Trim() == "Join the trip");
+        menu.Render(p => p.Add(h => h.ShowJoin, true));
+        Assert.Single(menu.FindAll("a"), a => a.TextContent.Trim() == "Join the trip");
+    }
+
+    /// <summary>A menu whose second item is rendered only while ShowJoin is set.</summary>
+    private sealed class MenuHost : ComponentBase
+    {
+        [Parameter] public bool ShowJoin { get; set; }
+
+        protected override void BuildRenderTree(RenderTreeBuilder builder)
+        {
+            builder.OpenComponent<ResponsiveMenu>(0);
+            builder.AddComponentParameter(1, "HasEditPermission", true);
+            builder.AddComponentParameter(2, "ChildContent", (RenderFragment)(items =>
+            {
+                items.OpenComponent<ResponsiveMenuItem>(3);
+                items.AddComponentParameter(4, "Text", "Share");
+                items.CloseComponent();
+                if (ShowJoin)
+                {
+                    items.OpenComponent<ResponsiveMenuItem>(5);
+                    items.AddComponentParameter(6, "Text", "Join the trip");
+                    items.CloseComponent();
+                }
+            }));
+            builder.CloseComponent();
+        }
     }
 
     private static List<string> Menu(Bunit.IRenderedComponent<Microsoft.AspNetCore.Components.Authorization.CascadingAuthenticationState> page) =>
