@@ -198,18 +198,21 @@ namespace TalriNo.SharedUI.Pages.CheckLists
                 // Null means no response has been stored yet. That covers the first load, an
                 // unauthenticated user and a failed request. A failed request shows its message,
                 // the others the loader, instead of the table.
-                if ((checkListTemplates == null || checkListTemplates.Data == null) && !string.IsNullOrEmpty(message))
+                if (checkListTemplates == null || checkListTemplates.Data == null)
                 {
-                    builder.OpenElement(41, "div");
-                    builder.AddAttribute(42, "class", "alert alert-danger");
-                    builder.AddContent(43, message);
-                    builder.CloseElement();
-                }
-                else if (checkListTemplates == null || checkListTemplates.Data == null)
-                {
-                    builder.OpenComponent<LoadingBox>(10);
-                    builder.AddAttribute(11, "start", true);
-                    builder.CloseComponent();
+                    if (!string.IsNullOrEmpty(message))
+                    {
+                        builder.OpenElement(41, "div");
+                        builder.AddAttribute(42, "class", "alert alert-danger");
+                        builder.AddContent(43, message);
+                        builder.CloseElement();
+                    }
+                    else
+                    {
+                        builder.OpenComponent<LoadingBox>(10);
+                        builder.AddAttribute(11, "start", true);
+                        builder.CloseComponent();
+                    }
                 }
                 else if (!checkListTemplates.Data.Any())
                 {
