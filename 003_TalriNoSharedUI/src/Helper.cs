@@ -15,14 +15,12 @@ namespace TalriNo.SharedUI;
     {
         try
         {
-            // Aliases share a value with the member that carries the DisplayAttribute, and
-            // ToString may give the alias's name, so the attribute is read from any field of
-            // that value.
+            // ToString gives the member name, so the DisplayAttribute is read from the enum field
+            // declared with that name.
             return enumValue.GetType()
-            .GetFields(BindingFlags.Public | BindingFlags.Static)
-            .Where(field => Equals(field.GetValue(null), enumValue))
-            .Select(field => field.GetCustomAttribute<DisplayAttribute>())
-            .FirstOrDefault(display => display != null)
+            .GetMember(enumValue.ToString())
+            .First()
+            .GetCustomAttribute<DisplayAttribute>()
             ?.GetName();
         }
         catch { return ""; }

@@ -13,9 +13,5 @@ namespace TalriNo.Shared.Filters
         pfOwnAndVisitor  = 0x02,
         pfPublic = 0x03,
         pfOwnAndPublic = 0x04,
-        /// <summary>
-        /// The user's own trips, private or public, with those shared with the user.
-        /// </summary>
-        privateAndPublic = pfOwnAndVisitor,
     }
 }

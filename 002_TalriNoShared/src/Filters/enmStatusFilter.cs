@@ -17,10 +17,6 @@ namespace TalriNo.Shared.Filters
         sfInspirations = 0x03,
         [Display(Name = "TripStatusFilter_Archive", ResourceType = typeof(Model))]
         sfArchive = 0x04,
-        /// <summary>
-        /// Trips that are not archived.
-        /// </summary>
-        open = sfTripsAndInspirations,
 
     }
 }

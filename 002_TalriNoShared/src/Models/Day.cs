@@ -60,7 +60,7 @@ namespace TalriNo.Shared.Models
         {
             // Pois with route type none take no part in routing; the first by Order is returned,
             // or null.
-            return Pois.Where(p => p.RouteType != enmPoiRouteType.none).OrderBy(p => p.Order).FirstOrDefault();
+            return Pois.Where(p => p.RouteType != enmPoiRouteType.not_route).OrderBy(p => p.Order).FirstOrDefault();
         }
         /// <summary>
         /// Leaves out the poi about to be deleted so the last routing poi can be found before the
@@ -68,7 +68,7 @@ namespace TalriNo.Shared.Models
         /// </summary>
         public Poi? GetLastRoutingPoiInDay(int? deletingPoiId = null)
         {
-            return Pois.Where(p => p.RouteType != enmPoiRouteType.none && !(deletingPoiId!=null && p.Id==deletingPoiId)  && !p.Day.IsDeleting).OrderBy(p => p.Order).LastOrDefault();
+            return Pois.Where(p => p.RouteType != enmPoiRouteType.not_route && !(deletingPoiId!=null && p.Id==deletingPoiId)  && !p.Day.IsDeleting).OrderBy(p => p.Order).LastOrDefault();
         }
     }
 }

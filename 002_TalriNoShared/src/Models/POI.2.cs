@@ -44,26 +44,6 @@ namespace TalriNo.Shared.Models
         cableway = 0x0E,
         [Display(Name = "PoiRouteTransportType_Ski", ResourceType = typeof(Resources.Model))]
         ski = 0x0F,
-
-        // Names the UI uses, aliases of the members above.
-        None = space,
-        NONE = space,
-        Car = car,
-        Walk = foot,
-        Plane = airplane,
-        Fly = airplane,
-        Bus = bus,
-        Train = train,
-        Tram = tram,
-        Metro = subway,
-        Taxi = taxi,
-        Motorrad = motorcycle,
-        Cycling = bike,
-        EBike = scooter,
-        Ship = boat,
-        Ufo = other,
-        Gondel = cableway,
-        Ski = ski,
     }
 
     /// <summary>
@@ -91,12 +71,6 @@ namespace TalriNo.Shared.Models
         own = 0x06,
         [Display(Name = "PoiRouteType_AsTheCrowFlies", ResourceType = typeof(Resources.Model))]
         asTheCrowFlies = 0x08,
-
-        // Names the UI uses, aliases of the members above.
-        none = not_route,
-        None = not_route,
-        NotRoute = not_route,
-        Driving = car_fast,
     }
 
     /// <summary>
@@ -108,11 +82,6 @@ namespace TalriNo.Shared.Models
         ptBasic = 0x01,
         [Display(Name = "PoiType_Route", ResourceType = typeof(Resources.Model))]
         ptRoute = 0x02,
-
-        // Names the UI uses for a poi that carries a route (a GPX track), aliases of the member
-        // above.
-        Geometry = ptRoute,
-        Auxiliary = ptRoute,
     }
 
     /// <summary>
@@ -126,11 +95,5 @@ namespace TalriNo.Shared.Models
         statistics = 0x02,
         [Display(Name = "GeometryUsing_Routing", ResourceType = typeof(Resources.Model))]
         routing = 0x03,
-
-        // Names the UI uses, aliases of the members above.
-        GpxFile = display,
-        GpxRoute = statistics,
-        Routing = routing,
-        UseAsRouting = routing,
     }
 }

@@ -8,7 +8,6 @@ namespace TalriNo.Shared.Models
     public enum enmObjectType
     {
         otTrip = 1,
-        Trip = otTrip,
     }
 
     /// <summary>
@@ -43,21 +42,5 @@ namespace TalriNo.Shared.Models
         /// </summary>
         [Display(Name = "PermissionRole_ConfirmedPassiveCompanion", ResourceType = typeof(Resources.Model))]
         Trip_ConfirmedPassiveCompanion = 0x06,
-
-        // Names the UI uses, aliases of the members above.
-        None = prNone,
-        Forbidden = prForbidden,
-        Invited = prInvited,
-        Viewer = prVisitor,
-        Trip_Reader = prVisitor,
-        Editor = prEditor,
-        Trip_Editor = prEditor,
-        Collaborator = prEditor,
-        Owner = prOwner,
-        Trip_Owner = prOwner,
-        /// <summary>
-        /// The guide of the trip, its owner.
-        /// </summary>
-        Pruvodce = prOwner,
     }
 }

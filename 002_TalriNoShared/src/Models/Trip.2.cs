@@ -32,6 +32,5 @@ namespace TalriNo.Shared.Models
         tpWithLink = 0x02,
         [Display(Name = "TripPublication_ForInvited", ResourceType = typeof(Resources.Model))]
         tpForInvited = 0x03,
-        Private = tpPrivate,
     }
 }

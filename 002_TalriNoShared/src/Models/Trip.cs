@@ -34,7 +34,7 @@ public class Trip : BaseDbObject, IObjectWithPhotoGallery, IObjectWithDocumentBi
     public string? MainPhotoGuid { get; set; }
 
     [Required]
-    public enmTripPublication Publication { get; set; } = enmTripPublication.Private;
+    public enmTripPublication Publication { get; set; } = enmTripPublication.tpPrivate;
     /// <summary>
     /// Null means no right is set for newly added users.
     /// </summary>

@@ -8,6 +8,5 @@ namespace TalriNo.Shared.Models
     public enum enmActionLogType
     {
         altError = 1,
-        ClientError = altError,
     }
 }

@@ -23,12 +23,5 @@ namespace TalriNo.Shared.Models
         /// </summary>
         [Display(Name = "CheckListType_Template", ResourceType = typeof(Resources.Model))]
         cltTemplate = 2,
-
-        // Names the UI uses, aliases of the members above: a trip's list, whose items are ticked
-        // off, and a template shared for copying.
-        TripCheckList = cltList,
-        Tic = cltList,
-        TripTemplate = cltTemplate,
-        Shared = cltTemplate,
     }
 }

@@ -26,9 +26,5 @@ namespace TalriNo.Shared.Notifications
         Error = 2,
         Warning = 3,
         Info = 4,
-
-        // Names the UI uses, aliases of the members above.
-        Information = Info,
-        alert = Warning,
     }
 }

@@ -53,7 +53,7 @@ public class CustomErrorBoundary : ErrorBoundary
             if (clientService.IsOnline())
                 await apiService.ActionLogInsertAsync(new ActionLogInsertDto()
                 {
-                    Type = enmActionLogType.ClientError,
+                    Type = enmActionLogType.altError,
                     Message = exception.ToString()
                 });
         }

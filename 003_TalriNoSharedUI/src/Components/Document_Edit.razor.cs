@@ -40,7 +40,7 @@ namespace TalriNo.SharedUI.Components
 
         private async Task<bool> BeforeExitHandler()
         {
-            NotificationService.AddNotification(TalriNo.Shared.Notifications.enmNotificationType.alert, Resources.UI.Trip_ExitHandler_Title, Resources.UI.Trip_ExitHandler_Text);
+            NotificationService.AddNotification(TalriNo.Shared.Notifications.enmNotificationType.Warning, Resources.UI.Trip_ExitHandler_Title, Resources.UI.Trip_ExitHandler_Text);
             // Returning false blocks the exit and the alert explains why, so leaving is refused
             // while a document is being edited.
             return false;

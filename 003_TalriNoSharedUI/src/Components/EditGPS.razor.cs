@@ -251,7 +251,7 @@ namespace TalriNo.SharedUI.Components
             }
             else
             {
-                NotificationService.AddNotification(enmNotificationType.Information, 
+                NotificationService.AddNotification(enmNotificationType.Info, 
                                                         Resources.UI.Poi_Create_PositionNotSet_Title,
                                                          Resources.UI.Poi_Create_PositionNotSet_Text);
 

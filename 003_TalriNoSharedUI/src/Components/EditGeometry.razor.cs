@@ -104,7 +104,7 @@ namespace TalriNo.SharedUI.Components
                 builder.AddComponentParameter(30, "ValueExpression", (Expression<Func<enmGeometryUsing>>)(() => _geometry.GeometryUsing));
                 builder.AddComponentParameter(31, "ChildContent", (RenderFragment)(options =>
                 {
-                    foreach (var d in Enum.GetValues(typeof(enmGeometryUsing)).Cast<enmGeometryUsing>().Distinct())
+                    foreach (var d in Enum.GetValues(typeof(enmGeometryUsing)).Cast<enmGeometryUsing>())
                     {
                         options.OpenElement(32, "option");
                         options.AddAttribute(33, "value", d);
@@ -115,7 +115,7 @@ namespace TalriNo.SharedUI.Components
                 builder.CloseComponent();
 
                 // This only warns; Routing can still be selected and submitted.
-                if (dontAllowSetRoute && _geometry.GeometryUsing == enmGeometryUsing.Routing)
+                if (dontAllowSetRoute && _geometry.GeometryUsing == enmGeometryUsing.routing)
                 {
                     builder.OpenElement(35, "div");
                     builder.AddAttribute(36, "class", "form-text text-warning");
@@ -170,13 +170,13 @@ namespace TalriNo.SharedUI.Components
             {
                 PoiId = poi.Id,
                 PoiConcurrencyCheck = poi.ConcurrencyCheck,
-                GeometryUsing = poi.Day is null ? enmGeometryUsing.GpxFile : poi.GeometryUsing ?? enmGeometryUsing.GpxRoute,
+                GeometryUsing = poi.Day is null ? enmGeometryUsing.display : poi.GeometryUsing ?? enmGeometryUsing.statistics,
                 GeometryRouteTransportType = poi.GeometryRouteTransportType ?? poi.RouteTransportType
             };
 
             dontAllowSetRoute = false;
             // Routing is flagged unavailable when the Poi has no Day or its RouteType is None.
-            if (poi.Day is null || poi.RouteType == enmPoiRouteType.None)
+            if (poi.Day is null || poi.RouteType == enmPoiRouteType.not_route)
             {
                 dontAllowSetRoute = true;
             }

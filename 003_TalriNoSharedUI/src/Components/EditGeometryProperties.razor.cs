@@ -72,7 +72,7 @@ namespace TalriNo.SharedUI.Components
                 builder.AddComponentParameter(16, "ValueExpression", (Expression<Func<enmGeometryUsing>>)(() => _geometryProperties.GeometryUsing));
                 builder.AddComponentParameter(17, "ChildContent", (RenderFragment)(options =>
                 {
-                    foreach (var d in Enum.GetValues(typeof(enmGeometryUsing)).Cast<enmGeometryUsing>().Distinct())
+                    foreach (var d in Enum.GetValues(typeof(enmGeometryUsing)).Cast<enmGeometryUsing>())
                     {
                         options.OpenElement(18, "option");
                         options.AddAttribute(19, "value", d);
@@ -83,8 +83,8 @@ namespace TalriNo.SharedUI.Components
                 builder.CloseComponent();
 
                 // This only warns; Routing stays selectable when the Poi's RouteType is None.
-                var routingNotAvailable = _poi is not null && _poi.RouteType == enmPoiRouteType.None;
-                if (routingNotAvailable && _geometryProperties.GeometryUsing == enmGeometryUsing.Routing)
+                var routingNotAvailable = _poi is not null && _poi.RouteType == enmPoiRouteType.not_route;
+                if (routingNotAvailable && _geometryProperties.GeometryUsing == enmGeometryUsing.routing)
                 {
                     builder.OpenElement(21, "div");
                     builder.AddAttribute(22, "class", "form-text text-warning");
@@ -193,7 +193,7 @@ namespace TalriNo.SharedUI.Components
 
             // Unlike the upload dialog, a Day-bound Poi with no stored usage defaults to GpxFile
             // here.
-            var geometryUsing = poi.Day is null ? enmGeometryUsing.GpxFile : (poi.GeometryUsing ?? enmGeometryUsing.GpxFile);
+            var geometryUsing = poi.Day is null ? enmGeometryUsing.display : (poi.GeometryUsing ?? enmGeometryUsing.display);
 
             _geometryProperties = new PoiGeometryUpdatePropertiesDto
             {

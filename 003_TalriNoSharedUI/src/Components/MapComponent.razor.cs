@@ -264,7 +264,7 @@ public partial class MapComponent : JSComponentBase
             Id = poi.Id,
             Lat = (double)poi.Latitude,
             Lon = (double)poi.Longitude,
-            Geometry2 = poi.PoiType == enmPoiType.Auxiliary ? poi.Geometry : null,
+            Geometry2 = poi.PoiType == enmPoiType.ptRoute ? poi.Geometry : null,
             Geometry = string.IsNullOrEmpty(poi.RouteToPrevPoi_Geometry) ? null : poi.RouteToPrevPoi_Geometry,
             DayId = poi.DayId ?? -1,
             Title = poi.Title,

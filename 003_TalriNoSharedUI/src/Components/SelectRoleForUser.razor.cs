@@ -28,9 +28,9 @@ namespace TalriNo.SharedUI.Components
             // targets the current trip, and the offered role defaults to Editor.
             ptosrDto = new PermissionToObjectSetRoleDto();
             ptosrDto.ObjectId = CurrentTripService.Trip.Id;
-            ptosrDto.ObjectType = enmObjectType.Trip;
-            ptosrDto.Role = enmPermissionRole.Owner;
-            ptosrDto.FutureRole = enmPermissionRole.Editor;
+            ptosrDto.ObjectType = enmObjectType.otTrip;
+            ptosrDto.Role = enmPermissionRole.prOwner;
+            ptosrDto.FutureRole = enmPermissionRole.prEditor;
               
             
             await modal!.ShowAsync();

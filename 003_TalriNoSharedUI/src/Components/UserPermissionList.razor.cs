@@ -36,7 +36,7 @@ namespace TalriNo.SharedUI.Components
         {
             // The card appears only to the trip owner and only when the trip is not Private. The
             // invite and confirm dialogs below are rendered either way.
-            if (CurrentTripService.Trip.Role == enmPermissionRole.Trip_Owner && CurrentTripService.Trip.Publication != enmTripPublication.Private)
+            if (CurrentTripService.Trip.Role == enmPermissionRole.prOwner && CurrentTripService.Trip.Publication != enmTripPublication.tpPrivate)
             {
                 builder.OpenElement(0, "div");
                 builder.AddAttribute(1, "class", "card mb-3");
@@ -124,36 +124,36 @@ namespace TalriNo.SharedUI.Components
                         // user of its own row.
                         builder.AddAttribute(47, "ChildContent", (RenderFragment)(menuBuilder =>
                         {
-                            if (row.Role == enmPermissionRole.Trip_Reader)
+                            if (row.Role == enmPermissionRole.prVisitor)
                             {
                                 // Each call takes four sequence numbers, from the base to base+3,
                                 // so the bases step by 4.
                                 AddMenuItem(menuBuilder, 48, "fa-solid fa-pen",
-                                    string.Format(UI.UserPermissionList_ChangeRoleTo, Helper.GetDisplayName(enmPermissionRole.Trip_Editor)),
-                                    () => SetUserRole(row.UserId, enmPermissionRole.Trip_Editor));
+                                    string.Format(UI.UserPermissionList_ChangeRoleTo, Helper.GetDisplayName(enmPermissionRole.prEditor)),
+                                    () => SetUserRole(row.UserId, enmPermissionRole.prEditor));
                             }
-                            if (row.Role == enmPermissionRole.Trip_Editor)
+                            if (row.Role == enmPermissionRole.prEditor)
                             {
                                 AddMenuItem(menuBuilder, 52, "fa-solid fa-pen",
-                                    string.Format(UI.UserPermissionList_ChangeRoleTo, Helper.GetDisplayName(enmPermissionRole.Trip_Reader)),
-                                    () => SetUserRole(row.UserId, enmPermissionRole.Trip_Reader));
+                                    string.Format(UI.UserPermissionList_ChangeRoleTo, Helper.GetDisplayName(enmPermissionRole.prVisitor)),
+                                    () => SetUserRole(row.UserId, enmPermissionRole.prVisitor));
                             }
                             if (row.Role == enmPermissionRole.Trip_ConfirmedPassiveCompanion)
                             {
                                 // A null future role compares as the enum's default value, so such
                                 // a companion gets a toggle only if that default is Reader or
                                 // Editor.
-                                if (row.FutureRole.GetValueOrDefault() == enmPermissionRole.Trip_Editor)
+                                if (row.FutureRole.GetValueOrDefault() == enmPermissionRole.prEditor)
                                 {
                                     AddMenuItem(menuBuilder, 56, "fa-solid fa-pen",
-                                        string.Format(UI.UserPermissionList_ChangeFutureRoleTo, Helper.GetDisplayName(enmPermissionRole.Trip_Reader)),
-                                        () => SetUserFutureRole(row.UserId, enmPermissionRole.Trip_Reader));
+                                        string.Format(UI.UserPermissionList_ChangeFutureRoleTo, Helper.GetDisplayName(enmPermissionRole.prVisitor)),
+                                        () => SetUserFutureRole(row.UserId, enmPermissionRole.prVisitor));
                                 }
-                                if (row.FutureRole.GetValueOrDefault() == enmPermissionRole.Trip_Reader)
+                                if (row.FutureRole.GetValueOrDefault() == enmPermissionRole.prVisitor)
                                 {
                                     AddMenuItem(menuBuilder, 60, "fa-solid fa-pen",
-                                        string.Format(UI.UserPermissionList_ChangeFutureRoleTo, Helper.GetDisplayName(enmPermissionRole.Trip_Editor)),
-                                        () => SetUserFutureRole(row.UserId, enmPermissionRole.Trip_Editor));
+                                        string.Format(UI.UserPermissionList_ChangeFutureRoleTo, Helper.GetDisplayName(enmPermissionRole.prEditor)),
+                                        () => SetUserFutureRole(row.UserId, enmPermissionRole.prEditor));
                                 }
                             }
                             // Removal is offered on every row and runs only after the user
@@ -251,7 +251,7 @@ namespace TalriNo.SharedUI.Components
 
             var req = new DataViewRequestFilter<PermissionToObjectFilter>();
             var filter = new PermissionToObjectFilter();
-            filter.ObjectType = enmObjectType.Trip;
+            filter.ObjectType = enmObjectType.otTrip;
             filter.Id = [TripId.Value];
             
             req.Filter = filter;
@@ -280,8 +280,8 @@ namespace TalriNo.SharedUI.Components
                 var model = new PermissionToObjectSetRoleDto()
                 {
                     ObjectId = TripId.Value,
-                    ObjectType = enmObjectType.Trip,
-                    Role = enmPermissionRole.Forbidden,
+                    ObjectType = enmObjectType.otTrip,
+                    Role = enmPermissionRole.prForbidden,
                     UserId = userId
                 };
 
@@ -312,7 +312,7 @@ namespace TalriNo.SharedUI.Components
             var model = new PermissionToObjectSetRoleDto()
             {
                 ObjectId = TripId.Value,
-                ObjectType = enmObjectType.Trip,
+                ObjectType = enmObjectType.otTrip,
                 Role = role,
                 UserId = userId
             };
@@ -328,7 +328,7 @@ namespace TalriNo.SharedUI.Components
             var model = new PermissionToObjectSetRoleDto()
             {
                 ObjectId = TripId.Value,
-                ObjectType = enmObjectType.Trip,
+                ObjectType = enmObjectType.otTrip,
                 Role = enmPermissionRole.Trip_ConfirmedPassiveCompanion,
                 FutureRole = role,
                 UserId = userId

@@ -130,7 +130,7 @@ namespace TalriNo.SharedUI.Services
             {
                 if(_loadedOfflineVersion == false)
                 {
-                    if (_checkList.Role == enmPermissionRole.Owner || _checkList.Role == enmPermissionRole.Editor)
+                    if (_checkList.Role == enmPermissionRole.prOwner || _checkList.Role == enmPermissionRole.prEditor)
                     {
                         _userCanEditCheckList = true;
                     }
@@ -140,7 +140,7 @@ namespace TalriNo.SharedUI.Services
             _userOwnCheckList = false;
             if (_checkList != null)
             {
-                if (_checkList.Role == enmPermissionRole.Owner)
+                if (_checkList.Role == enmPermissionRole.prOwner)
                 {
                     _userOwnCheckList = true;
                 }

@@ -279,7 +279,7 @@ namespace TalriNo.SharedUI.Services
                 // Strict false: an unset (null) offline state also leaves editing off.
                 if (_loadedOfflineVersion==false)
                 {
-                    if (_trip.Role == enmPermissionRole.Collaborator || _trip.Role == enmPermissionRole.Owner)
+                    if (_trip.Role == enmPermissionRole.prEditor || _trip.Role == enmPermissionRole.prOwner)
                     {
                         _userCanEditTrip = true;
                     }
@@ -290,7 +290,7 @@ namespace TalriNo.SharedUI.Services
 
             if (_trip != null)
             {
-                if (_trip.Role == enmPermissionRole.Owner)
+                if (_trip.Role == enmPermissionRole.prOwner)
                 {
                     _userOwnTrip = true;
                 }
@@ -1823,10 +1823,10 @@ namespace TalriNo.SharedUI.Services
 
             var ptoDto = new PermissionToObjectSetRoleDto
             {
-                ObjectType = enmObjectType.Trip,
+                ObjectType = enmObjectType.otTrip,
                 ObjectId = Trip.Id,
                 UserId = user.GetUserId(),
-                Role = join ? enmPermissionRole.Invited : enmPermissionRole.None
+                Role = join ? enmPermissionRole.prInvited : enmPermissionRole.prNone
             };
 
             var result = await TalriNoService.SetRole(ptoDto);

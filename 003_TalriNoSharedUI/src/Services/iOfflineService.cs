@@ -42,8 +42,4 @@ public enum enmTripTabIndex
     Itinerary,
     PoisWithoutDay,
     Other,
-
-    // Names POI_BulkImport uses, aliases of the members above.
-    Itinerar = Itinerary,
-    Poi = PoisWithoutDay,
 }

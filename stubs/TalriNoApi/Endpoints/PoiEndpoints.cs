@@ -193,7 +193,7 @@ public static class PoiEndpoints
                     MimeType = string.IsNullOrWhiteSpace(dto.MimeType) ? "application/gpx+xml" : dto.MimeType,
                 });
                 poi.Geometry = dto.Data;
-                poi.PoiType = enmPoiType.Geometry;
+                poi.PoiType = enmPoiType.ptRoute;
                 poi.GeometryUsing = dto.GeometryUsing;
                 poi.GeometryRouteTransportType = dto.GeometryRouteTransportType;
                 (poi.GeometryRouteToPrevPoi_Length, poi.GeometryRouteToPrevPoi_Duration, poi.GeometryStart) = track;

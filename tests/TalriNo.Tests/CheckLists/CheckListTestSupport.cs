@@ -25,7 +25,7 @@ public static class CheckListTestSupport
         {
             Name = name,
             TripId = tripId,
-            CheckListType = tripId == null ? enmCheckListType.TripTemplate : enmCheckListType.TripCheckList,
+            CheckListType = tripId == null ? enmCheckListType.cltTemplate : enmCheckListType.cltList,
             UseQuantity = useQuantity,
             UseWeight = useWeight,
         });

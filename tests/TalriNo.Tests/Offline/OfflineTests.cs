@@ -28,7 +28,7 @@ public class OfflineTests
     {
         var trip = await ctx.NewTripAsync();
         var document = (await ctx.ApiService().DocumentInsertAsync(new DocumentInsert { TripId = trip.Id, FileName = $"ferry-{Guid.NewGuid():N}.txt", ContentType = "text/plain", Data = "Ferry at 7:40"u8.ToArray() })).document!;
-        var checkList = (await ctx.ApiService().CheckListInsertAsync(new CheckListInsertDto { Name = "Packing", TripId = trip.Id, CheckListType = enmCheckListType.TripCheckList })).Object!;
+        var checkList = (await ctx.ApiService().CheckListInsertAsync(new CheckListInsertDto { Name = "Packing", TripId = trip.Id, CheckListType = enmCheckListType.cltList })).Object!;
         await ctx.ApiService().CheckListItemInsertAsync(new CheckListItemInsertDto { CheckListId = checkList.Id, Name = "Towel" });
 
         var page = ctx.OpenTrip(trip);

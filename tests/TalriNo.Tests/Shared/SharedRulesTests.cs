@@ -77,7 +77,7 @@ public class SharedRulesTests
                 PermissionToObjects = new List<PermissionToObject> { new() { UserId = "u1", Role = enmPermissionRole.prVisitor } } },
         }.AsQueryable();
 
-        var mine = trips.FilterTrips(new TripFilter { Publication = enmPublicationFilter.privateAndPublic, ApplicationUserId = new() { "u1" }, Status = enmStatusFilter.open });
+        var mine = trips.FilterTrips(new TripFilter { Publication = enmPublicationFilter.pfOwnAndVisitor, ApplicationUserId = new() { "u1" }, Status = enmStatusFilter.sfTripsAndInspirations });
         Assert.Equal(new[] { 1, 3 }, mine.Select(t => t.Id));
 
         var publicArchive = trips.FilterTrips(new TripFilter { Publication = enmPublicationFilter.pfPublic, Status = enmStatusFilter.sfArchive });

@@ -21,7 +21,7 @@ public class CheckListTemplatesTests
         using var ctx = new ClientContext();
         await ctx.LogInNewUserAsync("anna");
         var api = ctx.Services.GetRequiredService<iTalriNoService>();
-        var packing = (await api.CheckListInsertAsync(new CheckListInsertDto { Name = "Packing", CheckListType = enmCheckListType.TripTemplate })).Object!;
+        var packing = (await api.CheckListInsertAsync(new CheckListInsertDto { Name = "Packing", CheckListType = enmCheckListType.cltTemplate })).Object!;
 
         var page = ctx.RenderPage<CheckListTemplates>();
         page.WaitForAssertion(() => Assert.Equal("Packing", page.Find($"a[href=\"checklists/{packing.Id}\"]").TextContent), ClientContext.Wait);
@@ -32,7 +32,7 @@ public class CheckListTemplatesTests
         page.Find("form").Submit();
         page.WaitForAssertion(() => Assert.NotEqual("http://localhost/", ctx.Navigation.Uri), ClientContext.Wait);
 
-        var templates = await api.GetCheckLists(new DataViewRequestFilter<CheckListFilter> { Filter = new CheckListFilter { CheckListType = enmCheckListType.TripTemplate }, PageIndex = 1, PageSize = 30 });
+        var templates = await api.GetCheckLists(new DataViewRequestFilter<CheckListFilter> { Filter = new CheckListFilter { CheckListType = enmCheckListType.cltTemplate }, PageIndex = 1, PageSize = 30 });
         var winter = Assert.Single(templates.Data, t => t.Name == "Winter");
         Assert.Equal($"http://localhost/checklists/{winter.Id}", ctx.Navigation.Uri);
     }

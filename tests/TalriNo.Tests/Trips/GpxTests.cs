@@ -29,7 +29,7 @@ public class GpxTests
     {
         var trip = await ctx.NewTripAsync();
         var poi = await ctx.AddPoiAsync(trip, 0, "Pula");
-        var result = await ctx.ApiService().UpdateGeometryAsync(new PoiGeometryUpdateDto { PoiId = poi.Id, PoiConcurrencyCheck = poi.ConcurrencyCheck, Data = Track, FileName = "istria.gpx", MimeType = "application/gpx+xml", GeometryUsing = enmGeometryUsing.GpxFile });
+        var result = await ctx.ApiService().UpdateGeometryAsync(new PoiGeometryUpdateDto { PoiId = poi.Id, PoiConcurrencyCheck = poi.ConcurrencyCheck, Data = Track, FileName = "istria.gpx", MimeType = "application/gpx+xml", GeometryUsing = enmGeometryUsing.display });
         Assert.True(result.validationResults == null || result.validationResults.Count == 0);
         return (trip, poi);
     }
@@ -54,7 +54,7 @@ public class GpxTests
         page.WaitForComponent<InputFile>().UploadFiles(InputFileContent.CreateFromText(Track, "istria.gpx"));
         page.Click("Save track", within: ".modal");
 
-        var saved = await ctx.WaitForTripAsync(trip, t => t.Pois[0].PoiType == enmPoiType.Geometry);
+        var saved = await ctx.WaitForTripAsync(trip, t => t.Pois[0].PoiType == enmPoiType.ptRoute);
         Assert.Equal("istria.gpx", (await ctx.ApiService().GetGeometry_DocumentInfo(poi.Id)).FileName);
     }
 
@@ -94,7 +94,7 @@ public class GpxTests
         page.Click("Remove track", within: Card(poi));
         page.Confirm();
 
-        await ctx.WaitForTripAsync(trip, t => t.Pois[0].PoiType != enmPoiType.Geometry);
+        await ctx.WaitForTripAsync(trip, t => t.Pois[0].PoiType != enmPoiType.ptRoute);
     }
 
     [Fact]

@@ -192,17 +192,17 @@ public class PoiTests
         var page = ctx.OpenTrip(trip, "?tab=1");
 
         await ctx.AfterReloadAsync(() => page.Click("Without a route", within: Card(rovinj)));
-        Assert.Equal(enmPoiRouteType.None, (await ctx.ReloadedAsync(trip)).Days[0].Pois[1].RouteType);
+        Assert.Equal(enmPoiRouteType.not_route, (await ctx.ReloadedAsync(trip)).Days[0].Pois[1].RouteType);
         await ctx.AfterReloadAsync(() => page.Click("Set route", within: Card(rovinj)));
-        Assert.NotEqual(enmPoiRouteType.None, (await ctx.ReloadedAsync(trip)).Days[0].Pois[1].RouteType);
-        page.Click(TalriNo.SharedUI.Pages.Base.TransportHelper.GetDisplayName(enmPoiRouteTransportType.Walk), within: "#poiroute-" + rovinj.Id);
+        Assert.NotEqual(enmPoiRouteType.not_route, (await ctx.ReloadedAsync(trip)).Days[0].Pois[1].RouteType);
+        page.Click(TalriNo.SharedUI.Pages.Base.TransportHelper.GetDisplayName(enmPoiRouteTransportType.foot), within: "#poiroute-" + rovinj.Id);
 
-        await ctx.WaitForTripAsync(trip, t => t.Days[0].Pois[1].RouteTransportType == enmPoiRouteTransportType.Walk);
+        await ctx.WaitForTripAsync(trip, t => t.Days[0].Pois[1].RouteTransportType == enmPoiRouteTransportType.foot);
 
         // A place without a day is set the same way, as the menu of its card sets it.
         var porec = await ctx.AddPoiAsync(trip, null, "Porec");
         await page.InvokeAsync(() => ctx.TripService().SetPoiRouting(new PoiRouting { Id = porec.Id, ConcurrencyCheck = porec.ConcurrencyCheck, Routable = false }, null));
-        Assert.Equal(enmPoiRouteType.None, (await ctx.ReloadedAsync(trip)).PoisWithoutDay.Single().RouteType);
+        Assert.Equal(enmPoiRouteType.not_route, (await ctx.ReloadedAsync(trip)).PoisWithoutDay.Single().RouteType);
     }
 
     [Fact]

@@ -114,8 +114,8 @@ public class TripEditTests
         page.Click("Change role to Editor");
 
         page.WaitForAssertion(() => Assert.Contains("Role: Editor", page.Markup));
-        var rows = await ctx.ApiService().GetPermissionToObjects(new() { Filter = new() { ObjectType = enmObjectType.Trip, Id = [trip.Id] }, PageIndex = 1, PageSize = 10 });
-        Assert.Equal(enmPermissionRole.Trip_Editor, rows.Data.Single().Role);
+        var rows = await ctx.ApiService().GetPermissionToObjects(new() { Filter = new() { ObjectType = enmObjectType.otTrip, Id = [trip.Id] }, PageIndex = 1, PageSize = 10 });
+        Assert.Equal(enmPermissionRole.prEditor, rows.Data.Single().Role);
     }
 
     [Fact]

@@ -90,7 +90,7 @@ public class TripPageTests
         page.Click("Join the trip");
 
         page.WaitForAssertion(() => Assert.Equal(["Share", "Save for offline use"], Menu(page)));
-        Assert.Equal(enmPermissionRole.Trip_Reader, ctx.TripService().Trip!.Role);
+        Assert.Equal(enmPermissionRole.prVisitor, ctx.TripService().Trip!.Role);
     }
 
     [Fact]

@@ -57,7 +57,7 @@ public static class TripTestSupport
     {
         await ctx.LogInAsync(userName);
         var userId = (await ctx.Services.GetRequiredService<AuthenticationStateProvider>().GetAuthenticationStateAsync()).User.GetUserId();
-        await ctx.ApiService().SetRole(new PermissionToObjectSetRoleDto { ObjectType = enmObjectType.Trip, ObjectId = trip.Id, UserId = userId, Role = enmPermissionRole.Invited });
+        await ctx.ApiService().SetRole(new PermissionToObjectSetRoleDto { ObjectType = enmObjectType.otTrip, ObjectId = trip.Id, UserId = userId, Role = enmPermissionRole.prInvited });
         await ctx.LogInAsync("anna");
     }
 
@@ -79,7 +79,7 @@ public static class TripTestSupport
     public static async Task<Poi> AddPoiAsync(this ClientContext ctx, Trip trip, int? dayIndex, string title, double lat = 45.1, double lon = 13.6)
     {
         trip = await ctx.ApiService().GetTrip(trip.Guid);
-        var insert = new PoiInsert { TripId = trip.Id, Title = title, Latitude = lat, Longitude = lon, DayId = dayIndex == null ? null : trip.Days[dayIndex.Value].Id, RouteTransportType = enmPoiRouteTransportType.Car, RouteType = enmPoiRouteType.car_fast };
+        var insert = new PoiInsert { TripId = trip.Id, Title = title, Latitude = lat, Longitude = lon, DayId = dayIndex == null ? null : trip.Days[dayIndex.Value].Id, RouteTransportType = enmPoiRouteTransportType.car, RouteType = enmPoiRouteType.car_fast };
         var saved = dayIndex == null
             ? await ctx.ApiService().PoiInsertToTripAsync(insert, trip)
             : await ctx.ApiService().PoiInsertToDayAsync(insert, trip, trip.Days[dayIndex.Value]);

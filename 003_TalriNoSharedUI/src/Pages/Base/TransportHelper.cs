@@ -17,22 +17,22 @@ namespace TalriNo.SharedUI.Pages.Base
             // question-mark icon.
             return transportType switch
             {
-                enmPoiRouteTransportType.Car => "fa-car",
-                enmPoiRouteTransportType.Walk => "fa-walking",
-                enmPoiRouteTransportType.Plane => "fa-plane",
-                enmPoiRouteTransportType.Bus => "fa-bus",
-                enmPoiRouteTransportType.Train => "fa-train",
-                enmPoiRouteTransportType.Tram => "fa-train-tram",
-                enmPoiRouteTransportType.Metro => "fa-subway",
-                enmPoiRouteTransportType.Taxi => "fa-taxi",
-                enmPoiRouteTransportType.Motorrad => "fa-motorcycle",
-                enmPoiRouteTransportType.EBike => "fa-bicycle",
-                enmPoiRouteTransportType.Cycling => "fa-biking",
-                enmPoiRouteTransportType.Ship => "fa-ship",
-                enmPoiRouteTransportType.Ufo => "fa-rocket",
-                enmPoiRouteTransportType.NONE => "fa-pause",
-                enmPoiRouteTransportType.Gondel => "fa-cable-car",
-                enmPoiRouteTransportType.Ski => "fa-skiing",
+                enmPoiRouteTransportType.car => "fa-car",
+                enmPoiRouteTransportType.foot => "fa-walking",
+                enmPoiRouteTransportType.airplane => "fa-plane",
+                enmPoiRouteTransportType.bus => "fa-bus",
+                enmPoiRouteTransportType.train => "fa-train",
+                enmPoiRouteTransportType.tram => "fa-train-tram",
+                enmPoiRouteTransportType.subway => "fa-subway",
+                enmPoiRouteTransportType.taxi => "fa-taxi",
+                enmPoiRouteTransportType.motorcycle => "fa-motorcycle",
+                enmPoiRouteTransportType.scooter => "fa-bicycle",
+                enmPoiRouteTransportType.bike => "fa-biking",
+                enmPoiRouteTransportType.boat => "fa-ship",
+                enmPoiRouteTransportType.other => "fa-rocket",
+                enmPoiRouteTransportType.space => "fa-pause",
+                enmPoiRouteTransportType.cableway => "fa-cable-car",
+                enmPoiRouteTransportType.ski => "fa-skiing",
 
                 _ => "fa-question"  // Standardfall, In case of a malformed value
             };

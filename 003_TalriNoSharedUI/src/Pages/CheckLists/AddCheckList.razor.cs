@@ -69,15 +69,15 @@ namespace TalriNo.SharedUI.Pages.CheckLists
             cliDto = new CheckListInsertDto();
             if (trip == null)
             {
-                cliDto.CheckListType = enmCheckListType.TripTemplate;
+                cliDto.CheckListType = enmCheckListType.cltTemplate;
             }
             else
             {
                 cliDto.TripId = trip.Id;
-                cliDto.CheckListType = enmCheckListType.TripCheckList;
+                cliDto.CheckListType = enmCheckListType.cltList;
                 // Only the Pruvodce role may choose visibility. Every other trip role gets a
                 // public checklist, and the checkbox is not rendered for them.
-                if (trip.Role != enmPermissionRole.Pruvodce)
+                if (trip.Role != enmPermissionRole.prOwner)
                 {
                     cliDto.IsPublic = true;
                 }
@@ -94,7 +94,7 @@ namespace TalriNo.SharedUI.Pages.CheckLists
             loadingBox.Start();
             // Applies the ShowModal rule again just before saving. For trip roles other than
             // Pruvodce, the saved IsPublic is then always true, whatever the form holds.
-            if (_trip != null && _trip.Role != enmPermissionRole.Pruvodce)
+            if (_trip != null && _trip.Role != enmPermissionRole.prOwner)
             {
                 cliDto.IsPublic = true;
             }
@@ -265,7 +265,7 @@ namespace TalriNo.SharedUI.Pages.CheckLists
 
                         // Same condition under which the visibility choice is kept. Otherwise
                         // IsPublic is forced true in ShowModal and again on save.
-                        if (_trip == null || _trip.Role == enmPermissionRole.Pruvodce)
+                        if (_trip == null || _trip.Role == enmPermissionRole.prOwner)
                         {
                             form.OpenElement(69, "div");
                             form.AddAttribute(70, "class", "form-check mb-3");

@@ -143,7 +143,7 @@ namespace TalriNo.SharedUI.Pages.CheckLists
             {
                 if (user.Identity != null && user.Identity.IsAuthenticated)
                 {
-                    DataViewRequestFilter<CheckListFilter> request = new DataViewRequestFilter<CheckListFilter>() { Filter = new CheckListFilter() { CheckListType = enmCheckListType.TripTemplate } };
+                    DataViewRequestFilter<CheckListFilter> request = new DataViewRequestFilter<CheckListFilter>() { Filter = new CheckListFilter() { CheckListType = enmCheckListType.cltTemplate } };
                     // activePageNumber starts at 1 and is passed unchanged from the pagination
                     // control.
                     request.PageIndex = activePageNumber;

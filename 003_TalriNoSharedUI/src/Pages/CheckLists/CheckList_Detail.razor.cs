@@ -133,7 +133,7 @@ public class CheckList_Detail : JSComponentBase
             // items shows a warning instead.
             if (checkList.AllCheckListItems.Count > 0)
             {
-                if (checkList.CheckListType == enmCheckListType.TripCheckList)
+                if (checkList.CheckListType == enmCheckListType.cltList)
                 {
                     builder.OpenComponent<CheckListStatistics>(28);
                     builder.AddComponentParameter(29, "CheckListStat", (ICheckListStat)checkList);
@@ -190,7 +190,7 @@ public class CheckList_Detail : JSComponentBase
                 builder.CloseComponent();
                 builder.CloseElement();
 
-                if (checkList.CheckListType == enmCheckListType.TripCheckList && group.CheckListItems.Count > 0)
+                if (checkList.CheckListType == enmCheckListType.cltList && group.CheckListItems.Count > 0)
                 {
                     builder.OpenComponent<CheckListStatistics>(48);
                     builder.AddComponentParameter(49, "CheckListStat", (ICheckListStat)group);
@@ -506,7 +506,7 @@ public class CheckList_Detail : JSComponentBase
             // An empty guid marks a checklist without a trip; it is read before deletion because
             // the checklist is unavailable afterwards.
             string tripGuid = "";
-            if (CurrentCheckListService.CheckList.CheckListType == enmCheckListType.TripCheckList)
+            if (CurrentCheckListService.CheckList.CheckListType == enmCheckListType.cltList)
             {
                 tripGuid = CurrentCheckListService.CheckList.Trip.Guid;
             }

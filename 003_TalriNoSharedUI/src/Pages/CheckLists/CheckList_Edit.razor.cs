@@ -87,7 +87,7 @@ namespace TalriNo.SharedUI.Pages.CheckLists
                         BuildCheckbox(form, 38, "UseWeight", Checklist_Edit_UseWeightLabel, clDto.UseWeight, value => clDto.UseWeight = value, () => clDto.UseWeight);
                         // As in AddCheckList, only a template's owner and the trip's Pruvodce
                         // choose the visibility; for the others the list keeps the one it has.
-                        if (CurrentCheckListService.CheckList.Role == enmPermissionRole.Pruvodce)
+                        if (CurrentCheckListService.CheckList.Role == enmPermissionRole.prOwner)
                         {
                             BuildCheckbox(form, 39, "IsPublic", Checklist_Edit_IsPublic, clDto.IsPublic, value => clDto.IsPublic = value, () => clDto.IsPublic);
                         }

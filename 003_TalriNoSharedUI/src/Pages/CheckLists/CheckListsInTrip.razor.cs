@@ -45,7 +45,7 @@ public partial class CheckListsInTrip : JSComponentBaseWithService
 
     async Task AddCheckListFromTemplate()
     {
-        await selectCheckListTemplate.ShowModal(null, TalriNo.Shared.Models.enmCheckListType.Shared);
+        await selectCheckListTemplate.ShowModal(null, TalriNo.Shared.Models.enmCheckListType.cltTemplate);
     }
 
     /// <summary>

@@ -37,7 +37,7 @@ namespace TalriNo.SharedUI.Pages.CheckLists
         public async Task ShowModal(int? checkListGroupId)
         {
             _checkListGroupId = checkListGroupId;
-            await selectCheckListTemplate.ShowModal(CurrentCheckListService.CheckList.Id, enmCheckListType.TripTemplate);
+            await selectCheckListTemplate.ShowModal(CurrentCheckListService.CheckList.Id, enmCheckListType.cltTemplate);
         }
 
         /// <summary>

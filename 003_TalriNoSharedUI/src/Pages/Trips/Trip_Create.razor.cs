@@ -34,7 +34,7 @@ namespace TalriNo.SharedUI.Pages.Trips
             Description = "",
             DateOfStart = DateOnly.FromDateTime(DateTime.Now),
             NumberOfDays = 1,
-            DefaultRoutingTransportType = Shared.Models.enmPoiRouteTransportType.Fly,
+            DefaultRoutingTransportType = Shared.Models.enmPoiRouteTransportType.airplane,
             RouteNewlyAddedPois = true
         };
 

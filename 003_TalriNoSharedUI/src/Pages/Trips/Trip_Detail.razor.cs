@@ -118,7 +118,7 @@ namespace TalriNo.SharedUI.Pages.Trips
         /// Joining is offered to a signed-in user who was invited, or who opens a shared trip.
         /// </summary>
         private bool CanJoin => isUserLogin && CurrentTripService.LoadedOfflineVersion == false
-            && CurrentTripService.Trip?.Role is enmPermissionRole.None or enmPermissionRole.Trip_ConfirmedPassiveCompanion;
+            && CurrentTripService.Trip?.Role is enmPermissionRole.prNone or enmPermissionRole.Trip_ConfirmedPassiveCompanion;
 
         private bool IsTab(enmTripTabIndex tabIndex) => CurrentTripService.TripUIParams.tripTabIndex == tabIndex;
 
@@ -254,7 +254,7 @@ namespace TalriNo.SharedUI.Pages.Trips
             var documents = await CurrentTripService.DocumentsOfTrip();
             var checkLists = await CurrentTripService.CheckListsOfTrip();
             await OfflineService.SaveTripAsync(CurrentTripService.Trip!, documents, checkLists!);
-            NotificationService.AddNotification(enmNotificationType.Information, UI.Trip_SavedOffline_Title, UI.Trip_SavedOffline_Text);
+            NotificationService.AddNotification(enmNotificationType.Info, UI.Trip_SavedOffline_Title, UI.Trip_SavedOffline_Text);
         }
 
         protected override async ValueTask DisposeAsyncCore(bool disposing)

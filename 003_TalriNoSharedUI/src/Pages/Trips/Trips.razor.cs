@@ -33,7 +33,7 @@ namespace TalriNo.SharedUI.Pages.Trips
         private int activePageNumber = 1;
 
         bool _isInitialized = false;
-        private enmStatusFilter _tripStatus = enmStatusFilter.open;
+        private enmStatusFilter _tripStatus = enmStatusFilter.sfTripsAndInspirations;
         private enmStatusFilter tripStatus
         {
             get => _tripStatus;
@@ -119,7 +119,7 @@ namespace TalriNo.SharedUI.Pages.Trips
                     {
                         Filter = new TripFilter
                         {
-                            Publication = enmPublicationFilter.privateAndPublic,
+                            Publication = enmPublicationFilter.pfOwnAndVisitor,
                              Status = tripStatus
                         },
                         PageIndex = activePageNumber,

@@ -214,8 +214,8 @@ namespace TalriNo.SharedUI.Pages.Trips.Components
                         Description = wp.Desc,
                         Latitude = wp.Lat,
                         Longitude = wp.Lon,
-                        RouteTransportType = Shared.Models.enmPoiRouteTransportType.None,
-                        RouteType = Shared.Models.enmPoiRouteType.None
+                        RouteTransportType = Shared.Models.enmPoiRouteTransportType.space,
+                        RouteType = Shared.Models.enmPoiRouteType.not_route
                     };
 
                     await CurrentTripService.InsertPoi(insertData, targetDay);
@@ -235,7 +235,7 @@ namespace TalriNo.SharedUI.Pages.Trips.Components
             // was chosen.
             TripUIParams par = new()
             {
-                tripTabIndex = targetDay != null ? enmTripTabIndex.Itinerar : enmTripTabIndex.Poi,
+                tripTabIndex = targetDay != null ? enmTripTabIndex.Itinerary : enmTripTabIndex.PoisWithoutDay,
                 SelectDayIndex = targetDay?.OrderIndex(),
                 SelectedPoiId = null,
             };

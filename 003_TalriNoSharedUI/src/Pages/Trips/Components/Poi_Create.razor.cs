@@ -210,7 +210,7 @@ namespace TalriNo.SharedUI.Pages.Trips.Components
                     {
                         // Lists every value of the enum, including None if it is defined, in
                         // declaration order.
-                        foreach (enmPoiRouteTransportType transportType in Enum.GetValues(typeof(enmPoiRouteTransportType)).Cast<enmPoiRouteTransportType>().Distinct())
+                        foreach (enmPoiRouteTransportType transportType in Enum.GetValues(typeof(enmPoiRouteTransportType)))
                         {
                             options.OpenElement(115, "option");
                             options.AddAttribute(116, "value", transportType);
@@ -268,8 +268,8 @@ namespace TalriNo.SharedUI.Pages.Trips.Components
             // save.
             if(trip.RouteNewlyAddedPois == false)
             {
-                pi.RouteTransportType = enmPoiRouteTransportType.None;
-                pi.RouteType = enmPoiRouteType.None;
+                pi.RouteTransportType = enmPoiRouteTransportType.space;
+                pi.RouteType = enmPoiRouteType.not_route;
             }
             if (setDay)
             {
@@ -350,15 +350,15 @@ namespace TalriNo.SharedUI.Pages.Trips.Components
             // ShowModal put in. Only the state at save time reaches InsertPoi.
             if (_isRouteNewlyAddedPois == false)
             {
-                pi.RouteTransportType = enmPoiRouteTransportType.None;
-                pi.RouteType = enmPoiRouteType.None;
+                pi.RouteTransportType = enmPoiRouteTransportType.space;
+                pi.RouteType = enmPoiRouteType.not_route;
             }
             else
             {
                 pi.RouteTransportType = _routingTransportType;
                 // When the transport type has no default route type, Driving is used. This keeps
                 // RouteType set whenever routing is on.
-                pi.RouteType = Poi.GetDefaultRouteTypeForRouteTransportType(_routingTransportType) ?? enmPoiRouteType.Driving;
+                pi.RouteType = Poi.GetDefaultRouteTypeForRouteTransportType(_routingTransportType) ?? enmPoiRouteType.car_fast;
             }
             Day? day = null;
             // -1 is the "without day" option. Any other value is treated as a day id of the

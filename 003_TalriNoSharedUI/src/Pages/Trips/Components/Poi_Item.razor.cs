@@ -174,10 +174,10 @@ public class Poi_Item : JSComponentBaseWithService
 			builder.AddComponentParameter(14, "routingInfo", Poi);
 			builder.AddComponentParameter(15, "active", true);
 			// The route info cannot be edited when the GPX track itself serves as the route.
-			builder.AddComponentParameter(16, "edit", CurrentTripService.UserCanEditTrip() && Poi.GeometryUsing != enmGeometryUsing.UseAsRouting);
+			builder.AddComponentParameter(16, "edit", CurrentTripService.UserCanEditTrip() && Poi.GeometryUsing != enmGeometryUsing.routing);
 			builder.CloseComponent();
 
-			if (CurrentTripService.UserCanEditTrip() && Poi.RouteTransportType != enmPoiRouteTransportType.None)
+			if (CurrentTripService.UserCanEditTrip() && Poi.RouteTransportType != enmPoiRouteTransportType.space)
 			{
 				builder.OpenElement(17, "a");
 				builder.AddAttribute(18, "type", "button");
@@ -213,7 +213,7 @@ public class Poi_Item : JSComponentBaseWithService
 		builder.AddMarkupContent(32, "<div class=\"vertical-line\"></div>");
 		builder.OpenElement(33, "div");
 		// Stops that are not routed get an extra class that changes their margin.
-		builder.AddAttribute(34, "class", "card mb-1 poi-item " + (Poi.RouteType == enmPoiRouteType.None ? "not-route-margin" : ""));
+		builder.AddAttribute(34, "class", "card mb-1 poi-item " + (Poi.RouteType == enmPoiRouteType.not_route ? "not-route-margin" : ""));
 		builder.AddAttribute(35, "onmouseenter", EventCallback.Factory.Create<MouseEventArgs>(this, OnMouseEnterPoi));
 		builder.AddAttribute(36, "onmouseleave", EventCallback.Factory.Create<MouseEventArgs>(this, OnMouseLeavePoi));
 		builder.OpenElement(37, "div");
@@ -238,7 +238,7 @@ public class Poi_Item : JSComponentBaseWithService
 		builder.AddAttribute(52, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ZoomMapToPoi));
 		builder.AddAttribute(53, "class", "btn-link");
 		builder.OpenElement(54, "i");
-		builder.AddAttribute(55, "class", "fa-solid " + (Poi.PoiType == enmPoiType.Geometry ? "fa-map-location-dot" : "fa-location-dot"));
+		builder.AddAttribute(55, "class", "fa-solid " + (Poi.PoiType == enmPoiType.ptRoute ? "fa-map-location-dot" : "fa-location-dot"));
 		builder.CloseElement();
 		builder.CloseElement();
 		if (Poi.Time.HasValue)
@@ -301,7 +301,7 @@ public class Poi_Item : JSComponentBaseWithService
 
 		// The statistics row appears only for geometry POIs that have at least one of length,
 		// duration or start.
-		if (Poi.PoiType == enmPoiType.Geometry
+		if (Poi.PoiType == enmPoiType.ptRoute
 			&& (Poi.GeometryRouteToPrevPoi_Length.HasValue || Poi.GeometryRouteToPrevPoi_Duration.HasValue || Poi.GeometryStart.HasValue))
 		{
 			builder.OpenElement(208, "div");
@@ -426,14 +426,14 @@ public class Poi_Item : JSComponentBaseWithService
 		builder.AddComponentParameter(99, "Icon", "fa-solid fa-arrow-left");
 		builder.AddComponentParameter(100, "Text", TalriNo.SharedUI.Resources.UI.Trip_Poiitem_SetRouting);
 		builder.AddComponentParameter(101, "OnClick", EventCallback.Factory.Create(this, () => SetRouting(true, null, null)));
-		builder.AddComponentParameter(102, "IsVisible", routingAvailable && Poi.RouteType == enmPoiRouteType.None);
+		builder.AddComponentParameter(102, "IsVisible", routingAvailable && Poi.RouteType == enmPoiRouteType.not_route);
 		builder.CloseComponent();
 
 		builder.OpenComponent<ResponsiveMenuItem>(104);
 		builder.AddComponentParameter(105, "Icon", "fa-solid fa-arrow-right");
 		builder.AddComponentParameter(106, "Text", TalriNo.SharedUI.Resources.UI.Trip_Poiitem_NotRouting);
 		builder.AddComponentParameter(107, "OnClick", EventCallback.Factory.Create(this, () => SetRouting(false, null, null)));
-		builder.AddComponentParameter(108, "IsVisible", routingAvailable && Poi.RouteType != enmPoiRouteType.None);
+		builder.AddComponentParameter(108, "IsVisible", routingAvailable && Poi.RouteType != enmPoiRouteType.not_route);
 		builder.CloseComponent();
 
 		builder.OpenComponent<ResponsiveMenuItem>(110);
@@ -501,21 +501,21 @@ public class Poi_Item : JSComponentBaseWithService
 		builder.AddComponentParameter(159, "Text", "Vlastnosti GPX");
 		builder.AddComponentParameter(160, "OnClick", EventCallback.Factory.Create(this, EditGPXProperties));
 		// This item and the two that follow apply only to geometry POIs.
-		builder.AddComponentParameter(161, "IsVisible", Poi.PoiType == enmPoiType.Geometry);
+		builder.AddComponentParameter(161, "IsVisible", Poi.PoiType == enmPoiType.ptRoute);
 		builder.CloseComponent();
 
 		builder.OpenComponent<ResponsiveMenuItem>(163);
 		builder.AddComponentParameter(164, "Icon", "fa-solid fa-download");
 		builder.AddComponentParameter(165, "Text", TalriNo.SharedUI.Resources.UI.Trip_Poiitem_DownloadGeometry);
 		builder.AddComponentParameter(166, "OnClick", EventCallback.Factory.Create(this, DownloadGeometry));
-		builder.AddComponentParameter(167, "IsVisible", Poi.PoiType == enmPoiType.Geometry);
+		builder.AddComponentParameter(167, "IsVisible", Poi.PoiType == enmPoiType.ptRoute);
 		builder.CloseComponent();
 
 		builder.OpenComponent<ResponsiveMenuItem>(169);
 		builder.AddComponentParameter(170, "Icon", "fa-solid fa-map fa-stack-2x fa-sm");
 		builder.AddComponentParameter(171, "Text", TalriNo.SharedUI.Resources.UI.Trip_Poiitem_RemoveGeometry);
 		builder.AddComponentParameter(172, "OnClick", EventCallback.Factory.Create(this, DeleteGeometry));
-		builder.AddComponentParameter(173, "IsVisible", Poi.PoiType == enmPoiType.Geometry);
+		builder.AddComponentParameter(173, "IsVisible", Poi.PoiType == enmPoiType.ptRoute);
 		builder.AddAttribute(174, "ComplexIcon", (RenderFragment)(icon =>
 			icon.AddMarkupContent(175, "<span class=\"fa-stack fa-2x fa-sm\"><i class=\"fa-solid fa-map fa-stack-2x\" style=\"color:gray\"></i><i class=\"fa-solid fa-slash fa-stack-2x\"></i></span>")));
 		builder.CloseComponent();
@@ -577,7 +577,7 @@ public class Poi_Item : JSComponentBaseWithService
 	{
 		// When the track is used as the route, its note is edited through the geometry properties
 		// dialog instead of the routing dialog.
-		if (Poi.GeometryUsing != null && Poi.GeometryUsing.Value == enmGeometryUsing.UseAsRouting)
+		if (Poi.GeometryUsing != null && Poi.GeometryUsing.Value == enmGeometryUsing.routing)
 			await editGeometryProperties.ShowModal(Poi);
 		else
 			await poi_editRouting.ShowModal(Poi);

@@ -375,7 +375,7 @@ namespace TalriNo.SharedUI.Pages.Trips.Components
             // Only POIs that take part in routing are sent. The POI before the first one, from
             // this day or an earlier day, is prepended so the route starts where the previous leg
             // ended. With no routed POIs the list stays empty and nothing is prepended.
-            var points = Day.Pois.Where(p => p.RouteType != enmPoiRouteType.NotRoute).ToList();
+            var points = Day.Pois.Where(p => p.RouteType != enmPoiRouteType.not_route).ToList();
             if (points.Count > 0)
             {
                 var prev = GetPreviousPoi(points[0]);
@@ -395,7 +395,7 @@ namespace TalriNo.SharedUI.Pages.Trips.Components
 
             // Latest routed POI on the same day whose Order sorts before this one under string
             // comparison, so Order values are compared as text rather than numbers.
-            Poi ret = poi.Day?.Pois.Where(p => p.RouteType != enmPoiRouteType.NotRoute && string.Compare(p.Order, poi.Order) < 0).OrderBy(p => p.Order).LastOrDefault();
+            Poi ret = poi.Day?.Pois.Where(p => p.RouteType != enmPoiRouteType.not_route && string.Compare(p.Order, poi.Order) < 0).OrderBy(p => p.Order).LastOrDefault();
             if (ret != null)
                 return ret;
 

@@ -36,7 +36,7 @@ public partial class Trip_Share : ComponentBase
 
 		// Captured at load, so changing Publication in the form does not show or hide the
 		// NewUserRight field until a successful save reloads it.
-		IsPrivate = CurrentTripService.Trip.Publication == enmTripPublication.Private;
+		IsPrivate = CurrentTripService.Trip.Publication == enmTripPublication.tpPrivate;
 		string url = NavigationManager.Uri;
 		int queryIndex = url.IndexOf('?');
 		if(queryIndex >= 0)
