@@ -22,14 +22,12 @@ public class OrderingList<T> : List<T> where T : IOrdering
 		string prevOrder = "";
 		if (index > 0)
 		{
-			var prevorder = this[index-1];
-			prevOrder = prevorder.Order;
+			prevOrder = this[index-1].Order;
 		}
 		string nextOrder = "";
 		if (index < Count-1)
 		{
-			var nextItem = this[index+1];
-			nextOrder = nextItem.Order;
+			nextOrder = this[index+1].Order;
 		}
 
 		// With an empty list both bounds are "", which gives "n". Adding after "n" gives "u".

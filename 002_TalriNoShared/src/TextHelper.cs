@@ -49,27 +49,27 @@ public static class TextHelper
 		DateOnly end = dateEnd.Value;
 
 		string result;
-		string result2;
+		string startPart;
 		// Czech output writes only the parts of the start date that differ from the end. A
 		// single-day range shows one date.
 		if (CultureInfo.CurrentCulture.TwoLetterISOLanguageName.ToLower()=="cs") {
 			result = "";
-			result2 = "";
+			startPart = "";
 			if (start.Year != end.Year) {
-				result2 = start.ToString("d. M. yy");
+				startPart = start.ToString("d. M. yy");
 			}
 			else if (start.Month != end.Month) {
-				result2 = start.ToString("d. M.");			
+				startPart = start.ToString("d. M.");			
 			}
 			else if (start.Day != end.Day) {
-				result2 = start.ToString("d.");
+				startPart = start.ToString("d.");
 			}
 			else {
 				result = start.ToString("d. M. yy");
 			}
 
 			if (string.IsNullOrEmpty(result)) {
-				result = result2 + " - " + end.ToString("d. M. yy");	
+				result = startPart + " - " + end.ToString("d. M. yy");	
 			}
 
 			return result;

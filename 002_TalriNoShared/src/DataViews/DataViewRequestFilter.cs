@@ -3,8 +3,8 @@ namespace TalriNo.Shared.DataViews
     /// <summary>
     /// A request that adds a typed filter. Filter may be null.
     /// </summary>
-    public class DataViewRequestFilter<BaseFilter>: DataViewRequest
+    public class DataViewRequestFilter<TFilter>: DataViewRequest
     {
-        public BaseFilter? Filter { get; set; }
+        public TFilter? Filter { get; set; }
     }
 }

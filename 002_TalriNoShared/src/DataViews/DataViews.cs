@@ -67,7 +67,7 @@ namespace TalriNo.Shared.DataViews
     /// <summary>
     /// PublicUserName resolves to NickName, or UserName when NickName is empty.
     /// </summary>
-    public enum enmPermissionToObjecSortColumn
+    public enum enmPermissionToObjectSortColumn
     {
         Id = 0x00,
         PublicUserName = 0x01

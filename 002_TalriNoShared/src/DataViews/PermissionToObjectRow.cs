@@ -31,18 +31,18 @@ namespace TalriNo.Shared.DataViews
         /// A null or empty name sorts by PublicUserName, and any other unrecognised name sorts by
         /// Id.
         /// </summary>
-        private static enmPermissionToObjecSortColumn SortColumnFromName(string name)
+        private static enmPermissionToObjectSortColumn SortColumnFromName(string name)
         {
-            enmPermissionToObjecSortColumn _Result = enmPermissionToObjecSortColumn.PublicUserName;
+            enmPermissionToObjectSortColumn _Result = enmPermissionToObjectSortColumn.PublicUserName;
 
             if (!string.IsNullOrEmpty(name))
                 switch (name.ToLower())
                 {
                     case "publicusername":
-                        _Result = enmPermissionToObjecSortColumn.PublicUserName;
+                        _Result = enmPermissionToObjectSortColumn.PublicUserName;
                         break;
                     default:
-                        _Result = enmPermissionToObjecSortColumn.Id;
+                        _Result = enmPermissionToObjectSortColumn.Id;
                         break;
                 }
 
@@ -61,7 +61,7 @@ namespace TalriNo.Shared.DataViews
             {
                 return _SortColumn switch
                 {
-                    enmPermissionToObjecSortColumn.PublicUserName => list.OrderBy(f => string.IsNullOrEmpty(f.NickName) ? f.UserName : f.NickName),
+                    enmPermissionToObjectSortColumn.PublicUserName => list.OrderBy(f => string.IsNullOrEmpty(f.NickName) ? f.UserName : f.NickName),
                     _ => list.OrderBy(f => f.Id),
                 };
             }
@@ -69,7 +69,7 @@ namespace TalriNo.Shared.DataViews
             {
                 return _SortColumn switch
                 {
-                    enmPermissionToObjecSortColumn.PublicUserName => list.OrderByDescending(f => string.IsNullOrEmpty(f.NickName) ? f.UserName : f.NickName),
+                    enmPermissionToObjectSortColumn.PublicUserName => list.OrderByDescending(f => string.IsNullOrEmpty(f.NickName) ? f.UserName : f.NickName),
                     _ => list.OrderByDescending(f => f.Id),
                 };
             }

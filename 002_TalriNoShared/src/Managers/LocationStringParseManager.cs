@@ -190,9 +190,9 @@ namespace TalriNo.Shared.Managers
                     // The separator found in the latitude is used for the longitude too; a
                     // mismatch throws and ends as false.
                     string firstSplit = first.Contains("°") ? "°" : ":";
-                    string firstBefor = first.Substring(0, first.IndexOf(firstSplit));
+                    string firstBefore = first.Substring(0, first.IndexOf(firstSplit));
                     first = first.Substring(first.IndexOf(firstSplit) + 1).Trim();
-                    string secondBefor = second.Substring(0, second.IndexOf(firstSplit));
+                    string secondBefore = second.Substring(0, second.IndexOf(firstSplit));
                     second = second.Substring(second.IndexOf(firstSplit) + 1).Trim();
                     // Spaces left between minutes and seconds become the same minute mark.
                     first = first.Replace(" ", "’"); // prevod uvozovek na stejny typ (jejich klikaly oparace vyse)
@@ -206,11 +206,11 @@ namespace TalriNo.Shared.Managers
                     if (first.Contains("’") || first.Contains("'") || first.Contains(":"))
                     {
                         // The first of ’, ' or : present splits minutes from seconds.
-                        string fifferentSplit = first.Contains("’") ? "’" : (first.Contains("'") ? "'" : ":");
-                        firstMinute = first.Substring(0, first.IndexOf(fifferentSplit));
-                        first = first.Substring(first.IndexOf(fifferentSplit) + 1).Trim();
-                        secondMinute = second.Substring(0, second.IndexOf(fifferentSplit));
-                        second = second.Substring(second.IndexOf(fifferentSplit) + 1).Trim();
+                        string minuteSplit = first.Contains("’") ? "’" : (first.Contains("'") ? "'" : ":");
+                        firstMinute = first.Substring(0, first.IndexOf(minuteSplit));
+                        first = first.Substring(first.IndexOf(minuteSplit) + 1).Trim();
+                        secondMinute = second.Substring(0, second.IndexOf(minuteSplit));
+                        second = second.Substring(second.IndexOf(minuteSplit) + 1).Trim();
                         first = first.TrimEnd('"');
                         second = second.TrimEnd('"');
                         firstFrac = first; //sekundy
@@ -223,8 +223,8 @@ namespace TalriNo.Shared.Managers
                     }
 
                     // Degrees must be whole; "50.5°" fails here.
-                    int firstBeforInt = int.Parse(firstBefor);
-                    int secondBeforInt = int.Parse(secondBefor);
+                    int firstBeforeInt = int.Parse(firstBefore);
+                    int secondBeforeInt = int.Parse(secondBefore);
                     double firstMinuteDouble = double.Parse(firstMinute, CultureInfo.InvariantCulture);
                     double secondMinuteDouble = double.Parse(secondMinute, CultureInfo.InvariantCulture);
                     double firstDecimalSeconds = string.IsNullOrWhiteSpace(firstFrac) ? 0 : double.Parse(firstFrac, CultureInfo.InvariantCulture);
@@ -232,8 +232,8 @@ namespace TalriNo.Shared.Managers
 
                     // Example: 50°5'39" becomes 50 + (5 + 39/60)/60 ≈ 50.0942, then is multiplied
                     // by ±1 for hemisphere.
-                    double firstValue = ConvertDegreeToDecimal(firstBeforInt, firstMinuteDouble, firstDecimalSeconds) * HemisphereNumber(first_NS);
-                    double secondValue = ConvertDegreeToDecimal(secondBeforInt, secondMinuteDouble, secondDecimalSeconds) * HemisphereNumber(second_EW);
+                    double firstValue = ConvertDegreeToDecimal(firstBeforeInt, firstMinuteDouble, firstDecimalSeconds) * HemisphereNumber(first_NS);
+                    double secondValue = ConvertDegreeToDecimal(secondBeforeInt, secondMinuteDouble, secondDecimalSeconds) * HemisphereNumber(second_EW);
                     gps = new GPS(firstValue, secondValue);
                     return true;
                 }
@@ -251,9 +251,9 @@ namespace TalriNo.Shared.Managers
                 if (first.Contains("°") || first.Contains(":"))
                 {
                     string firstSplit = first.Contains("°") ? "°" : ":";
-                    string firstBefor = first.Substring(0, first.IndexOf(firstSplit));
+                    string firstBefore = first.Substring(0, first.IndexOf(firstSplit));
                     first = first.Substring(first.IndexOf(firstSplit) + 1).Trim();
-                    string secondBefor = second.Substring(0, second.IndexOf(firstSplit));
+                    string secondBefore = second.Substring(0, second.IndexOf(firstSplit));
                     second = second.Substring(second.IndexOf(firstSplit) + 1).Trim();
                     first = first.Replace(" ", "’"); //převod uvozovek na stejný
                     second = second.Replace(" ", "’");
@@ -269,11 +269,11 @@ namespace TalriNo.Shared.Managers
 
                     if (first.Contains("’") || first.Contains("'") || first.Contains(":"))
                     {
-                        string fifferentSplit = first.Contains("’") ? "’" : (first.Contains("'") ? "'" : ":");
-                        firstMinuteStr = first.Substring(0, first.IndexOf(fifferentSplit));
-                        first = first.Substring(first.IndexOf(fifferentSplit) + 1).Trim();
-                        secondMinuteStr = second.Substring(0, second.IndexOf(fifferentSplit));
-                        second = second.Substring(second.IndexOf(fifferentSplit) + 1).Trim();
+                        string minuteSplit = first.Contains("’") ? "’" : (first.Contains("'") ? "'" : ":");
+                        firstMinuteStr = first.Substring(0, first.IndexOf(minuteSplit));
+                        first = first.Substring(first.IndexOf(minuteSplit) + 1).Trim();
+                        secondMinuteStr = second.Substring(0, second.IndexOf(minuteSplit));
+                        second = second.Substring(second.IndexOf(minuteSplit) + 1).Trim();
                         first = first.TrimEnd('"');
                         second = second.TrimEnd('"');
                         firstSecondStr = first;
@@ -285,8 +285,8 @@ namespace TalriNo.Shared.Managers
                         secondMinuteStr = second;
                     }
 
-                    int firstDegree = int.Parse(firstBefor);
-                    int secondDegree = int.Parse(secondBefor);
+                    int firstDegree = int.Parse(firstBefore);
+                    int secondDegree = int.Parse(secondBefore);
                     double firstMinute = double.Parse(firstMinuteStr, CultureInfo.InvariantCulture);
                     double secondMinute = double.Parse(secondMinuteStr, CultureInfo.InvariantCulture);
                     double firstSeconds = string.IsNullOrWhiteSpace(firstSecondStr) ? 0 : double.Parse(firstSecondStr, CultureInfo.InvariantCulture);

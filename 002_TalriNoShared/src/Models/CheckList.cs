@@ -77,6 +77,6 @@ public class CheckList : BaseDbObject, IOrdering, ICheckListStat
 	/// </summary>
 	public string JsonString()
 	{
-		return JsonSerializer.Serialize(this, (JsonSerializerOptions)null);
+		return JsonSerializer.Serialize(this);
 	}
 }
