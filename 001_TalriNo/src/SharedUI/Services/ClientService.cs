@@ -520,8 +520,7 @@ namespace TalriNo.SharedUI.Services
                 // therefore reuse the system's view instead of hitting the server each time.
                 if (localOnlineStatus && !validated && ShouldPerformProbe())
                 {
-                    var testResult = await PerformHttpProbeAsync(_httpProbeCancellation.Token);
-                    localOnlineStatus = testResult;
+                    localOnlineStatus = await PerformHttpProbeAsync(_httpProbeCancellation.Token);
                     _lastProbeTime = DateTime.Now;
                 }
 
