@@ -23,7 +23,7 @@ namespace TalriNo.SharedUI.Pages.Trips.Components
 {
     public partial class Poi_EditRouting : BaseAPIComponent
     {
-        Modal modal2 = default!;
+        Modal modal = default!;
         InputDuration inputDuration = default!;
         Poi _poi = default!;
 
@@ -58,7 +58,7 @@ namespace TalriNo.SharedUI.Pages.Trips.Components
             this._routeType = poi.RouteType;
             this._routeOwnLengthDuration = poi.RouteToPrevPoi_OwnLengthDuration;
 
-            await modal2.ShowAsync();
+            await modal.ShowAsync();
 
             // Runs after ShowAsync so the duration input, which renders only under this same
             // condition, exists before its value is set.
@@ -70,7 +70,7 @@ namespace TalriNo.SharedUI.Pages.Trips.Components
 
         private async Task HideModal()
         {
-            await modal2.HideAsync();
+            await modal.HideAsync();
         }
 
         private async Task Cancel()
