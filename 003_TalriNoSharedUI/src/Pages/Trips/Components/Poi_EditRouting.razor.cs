@@ -124,7 +124,7 @@ namespace TalriNo.SharedUI.Pages.Trips.Components
             }
         }
 
-        private void OnRouteTransporTypeChange(enmPoiRouteTransportType selectedValue)
+        private void OnRouteTransportTypeChange(enmPoiRouteTransportType selectedValue)
         {
             this._routeTransportType = selectedValue;
 
