@@ -29,7 +29,6 @@ namespace TalriNo.SharedUI.Pages.Trips.Components
 
         string WindowTitle = UI.Poi_EditRouting_Title;
 
-        //Poi_EditRouting
         #region ROUTE
         decimal? _routeToPrevPoi_Length { get; set; } = null;
         int? _routeToPrevPoi_Duration { get; set; } = null;
@@ -78,7 +77,6 @@ namespace TalriNo.SharedUI.Pages.Trips.Components
             await HideModal();
         }
 
-        //Poi_EditRouting
         private async Task Update()
         {
             var pur = new PoiUpdateRoute();
