@@ -17,7 +17,7 @@ namespace TalriNo.SharedUI.Pages.Trips.Components;
 /// </summary>
 public class OpenPoiOnWeb : BaseAPIComponent
 {
-	private Modal modal3;
+	private Modal modal;
 	private List<Poi> _poiList = [];
 	private bool _isListMode;
 
@@ -65,9 +65,9 @@ public class OpenPoiOnWeb : BaseAPIComponent
 			}
 			body.CloseElement();
 		}));
-		// The DefaultModal reference is cast to Modal for modal3, and both ShowModal overloads and
+		// The DefaultModal reference is cast to Modal for modal, and both ShowModal overloads and
 		// HideModal depend on it.
-		builder.AddComponentReferenceCapture(13, value => modal3 = (DefaultModal)value);
+		builder.AddComponentReferenceCapture(13, value => modal = (DefaultModal)value);
 		builder.CloseComponent();
 	}
 
@@ -79,8 +79,8 @@ public class OpenPoiOnWeb : BaseAPIComponent
 		_isListMode = false;
 		// The title is set directly on the modal as well as through the render parameter, since
 		// the rerender that StateHasChanged queues may come after ShowAsync.
-		modal3.Title = UI.OpenPoiOnWeb_Title;
-		await modal3.ShowAsync();
+		modal.Title = UI.OpenPoiOnWeb_Title;
+		await modal.ShowAsync();
 	}
 
 	public async Task ShowModal(List<Poi> poiList)
@@ -94,12 +94,12 @@ public class OpenPoiOnWeb : BaseAPIComponent
 		}
 		_poiList = poiList;
 		_isListMode = true;
-		modal3.Title = UI.OpenPoiOnWeb_ListTitle;
-		await modal3.ShowAsync();
+		modal.Title = UI.OpenPoiOnWeb_ListTitle;
+		await modal.ShowAsync();
 	}
 
 	public async Task HideModal()
 	{
-		await modal3.HideAsync();
+		await modal.HideAsync();
 	}
 }
