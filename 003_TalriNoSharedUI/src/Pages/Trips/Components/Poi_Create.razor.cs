@@ -318,10 +318,10 @@ namespace TalriNo.SharedUI.Pages.Trips.Components
             {
                 // With no GPS and no places on the day, the map centres on the trip's geometric
                 // centre. If that gives null the map is left as it was.
-                var gps2 = GeometryManager.CalculateGPSCenter(trip);
-                if (gps2 != null)
+                var center = GeometryManager.CalculateGPSCenter(trip);
+                if (center != null)
                 {
-                    await modalMapComponent!.SetPositionAndZoom(gps2.Longitude, gps2.Latitude, 14);
+                    await modalMapComponent!.SetPositionAndZoom(center.Longitude, center.Latitude, 14);
                 }
             }
             
