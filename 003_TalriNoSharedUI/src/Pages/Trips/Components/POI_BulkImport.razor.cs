@@ -214,8 +214,8 @@ namespace TalriNo.SharedUI.Pages.Trips.Components
                         Description = wp.Desc,
                         Latitude = wp.Lat,
                         Longitude = wp.Lon,
-                        RouteTransportType = Shared.Models.enmPoiRouteTransportType.space,
-                        RouteType = Shared.Models.enmPoiRouteType.not_route
+                        RouteTransportType = enmPoiRouteTransportType.space,
+                        RouteType = enmPoiRouteType.not_route
                     };
 
                     await CurrentTripService.InsertPoi(insertData, targetDay);

@@ -385,13 +385,13 @@ namespace TalriNo.SharedUI.Pages.Trips.Components
                 // new place.
                 if(day != null)
                 {
-                    tripUIParam.tripTabIndex = TalriNo.SharedUI.Services.enmTripTabIndex.Itinerary;
+                    tripUIParam.tripTabIndex = enmTripTabIndex.Itinerary;
                     tripUIParam.SelectDayIndex = day.OrderIndex() ?? 0;
                     tripUIParam.SelectedPoiId = result;
                 }
                 else
                 {
-                    tripUIParam.tripTabIndex = TalriNo.SharedUI.Services.enmTripTabIndex.PoisWithoutDay;
+                    tripUIParam.tripTabIndex = enmTripTabIndex.PoisWithoutDay;
                     tripUIParam.SelectDayIndex = null;
                     tripUIParam.SelectedPoiId = result;
                 }                                               
