@@ -111,7 +111,7 @@ namespace TalriNo.SharedUI.Pages.Trips.Components
                 menu.OpenComponent<ResponsiveMenuItem>(43);
                 menu.AddComponentParameter(44, "Icon", "fa-solid fa-share-nodes");
                 menu.AddComponentParameter(45, "Text", UI.Trip_Itinerary_Day_OpenRouteOnWeb);
-                menu.AddComponentParameter(46, "OnClick", EventCallback.Factory.Create(this, OpenDayRoutOnWeb));
+                menu.AddComponentParameter(46, "OnClick", EventCallback.Factory.Create(this, OpenDayRouteOnWeb));
                 menu.CloseComponent();
             }));
             builder.CloseComponent();
@@ -370,7 +370,7 @@ namespace TalriNo.SharedUI.Pages.Trips.Components
         /// Opens URL with pois in day
         /// </summary>
         /// <returns></returns>
-        async void OpenDayRoutOnWeb()
+        async void OpenDayRouteOnWeb()
         {
             // Only POIs that take part in routing are sent. The POI before the first one, from
             // this day or an earlier day, is prepended so the route starts where the previous leg
