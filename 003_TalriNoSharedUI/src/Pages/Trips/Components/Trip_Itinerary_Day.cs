@@ -149,7 +149,7 @@ namespace TalriNo.SharedUI.Pages.Trips.Components
                 foreach (RouteSum d in Day.RouteSums)
                 {
                     builder.OpenComponent<RoutingInfo>(64);
-                    builder.AddComponentParameter(65, "routingInfo", (IRoutingInfo)d);
+                    builder.AddComponentParameter(65, "routingInfo", d);
                     builder.CloseComponent();
                 }
             }
@@ -406,7 +406,7 @@ namespace TalriNo.SharedUI.Pages.Trips.Components
 
             // Only days after the first have a previous day. The index into Trip.Days assumes Days
             // is kept in OrderIndex order.
-            if ((bool)(poi.Day?.OrderIndex() > 0))
+            if (poi.Day?.OrderIndex() > 0)
                 return GetPreviousPoiFromPreviousDay(poi.Trip.Days[(int)poi.Day!.OrderIndex()! - 1]);
 
             return null;
