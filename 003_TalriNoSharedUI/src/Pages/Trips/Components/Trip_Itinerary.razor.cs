@@ -146,8 +146,6 @@ public class Trip_Itinerary : JSComponentBase
     private async Task SyncActiveTabWithSelectedDayAsync()
     {
         var selectedDayName = CurrentTripService.TripUIParams.SelectDayIndex.ToString();
-        var activeTab = tabs.GetActiveTab();
-        var actName = activeTab?.Name;
 
         await tabs.ShowTabByNameAsync(selectedDayName);
     }
