@@ -171,14 +171,14 @@ public class Trip_Itinerary : JSComponentBase
     }
 
     [JSInvokable]
-    public async Task OnDayChange(int DayNumber)
+    public async Task OnDayChange(int dayIndex)
     {
         // This must be set first because the URL refresh and the map zoom both read
         // SelectDayIndex.
-        CurrentTripService.TripUIParams.SelectDayIndex = DayNumber;
-        LogToBrowserConsole($"OnDayChange {DayNumber}");
+        CurrentTripService.TripUIParams.SelectDayIndex = dayIndex;
+        LogToBrowserConsole($"OnDayChange {dayIndex}");
         RefreshURLParams();
-        await JSRuntime.InvokeVoidAsync("window.sharedui.trip_itinerary.selectIndex", DayNumber);
+        await JSRuntime.InvokeVoidAsync("window.sharedui.trip_itinerary.selectIndex", dayIndex);
 
         ZoomToDayPois();
     }
@@ -202,11 +202,11 @@ public class Trip_Itinerary : JSComponentBase
     }
 
     [JSInvokable]
-    public async Task SetTabToActiveDay(int DayNumber)
+    public async Task SetTabToActiveDay(int dayIndex)
     {
-        LogToBrowserConsole($"xx - SetTabToActiveDay {DayNumber}");
+        LogToBrowserConsole($"xx - SetTabToActiveDay {dayIndex}");
 
-        await tabs.ShowTabByIndexAsync(DayNumber);
+        await tabs.ShowTabByIndexAsync(dayIndex);
     }
 
     private async Task AddDay()
