@@ -114,7 +114,7 @@ public class Poi_Item : JSComponentBaseWithService
 		builder.CloseComponent();
 
 		builder.OpenComponent<CreateCopyOfPoi>(242);
-		builder.AddComponentParameter(243, "ReturnSelectedTripDay", EventCallback.Factory.Create<(int? TripId, int? DayIndex, bool IsAfter, bool KeepConnection)>(this, ReturnSelectedTripDay));
+		builder.AddComponentParameter(243, "ReturnSelectedTripDay", EventCallback.Factory.Create<(int? TripId, int? DayIndex, bool CopyDescription, bool CopyPhotos)>(this, ReturnSelectedTripDay));
 		builder.AddComponentReferenceCapture(244, value => createCopyOfPoi = (CreateCopyOfPoi)value);
 		builder.CloseComponent();
 
@@ -601,12 +601,12 @@ public class Poi_Item : JSComponentBaseWithService
 					Poi.Day?.OrderIndex());
 	}
 
-	private async Task ReturnSelectedTripDay((int? TripId, int? DayIndex, bool IsAfter, bool KeepConnection) value)
+	private async Task ReturnSelectedTripDay((int? TripId, int? DayIndex, bool CopyDescription, bool CopyPhotos) value)
 	{
 		loadingBox.Start();
 		// The null-forgiving operator makes a missing TripId throw here, so the copy dialog must
 		// always return a trip.
-		await CurrentTripService.CopyPoi(Poi, value.TripId!.Value, value.DayIndex, value.IsAfter, value.KeepConnection);
+		await CurrentTripService.CopyPoi(Poi, value.TripId!.Value, value.DayIndex, value.CopyDescription, value.CopyPhotos);
 		loadingBox.Stop();
 	}
 
