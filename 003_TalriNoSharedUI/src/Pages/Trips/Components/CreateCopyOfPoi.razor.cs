@@ -63,7 +63,7 @@ namespace TalriNo.SharedUI.Pages.Trips.Components
                 body.CloseElement();
                 body.AddMarkupContent(9, "\r\n            ");
                 body.OpenComponent<CustomSelect>(10);
-                body.AddComponentParameter(11, "Options", (IEnumerable<object>)trips);
+                body.AddComponentParameter(11, "Options", trips);
                 body.AddComponentParameter(12, "IdSelector", new Func<object, int>(item => ((TripRow)item).Id));
                 body.AddComponentParameter(13, "TextSelector", new Func<object, string>(item => ((TripRow)item).Name));
                 body.AddComponentParameter(14, "OnSelectedValueChanged", EventCallback.Factory.Create<int?>(this, OnSelectedTripChanged));
