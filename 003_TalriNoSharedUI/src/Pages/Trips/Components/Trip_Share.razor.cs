@@ -87,7 +87,7 @@ public partial class Trip_Share : ComponentBase
 	private async Task Update()
 	{
 		loadingBox.Start();
-		bool ret = (await CurrentTripService.UpdateTrip(tu));
+		bool ret = await CurrentTripService.UpdateTrip(tu);
 		loadingBox.Stop();
 		// Reloads only on success, so IsPrivate and tu match the saved trip. On failure the edited
 		// values stay in the form.
