@@ -1,5 +1,5 @@
 using BlazorBootstrap;
-using global::Microsoft.AspNetCore.Components.Web;
+using Microsoft.AspNetCore.Components.Web;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using System.ComponentModel.DataAnnotations;
