@@ -1,4 +1,6 @@
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
+using Microsoft.AspNetCore.Components.Web;
 using TalriNo.Shared.Models;
 using TalriNo.SharedUI.Components;
 using TalriNo.SharedUI.Pages.Base;
@@ -18,66 +20,66 @@ public class Trip_Itinerary_DaysList : JSComponentBase
     [Inject] private ICurrentTripService CurrentTripService { get; set; }
 
 
-    protected override void BuildRenderTree(global::Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        __builder.OpenComponent<global::TalriNo.SharedUI.Components.CollapsibleSection>(0);
-        __builder.AddAttribute(1, "Title", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck((string)(TalriNo.SharedUI.Resources.UI.Trip_Overview_DayOverview)));
-        __builder.AddAttribute(2, "IsCollapsed", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck((bool)(true)));
-        __builder.AddAttribute(3, "ChildContent", (global::Microsoft.AspNetCore.Components.RenderFragment)((__builder2) => {
-            __builder2.OpenElement(4, "div");
-            __builder2.AddAttribute(5, "class", "list-group list-group-flush");
+        builder.OpenComponent<CollapsibleSection>(0);
+        builder.AddAttribute(1, "Title", UI.Trip_Overview_DayOverview);
+        builder.AddAttribute(2, "IsCollapsed", true);
+        builder.AddAttribute(3, "ChildContent", (RenderFragment)(content => {
+            content.OpenElement(4, "div");
+            content.AddAttribute(5, "class", "list-group list-group-flush");
             
             // Trip is read without a null check, so a trip must be loaded before this list
             // renders.
             foreach (var day in CurrentTripService.Trip.Days)
             {
-                __builder2.OpenElement(6, "button");
+                content.OpenElement(6, "button");
                 // In C# a foreach loop gets a fresh variable on each pass, so each button's
                 // handler captures its own day.
-                __builder2.AddAttribute(7, "onclick", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, () => { NavigateToDay(day); }));
-                __builder2.AddAttribute(8, "type", "button");
-                __builder2.AddAttribute(9, "class", "list-group-item list-group-item-action");
+                content.AddAttribute(7, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => { NavigateToDay(day); }));
+                content.AddAttribute(8, "type", "button");
+                content.AddAttribute(9, "class", "list-group-item list-group-item-action");
 
-                __builder2.OpenElement(10, "div");
-                __builder2.AddAttribute(11, "class", "d-flex flex-column");
+                content.OpenElement(10, "div");
+                content.AddAttribute(11, "class", "d-flex flex-column");
 
-                __builder2.OpenElement(12, "div");
-                __builder2.AddAttribute(13, "style", "font-size: 0.7rem;");
-                __builder2.AddAttribute(14, "class", "text-secondary");
-                __builder2.AddContent(15, day.DayNumberFormated());
-                __builder2.AddContent(16, " - ");
-                __builder2.AddContent(17, day.DateFormated);
-                __builder2.CloseElement();
+                content.OpenElement(12, "div");
+                content.AddAttribute(13, "style", "font-size: 0.7rem;");
+                content.AddAttribute(14, "class", "text-secondary");
+                content.AddContent(15, day.DayNumberFormated());
+                content.AddContent(16, " - ");
+                content.AddContent(17, day.DateFormated);
+                content.CloseElement();
 
-                __builder2.AddMarkupContent(18, "\r\n                        ");
-                __builder2.OpenElement(19, "div");
-                __builder2.OpenElement(20, "span");
-                __builder2.AddAttribute(21, "class", "fw-bold");
-                __builder2.AddContent(22, day.TitleOrGenericTitle());
-                __builder2.CloseElement();
+                content.AddMarkupContent(18, "\r\n                        ");
+                content.OpenElement(19, "div");
+                content.OpenElement(20, "span");
+                content.AddAttribute(21, "class", "fw-bold");
+                content.AddContent(22, day.TitleOrGenericTitle());
+                content.CloseElement();
                 // The fragment is built for every day but added only when sums exist. It also
                 // renders nothing by itself for a null or empty list.
                 var formattedRouteInfo = GetFormattedRouteInfo(day.RouteSums);
 
                 if (day.RouteSums != null && day.RouteSums.Count > 0)
                 {
-                    __builder2.OpenElement(23, "span");
-                    __builder2.AddAttribute(24, "class", "text-secondary");
-                    __builder2.AddContent(25, " - ");
-                    __builder2.AddContent(26, formattedRouteInfo);
-                    __builder2.CloseElement();
+                    content.OpenElement(23, "span");
+                    content.AddAttribute(24, "class", "text-secondary");
+                    content.AddContent(25, " - ");
+                    content.AddContent(26, formattedRouteInfo);
+                    content.CloseElement();
                 }
-                __builder2.CloseElement();
+                content.CloseElement();
 
-                __builder2.CloseElement();
-                __builder2.CloseElement();
+                content.CloseElement();
+                content.CloseElement();
             }
 
 
-            __builder2.CloseElement();
+            content.CloseElement();
         }
         ));
-        __builder.CloseComponent();
+        builder.CloseComponent();
     }
 
     /// <summary>
