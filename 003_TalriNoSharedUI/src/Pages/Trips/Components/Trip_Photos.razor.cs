@@ -1,4 +1,5 @@
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
 using TalriNo.Shared.Models;
 using TalriNo.SharedUI.Components;
 using TalriNo.SharedUI.Components.ResponsiveMenu;
@@ -17,10 +18,10 @@ public class Trip_Photos : JSComponentBaseWithService
     [Inject] private iOfflineService OfflineService { get; set; }
 
     /// <summary>
-    /// photoGallery2 holds the whole-trip gallery, and photoGallery holds the trip's own gallery,
-    /// which EditPhotos acts on.
+    /// wholeTripPhotoGallery holds the whole-trip gallery, and photoGallery holds the trip's own
+    /// gallery, which EditPhotos acts on.
     /// </summary>
-    PhotoGallery_Detail? photoGallery2;
+    PhotoGallery_Detail? wholeTripPhotoGallery;
     PhotoGallery_Detail? photoGallery;
     private PhotosForWholeTrip _photosForWholeTrip;
     private UploadPhoto2 uploadPhoto {
@@ -48,106 +49,106 @@ public class Trip_Photos : JSComponentBaseWithService
     }
 
 
-    protected override void BuildRenderTree(global::Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        __builder.OpenComponent<global::TalriNo.SharedUI.Components.CollapsibleSection>(0);
-        __builder.AddAttribute(1, "Title", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck((string)(TalriNo.SharedUI.Resources.UI.TripDetailPhotos_Photos)));
+        builder.OpenComponent<CollapsibleSection>(0);
+        builder.AddAttribute(1, "Title", UI.TripDetailPhotos_Photos);
         // HasAnyPhotos is evaluated on every render. The section starts collapsed only when
         // neither gallery has a photo.
-        __builder.AddAttribute(2, "IsCollapsed", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck((bool)(!HasAnyPhotos)));
-        __builder.AddAttribute(3, "ResponsiveMenuContent", (global::Microsoft.AspNetCore.Components.RenderFragment)((__builder2) => {
+        builder.AddAttribute(2, "IsCollapsed", !HasAnyPhotos);
+        builder.AddAttribute(3, "ResponsiveMenuContent", (RenderFragment)(menu => {
 
-            __builder2.OpenComponent<global::TalriNo.SharedUI.Components.ResponsiveMenu.ResponsiveMenu>(4);
-            __builder2.AddAttribute(5, "HasEditPermission", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck((bool)(CurrentTripService.UserCanEditTrip())));
-            __builder2.AddAttribute(6, "ChildContent", (global::Microsoft.AspNetCore.Components.RenderFragment)((__builder3) => {
-                __builder3.OpenComponent<TalriNo.SharedUI.Components.ResponsiveMenu.ResponsiveMenuItem>(7);
-                __builder3.AddAttribute(8, "Icon", "fa-solid fa-image");
-                __builder3.AddAttribute(9, "Text", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck((string)(TalriNo.SharedUI.Resources.UI.TripDetailPhotos_AddPhoto)));
-                __builder3.AddAttribute(10, "OnClick", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck((global::Microsoft.AspNetCore.Components.EventCallback)(Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, ShowUploadPhoto))));
-                __builder3.AddAttribute(11, "ShowInMainMenu", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck((bool)(true)));
-                __builder3.CloseComponent();
-                __builder3.AddMarkupContent(12, "\r\n            ");
-                __builder3.OpenComponent<TalriNo.SharedUI.Components.ResponsiveMenu.ResponsiveMenuItem>(13);
-                __builder3.AddAttribute(14, "Icon", "fa-solid fa-edit");
-                __builder3.AddAttribute(15, "Text", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck((string)(TalriNo.SharedUI.Resources.UI.TripDetailPhotos_EditPhoto)));
-                __builder3.AddAttribute(16, "OnClick", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck((global::Microsoft.AspNetCore.Components.EventCallback)(Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, EditPhotos))));
+            menu.OpenComponent<ResponsiveMenu>(4);
+            menu.AddAttribute(5, "HasEditPermission", CurrentTripService.UserCanEditTrip());
+            menu.AddAttribute(6, "ChildContent", (RenderFragment)(items => {
+                items.OpenComponent<ResponsiveMenuItem>(7);
+                items.AddAttribute(8, "Icon", "fa-solid fa-image");
+                items.AddAttribute(9, "Text", UI.TripDetailPhotos_AddPhoto);
+                items.AddAttribute(10, "OnClick", EventCallback.Factory.Create(this, ShowUploadPhoto));
+                items.AddAttribute(11, "ShowInMainMenu", true);
+                items.CloseComponent();
+                items.AddMarkupContent(12, "\r\n            ");
+                items.OpenComponent<ResponsiveMenuItem>(13);
+                items.AddAttribute(14, "Icon", "fa-solid fa-edit");
+                items.AddAttribute(15, "Text", UI.TripDetailPhotos_EditPhoto);
+                items.AddAttribute(16, "OnClick", EventCallback.Factory.Create(this, EditPhotos));
                 // The edit item is shown only when the trip has its own PhotoGallery, since
                 // EditPhotos works on that gallery.
-                __builder3.AddAttribute(17, "IsVisible", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck((bool)(CurrentTripService.Trip.PhotoGallery != null)));
-                __builder3.CloseComponent();
+                items.AddAttribute(17, "IsVisible", CurrentTripService.Trip.PhotoGallery != null);
+                items.CloseComponent();
             }
             ));
             // Keyed on the trip, so the menu is recreated when BlazorKey changes.
-            __builder2.SetKey(CurrentTripService.Trip.BlazorKey);
-            __builder2.CloseComponent();
+            menu.SetKey(CurrentTripService.Trip.BlazorKey);
+            menu.CloseComponent();
         }
         ));
-        __builder.AddAttribute(18, "ChildContent", (global::Microsoft.AspNetCore.Components.RenderFragment)((__builder2) => {
+        builder.AddAttribute(18, "ChildContent", (RenderFragment)(content => {
             {
-                __builder2.OpenElement(19, "div");
-                __builder2.AddAttribute(20, "class", "form-check mb-3");
-                __builder2.OpenElement(21, "input");
-                __builder2.AddAttribute(22, "class", "form-check-input");
-                __builder2.AddAttribute(23, "type", "checkbox");
-                __builder2.AddAttribute(24, "id", "chbShowPhotosForWholeTrip");
-                __builder2.AddAttribute(25, "checked", global::Microsoft.AspNetCore.Components.BindConverter.FormatValue(showPhotosForWholeTrip));
+                content.OpenElement(19, "div");
+                content.AddAttribute(20, "class", "form-check mb-3");
+                content.OpenElement(21, "input");
+                content.AddAttribute(22, "class", "form-check-input");
+                content.AddAttribute(23, "type", "checkbox");
+                content.AddAttribute(24, "id", "chbShowPhotosForWholeTrip");
+                content.AddAttribute(25, "checked", BindConverter.FormatValue(showPhotosForWholeTrip));
                 // This two-way binding writes the checkbox state into showPhotosForWholeTrip.
                 // SetUpdatesAttributeName tells Blazor that this event updates "checked".
-                __builder2.AddAttribute(26, "onchange", global::Microsoft.AspNetCore.Components.EventCallback.Factory.CreateBinder(this, __value => showPhotosForWholeTrip = __value, showPhotosForWholeTrip));
-                __builder2.SetUpdatesAttributeName("checked");
-                __builder2.CloseElement();
+                content.AddAttribute(26, "onchange", EventCallback.Factory.CreateBinder(this, value => showPhotosForWholeTrip = value, showPhotosForWholeTrip));
+                content.SetUpdatesAttributeName("checked");
+                content.CloseElement();
 
-                __builder2.AddMarkupContent(27, "\r\n            ");
+                content.AddMarkupContent(27, "\r\n            ");
 
-                __builder2.OpenElement(28, "label");
-                __builder2.AddAttribute(29, "class", "form-check-label");
-                __builder2.AddAttribute(30, "for", "chbShowPhotosForWholeTrip");
-                __builder2.AddContent(31, TalriNo.SharedUI.Resources.UI.TripDetailPhotos_ShowAllPhotos);
-                __builder2.CloseElement();
+                content.OpenElement(28, "label");
+                content.AddAttribute(29, "class", "form-check-label");
+                content.AddAttribute(30, "for", "chbShowPhotosForWholeTrip");
+                content.AddContent(31, UI.TripDetailPhotos_ShowAllPhotos);
+                content.CloseElement();
 
-                __builder2.CloseElement();
+                content.CloseElement();
 
                 // In both branches a gallery bound to Trip is captured into photoGallery. In
                 // whole-trip mode it is rendered with Display false, so EditPhotos has a target in
                 // either mode.
                 if (showPhotosForWholeTrip)
                 {
-                    __builder2.OpenComponent<TalriNo.SharedUI.Components.PhotoGallery_Detail>(32);
-                    __builder2.AddAttribute(33, "PhotosForWholeTrip", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck((TalriNo.Shared.Models.PhotosForWholeTrip)(PhotosForWholeTrip)));
-                    __builder2.AddAttribute(34, "height", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck((int)(100)));
-                    __builder2.AddComponentReferenceCapture(35, (__value) =>
+                    content.OpenComponent<PhotoGallery_Detail>(32);
+                    content.AddAttribute(33, "PhotosForWholeTrip", PhotosForWholeTrip);
+                    content.AddAttribute(34, "height", 100);
+                    content.AddComponentReferenceCapture(35, (value) =>
                     {
-                        photoGallery2 = (TalriNo.SharedUI.Components.PhotoGallery_Detail)__value;
+                        wholeTripPhotoGallery = (PhotoGallery_Detail)value;
                     }
                     );
-                    __builder2.CloseComponent();
+                    content.CloseComponent();
 
-                    __builder2.AddMarkupContent(36, "\r\n            ");
+                    content.AddMarkupContent(36, "\r\n            ");
 
-                    __builder2.OpenComponent<TalriNo.SharedUI.Components.PhotoGallery_Detail>(37);
-                    __builder2.AddAttribute(38, "Trip", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck((TalriNo.Shared.Models.Trip)(CurrentTripService.Trip)));
-                    __builder2.AddAttribute(39, "height", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck((int)(100)));
-                    __builder2.AddAttribute(40, "Display", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck((bool?)(false)));
-                    __builder2.AddComponentReferenceCapture(41, (__value) =>
+                    content.OpenComponent<PhotoGallery_Detail>(37);
+                    content.AddAttribute(38, "Trip", CurrentTripService.Trip);
+                    content.AddAttribute(39, "height", 100);
+                    content.AddAttribute(40, "Display", (bool?)false);
+                    content.AddComponentReferenceCapture(41, (value) =>
                     {
-                        photoGallery = (TalriNo.SharedUI.Components.PhotoGallery_Detail)__value;
+                        photoGallery = (PhotoGallery_Detail)value;
                     }
                     );
-                    __builder2.CloseComponent();
+                    content.CloseComponent();
                 }
                 else
                 {
                     // This uses different sequence numbers from the other branch, so toggling the
                     // checkbox disposes the trip gallery and creates a new one.
-                    __builder2.OpenComponent<TalriNo.SharedUI.Components.PhotoGallery_Detail>(42);
-                    __builder2.AddAttribute(43, "Trip", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck((TalriNo.Shared.Models.Trip)(CurrentTripService.Trip)));
-                    __builder2.AddAttribute(44, "height", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck((int)(100)));
-                    __builder2.AddComponentReferenceCapture(45, (__value) =>
+                    content.OpenComponent<PhotoGallery_Detail>(42);
+                    content.AddAttribute(43, "Trip", CurrentTripService.Trip);
+                    content.AddAttribute(44, "height", 100);
+                    content.AddComponentReferenceCapture(45, (value) =>
                     {
-                        photoGallery = (TalriNo.SharedUI.Components.PhotoGallery_Detail)__value;
+                        photoGallery = (PhotoGallery_Detail)value;
                     }
                     );
-                    __builder2.CloseComponent();
+                    content.CloseComponent();
 
                 }
             }
@@ -155,25 +156,25 @@ public class Trip_Photos : JSComponentBaseWithService
         }
         ));
         // The section reference is used by UploadPhotoOnClosed to expand the section.
-        __builder.AddComponentReferenceCapture(46, (__value) =>
+        builder.AddComponentReferenceCapture(46, (value) =>
         {
-            collapsibleSection = (TalriNo.SharedUI.Components.CollapsibleSection)__value;
+            collapsibleSection = (CollapsibleSection)value;
         }
         );
-        __builder.CloseComponent();
+        builder.CloseComponent();
 
-        __builder.AddMarkupContent(47, "\r\n\r\n   \r\n  \r\n\r\n");
+        builder.AddMarkupContent(47, "\r\n\r\n   \r\n  \r\n\r\n");
 
         // The upload dialog sits outside the collapsible section, so it is rendered whatever the
         // section's state.
-        __builder.OpenComponent<global::TalriNo.SharedUI.Components.UploadPhoto2>(48);
-        __builder.AddAttribute(49, "OnClose", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck((global::Microsoft.AspNetCore.Components.EventCallback)(Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, UploadPhotoOnClosed))));
-        __builder.AddComponentReferenceCapture(50, (__value) =>
+        builder.OpenComponent<UploadPhoto2>(48);
+        builder.AddAttribute(49, "OnClose", EventCallback.Factory.Create(this, UploadPhotoOnClosed));
+        builder.AddComponentReferenceCapture(50, (value) =>
         {
-            uploadPhoto = (TalriNo.SharedUI.Components.UploadPhoto2)__value;
+            uploadPhoto = (UploadPhoto2)value;
         }
         );
-        __builder.CloseComponent();
+        builder.CloseComponent();
     }
 
     protected override void OnInitialized()
