@@ -13,23 +13,23 @@ namespace TalriNo.SharedUI.Services;
 /// </summary>
 public class HttpService : iHttpService
 {
-    private HttpClient zb;
-    private IAuthenticationService zc;
-    private NavigationManager zd;
+    private HttpClient httpClient;
+    private IAuthenticationService authenticationService;
+    private NavigationManager navManager;
 
     public HttpService(
             HttpClient httpClient, 
             IAuthenticationService authenticationService, 
             NavigationManager _navManager)
     {
-        this.zb = httpClient;
-        this.zc = authenticationService;
-        this.zd = _navManager;
+        this.httpClient = httpClient;
+        this.authenticationService = authenticationService;
+        this.navManager = _navManager;
     }
 
     public async Task<HttpClient> GetPublicHttpClienAsync()
     {
-        return zb;
+        return httpClient;
     }
 
     /// <summary>
@@ -38,9 +38,9 @@ public class HttpService : iHttpService
     /// </summary>
     public async Task<HttpClient> GetServerAuthorizedHttpClientAsync()
     {
-        await zc.TryRefreshToken();
+        await authenticationService.TryRefreshToken();
 
-        return zb;
+        return httpClient;
     }
     /// <summary>
     /// Returns true only on a 2xx status; every other status returns false, and all of them except
@@ -66,21 +66,21 @@ public class HttpService : iHttpService
                     // login page; a 401 with a body goes to the unauthorized page instead.
                     if (string.IsNullOrEmpty(error))
                     {
-                        zd.NavigateTo("login", true);
+                        navManager.NavigateTo("login", true);
                     }
                     else
                     {
-                        zd.NavigateTo("unauthorized", forceLoad: false, replace: false);
+                        navManager.NavigateTo("unauthorized", forceLoad: false, replace: false);
                     }                    
                     return false;
 
                 case System.Net.HttpStatusCode.NotFound: // HTTP 404 Not Found
                     // Handle NotFound
-                    zd.NavigateTo("404", forceLoad: false, replace: false);                    
+                    navManager.NavigateTo("404", forceLoad: false, replace: false);                    
                     break;
 
                 default: // Handle other status codes as needed                    
-                    zd.NavigateTo("500", forceLoad: false, replace: false);
+                    navManager.NavigateTo("500", forceLoad: false, replace: false);
                     break;
             }
 
@@ -90,12 +90,12 @@ public class HttpService : iHttpService
 
     public string GetAPIBaseAddress()
     {
-        if (zb.BaseAddress == null)
+        if (httpClient.BaseAddress == null)
         {
             return "";
         }
 
-        Uri baseUri = zb.BaseAddress;
+        Uri baseUri = httpClient.BaseAddress;
 
         string baseAddress = "";
         
