@@ -166,7 +166,7 @@ namespace TalriNo.SharedUI.Authentication
 
         private async Task<T> PostPublic<T>(string url, object dto, Func<string, T> failed)
         {
-            var client = await httpService.GetPublicHttpClienAsync();
+            var client = await httpService.GetPublicHttpClientAsync();
             return await ReadResult(await client.PostAsJsonAsync(url, dto), false, failed);
         }
 

@@ -750,7 +750,7 @@ namespace TalriNo.SharedUI.Services
         {
             // This uses the public client rather than the authorized one, so configuration can be
             // fetched before anyone signs in.
-            var client = await httpService.GetPublicHttpClienAsync();
+            var client = await httpService.GetPublicHttpClientAsync();
             HttpResponseMessage response = await client.GetAsync("/api/configuration");
             await httpService.CheckResponse(response);
             return await response.Content.ReadFromJsonAsync<TalriNoConfigurationDto>() ?? throw new HttpResponseException("Configuration result is null");

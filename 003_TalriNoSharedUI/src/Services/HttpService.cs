@@ -27,7 +27,7 @@ public class HttpService : iHttpService
         this.navManager = _navManager;
     }
 
-    public async Task<HttpClient> GetPublicHttpClienAsync()
+    public async Task<HttpClient> GetPublicHttpClientAsync()
     {
         return httpClient;
     }

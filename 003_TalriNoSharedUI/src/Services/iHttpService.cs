@@ -8,7 +8,7 @@ namespace TalriNo.SharedUI.Services;
 /// </summary>
 public interface iHttpService
 {
-    Task<HttpClient> GetPublicHttpClienAsync();
+    Task<HttpClient> GetPublicHttpClientAsync();
     Task<HttpClient> GetServerAuthorizedHttpClientAsync();
     Task<bool> CheckResponse(HttpResponseMessage response);
     string GetAPIBaseAddress();
