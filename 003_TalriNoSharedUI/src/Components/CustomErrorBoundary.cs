@@ -62,7 +62,7 @@ public class CustomErrorBoundary : ErrorBoundary
         }
 
         // redirect to Offline page if it's an HTTP error and the offline service is available
-        if ((exception is HttpRequestException && OfflineService.IsOfflineServiceAwailable()))
+        if ((exception is HttpRequestException && OfflineService.IsOfflineServiceAvailable()))
         {
             // Only an HttpRequestException with the offline service available goes to the offline
             // page. Every other error goes to the relative route "500".

@@ -103,7 +103,7 @@ namespace TalriNo.SharedUI.Components
             }
             else
             {
-                if (OfflineService.IsOfflineServiceAwailable())
+                if (OfflineService.IsOfflineServiceAvailable())
                 {
                     // Offline downloads happen only outside the browser; in the browser, offline
                     // clicks do nothing.

@@ -10,7 +10,7 @@ using TalriNo.Shared.OfflineModels;
 namespace TalriNo.SharedUI.Services;
 
 /// <summary>
-/// Stands in where offline storage is not available; callers must check IsOfflineServiceAwailable,
+/// Stands in where offline storage is not available; callers must check IsOfflineServiceAvailable,
 /// which always returns false, before calling anything else.
 /// </summary>
 public class NotOfflineService : iOfflineService
@@ -57,7 +57,7 @@ public class NotOfflineService : iOfflineService
         throw new NotImplementedException();
     }
 
-    public bool IsOfflineServiceAwailable()
+    public bool IsOfflineServiceAvailable()
     {
         return false;
     }

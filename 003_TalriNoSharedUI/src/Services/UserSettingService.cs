@@ -51,7 +51,7 @@ public class UserSettingService : IUserSettingService
             {
                 _userSetting = await TalriNoService.UserSettingGetAsync();
                 // save the user setting to the local storage
-                if (OfflineService.IsOfflineServiceAwailable())
+                if (OfflineService.IsOfflineServiceAvailable())
                 {
                     // The online copy is saved locally so it is available later offline.
                     await OfflineService.SaveUserSettingAsync(_userSetting!);
@@ -59,7 +59,7 @@ public class UserSettingService : IUserSettingService
             }
             else
             {
-                if (OfflineService.IsOfflineServiceAwailable())
+                if (OfflineService.IsOfflineServiceAvailable())
                 {
                     _userSetting = await OfflineService.GetUserSettingAsync();
                 }
@@ -75,7 +75,7 @@ public class UserSettingService : IUserSettingService
     {
         if(_userSetting != null)
         {
-            if(OfflineService.IsOfflineServiceAwailable())
+            if(OfflineService.IsOfflineServiceAvailable())
             {
                 await OfflineService.SaveUserSettingAsync(_userSetting!);                
             }

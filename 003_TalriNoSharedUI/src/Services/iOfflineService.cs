@@ -7,7 +7,7 @@ namespace TalriNo.SharedUI.Services;
 
 public interface iOfflineService
 {
-    bool IsOfflineServiceAwailable();
+    bool IsOfflineServiceAvailable();
     Task<List<OfflineTrip>?> GetOfflineTripsAsync();
     Task<OfflineTrip?> GetOfflineTripAsync(int id);
     Task<OfflineTrip?> GetOfflineTripByGuidAsync(string guid);

@@ -31,7 +31,7 @@ namespace TalriNo.SharedUI.Services
             return _database;
         }
 
-        public bool IsOfflineServiceAwailable() => true;
+        public bool IsOfflineServiceAvailable() => true;
 
         public async Task<List<OfflineTrip>?> GetOfflineTripsAsync() =>
             await (await Database()).Table<OfflineTrip>().OrderByDescending(t => t.DateOfStart).ToListAsync();

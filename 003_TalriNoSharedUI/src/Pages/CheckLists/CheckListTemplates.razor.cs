@@ -84,7 +84,7 @@ namespace TalriNo.SharedUI.Pages.CheckLists
             {
                 await LoadCheckListTemplatesOnline();
             }
-            else if (OfflineService.IsOfflineServiceAwailable())
+            else if (OfflineService.IsOfflineServiceAvailable())
             {
                 Navigation.NavigateTo_OfflineControlWithError();
 
@@ -115,7 +115,7 @@ namespace TalriNo.SharedUI.Pages.CheckLists
             }
             else
             {
-                OfflineService.IsOfflineServiceAwailable();
+                OfflineService.IsOfflineServiceAvailable();
             }
             
         }

@@ -415,7 +415,7 @@ public class CheckList_Detail : JSComponentBase
     {
         offlineCheckList = null;
         
-        if (offline == 1 && OfflineService.IsOfflineServiceAwailable())
+        if (offline == 1 && OfflineService.IsOfflineServiceAvailable())
         {
             var checkList = await OfflineService.GetOfflineCheckListByServerIdAsync(checklistId);
             await CurrentCheckListService.SetOfflineCheckList(checkList.CheckListJson);

@@ -69,7 +69,7 @@ public partial class CheckListsInTrip : JSComponentBaseWithService
     /// </summary>
     async Task LoadCheckLists()
     {
-        if (CurrentTripService.LoadedOfflineVersion.Value && OfflineService.IsOfflineServiceAwailable())
+        if (CurrentTripService.LoadedOfflineVersion.Value && OfflineService.IsOfflineServiceAvailable())
         {
             offlineCheckLists = await OfflineService.GetOfflineCheckListsByTripGuidAsync(CurrentTripService.Trip.Guid);
         }

@@ -19,7 +19,7 @@ namespace TalriNo.SharedUI.Pages.Trips
         protected override async Task OnInitializedAsync()
         {
             await base.OnInitializedAsync();
-            offlineTrips = OfflineService.IsOfflineServiceAwailable() ? await OfflineService.GetOfflineTripsAsync() : new();
+            offlineTrips = OfflineService.IsOfflineServiceAvailable() ? await OfflineService.GetOfflineTripsAsync() : new();
         }
 
         private async Task DeleteOfflineTrip(OfflineTrip trip)

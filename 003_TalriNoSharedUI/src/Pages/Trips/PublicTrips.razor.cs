@@ -25,7 +25,7 @@ namespace TalriNo.SharedUI.Pages.Trips
             await base.OnInitializedAsync();
             if (clientService.IsOnline())
                 await LoadTripsOnline();
-            else if (OfflineService?.IsOfflineServiceAwailable() == true)
+            else if (OfflineService?.IsOfflineServiceAvailable() == true)
                 NavigationManagerExtensions.NavigateTo_OfflineControlWithError(Navigation);
         }
 

@@ -70,7 +70,7 @@ namespace TalriNo.SharedUI.Pages.Trips
             loadedGuid = guid;
             CurrentTripService.UnloadTrip();
 
-            if (offline == 1 && OfflineService.IsOfflineServiceAwailable())
+            if (offline == 1 && OfflineService.IsOfflineServiceAvailable())
             {
                 var offlineTrip = await OfflineService.GetOfflineTripByGuidAsync(guid);
                 if (offlineTrip != null)

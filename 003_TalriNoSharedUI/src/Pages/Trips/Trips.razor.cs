@@ -89,7 +89,7 @@ namespace TalriNo.SharedUI.Pages.Trips
             }
             else
             {
-                if (OfflineService?.IsOfflineServiceAwailable() == true)
+                if (OfflineService?.IsOfflineServiceAvailable() == true)
                     NavigationManagerExtensions.NavigateTo_OfflineControlWithError(Navigation);
             }
             // Set last, so only later status changes trigger reloads.
