@@ -686,13 +686,9 @@ namespace TalriNo.SharedUI.Services
             return JsonConvert.DeserializeObject<SaveResultWithValidation<Shared.Models.Comment>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
         }
 
-        /// <summary>
-        /// The parameter is named dayInsert but holds the comment insert data sent to the Comment
-        /// endpoint.
-        /// </summary>
-        public async Task<SaveResultWithValidation<Shared.Models.Comment>> CommentInsertAsync(CommentInsertDto dayInsert)
+        public async Task<SaveResultWithValidation<Shared.Models.Comment>> CommentInsertAsync(CommentInsertDto commentInsert)
         {
-            HttpResponseMessage response = await (await httpService.GetServerAuthorizedHttpClientAsync()).PostAsJsonAsync("/api/Comment/Insert", dayInsert);
+            HttpResponseMessage response = await (await httpService.GetServerAuthorizedHttpClientAsync()).PostAsJsonAsync("/api/Comment/Insert", commentInsert);
             await httpService.CheckResponse(response);
             return JsonConvert.DeserializeObject<SaveResultWithValidation<Shared.Models.Comment>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
         }

@@ -121,10 +121,10 @@ namespace TalriNo.SharedUI.Services
         /// <summary>
         /// Copy check list group to another checklist.
         /// </summary>
-        /// <param name="checklListGroupId">Id of checkListGroup to copy.</param>
+        /// <param name="checkListGroupId">Id of checkListGroup to copy.</param>
         /// <param name="checkListId">Id of checkList where checkListGroup will be copied.</param>       
         /// <returns>True if copy is success, false otherwize.</returns>
-        Task<bool> CopyCheckListGroup(int checklListGroupId, int checkListId);
+        Task<bool> CopyCheckListGroup(int checkListGroupId, int checkListId);
 
         /// <summary>
         /// Add new item into check list.
