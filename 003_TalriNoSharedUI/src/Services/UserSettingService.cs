@@ -82,7 +82,7 @@ public class UserSettingService : IUserSettingService
             if (ClientService.IsOnline())
             {
                 
-                UserSettingUpdateDto UpdateUserSetting = new UserSettingUpdateDto
+                UserSettingUpdateDto userSettingUpdateDto = new UserSettingUpdateDto
                 {
                     ConcurrencyCheck = _userSetting.ConcurrencyCheck,
                     LastMap = _userSetting.LastMap,
@@ -91,7 +91,7 @@ public class UserSettingService : IUserSettingService
                     LastOnlineTripListFilter = _userSetting.LastOnlineTripListFilter               
                     
                 };
-                SaveResultWithValidation<UserSetting>? result = await TalriNoService.UserSettingUpdateAsync(UpdateUserSetting);
+                SaveResultWithValidation<UserSetting>? result = await TalriNoService.UserSettingUpdateAsync(userSettingUpdateDto);
                 // The cached copy is replaced only when the server returns an object, so its new
                 // ConcurrencyCheck is used on the next update; a null result keeps the local
                 // value.
