@@ -237,7 +237,7 @@ namespace TalriNo.SharedUI.Services
                 try
                 {
                     DeleteResultWithValidation result =
-                        await TalriNoService.TripDeleteAsync((int)_trip.Id);
+                        await TalriNoService.TripDeleteAsync(_trip.Id);
 
                     if (result.IsDeleted == true)
                     {
@@ -704,7 +704,7 @@ namespace TalriNo.SharedUI.Services
                 try
                 {
                     var result =
-                        await TalriNoService.DayDeleteAsync((int)day.Id);
+                        await TalriNoService.DayDeleteAsync(day.Id);
 
                     if (result.IsDeleted == true)
                     {
@@ -1161,7 +1161,7 @@ namespace TalriNo.SharedUI.Services
                     var dayIndex = poi.Day?.OrderIndex() ?? null;
 
                     var result =
-                        await TalriNoService.PoiDeleteAsync((int)poi.Id);
+                        await TalriNoService.PoiDeleteAsync(poi.Id);
 
                     if (result.IsDeleted == true)
                     {
@@ -1482,7 +1482,7 @@ namespace TalriNo.SharedUI.Services
                     var dayIndex = poi.Day?.OrderIndex() ?? null;
 
                     var result =
-                        await TalriNoService.PoiDeleteGeometryAsync((int)poi.Id);
+                        await TalriNoService.PoiDeleteGeometryAsync(poi.Id);
 
                     if (result.IsDeleted == true)
                     {
@@ -1887,7 +1887,7 @@ namespace TalriNo.SharedUI.Services
                 try
                 {
                     var result =
-                        await TalriNoService.CommentDeleteAsync((int)comment.Id);
+                        await TalriNoService.CommentDeleteAsync(comment.Id);
 
                     if (result.IsDeleted == true)
                     {
