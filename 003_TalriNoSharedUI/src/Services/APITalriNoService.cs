@@ -315,8 +315,7 @@ namespace TalriNo.SharedUI.Services
             // GetStreamAsync has no response object to pass to CheckResponse; a non-success status
             // makes it throw HttpRequestException instead of going through the service's own
             // check.
-            var u = await client.GetStreamAsync($"/api/Poi/Geometry?poiId={poiId}&code={code}");
-            return u;
+            return await client.GetStreamAsync($"/api/Poi/Geometry?poiId={poiId}&code={code}");
         }
 
         public async Task<Geometry_Document> GetGeometry_DocumentInfo(int poiId)
@@ -405,8 +404,7 @@ namespace TalriNo.SharedUI.Services
             // 5 and guid "ab" give "5ab". DocumentByteAsync builds the same input, so both
             // requests carry the same code for the same document.
             var code = TextHelper.GetDeterministicHashCode(tripId.ToString() + fileGuid);
-            var u = await client.GetStreamAsync($"/api/Document/Doc?fileGuid={fileGuid}&tripId={tripId}&code={code}");
-            return u;
+            return await client.GetStreamAsync($"/api/Document/Doc?fileGuid={fileGuid}&tripId={tripId}&code={code}");
         }
         public async Task<byte[]> DocumentByteAsync(string fileGuid, int tripId)
         {
@@ -418,8 +416,7 @@ namespace TalriNo.SharedUI.Services
             // An error status throws, as GetStreamAsync does in DocumentAsync, so an error payload
             // is never returned as the document.
             response.EnsureSuccessStatusCode();
-            var u = await response.Content.ReadAsByteArrayAsync();
-            return u;
+            return await response.Content.ReadAsByteArrayAsync();
         }
 
         /// <summary>
@@ -723,8 +720,7 @@ namespace TalriNo.SharedUI.Services
             // example "3,7,12", so the two must be built from the same string. Changing the
             // separator, the order or the spacing of the ids changes the code.
             var code = TextHelper.GetDeterministicHashCode(stringTripIds);
-            var stream = await client.GetStreamAsync($"/api/Trip/ExportToFile?tripids={stringTripIds}&code={code}");
-            return stream;
+            return await client.GetStreamAsync($"/api/Trip/ExportToFile?tripids={stringTripIds}&code={code}");
 
         }
 
