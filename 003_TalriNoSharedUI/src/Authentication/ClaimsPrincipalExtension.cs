@@ -9,12 +9,12 @@ namespace TalriNo.SharedUI.Authentication
     {
         public static string GetUserId(this ClaimsPrincipal claimsPrincipal)
         {
-            return claimsPrincipal.FindFirstValue(System.Security.Claims.ClaimTypes.NameIdentifier);
+            return claimsPrincipal.FindFirstValue(ClaimTypes.NameIdentifier);
         }
 
         public static string GetUserEmail(this ClaimsPrincipal claimsPrincipal)
         {
-            return claimsPrincipal.FindFirstValue(System.Security.Claims.ClaimTypes.Email);
+            return claimsPrincipal.FindFirstValue(ClaimTypes.Email);
         }
     }
 }

@@ -28,7 +28,7 @@ namespace TalriNo.SharedUI.Services
         }
 
         // Trip
-        public async Task<SaveResultWithValidation<Shared.Models.Trip>> TripInsertAsync(Shared.DTOs.TripInsert tripInsert)
+        public async Task<SaveResultWithValidation<Trip>> TripInsertAsync(TripInsert tripInsert)
         {
             // A new authorized client is requested for each call, so whatever authorization the
             // service applies is taken fresh each time.
@@ -37,37 +37,37 @@ namespace TalriNo.SharedUI.Services
             // The result is read with Newtonsoft rather than ReadFromJsonAsync, so the Newtonsoft
             // attributes and naming on the result types apply here. A body that parses to null
             // becomes an HttpResponseException, so callers never get a null result.
-            var savedTrip = JsonConvert.DeserializeObject<SaveResultWithValidation<Shared.Models.Trip>>(await response.Content.ReadAsStringAsync())  ?? throw new HttpResponseException("Result is null");
+            var savedTrip = JsonConvert.DeserializeObject<SaveResultWithValidation<Trip>>(await response.Content.ReadAsStringAsync())  ?? throw new HttpResponseException("Result is null");
             if (savedTrip.Object != null)
             { 
                 // A newly created trip gets empty ordered lists for its days and places, so that
                 // later inserts can add to them without a null check. This replaces whatever
                 // collections came in the response.
-                savedTrip.Object.Days = new OrderingList<Shared.Models.Day>();
-                savedTrip.Object.Pois = new OrderingList<Shared.Models.Poi>();
+                savedTrip.Object.Days = new OrderingList<Day>();
+                savedTrip.Object.Pois = new OrderingList<Poi>();
             }
             return savedTrip;
         }
-        public async Task<SaveResultWithValidation<Shared.Models.Trip>> TripUpdateAsync(Shared.DTOs.TripUpdate tripUpdate)
+        public async Task<SaveResultWithValidation<Trip>> TripUpdateAsync(TripUpdate tripUpdate)
         {
             HttpResponseMessage response = await (await httpService.GetServerAuthorizedHttpClientAsync()).PutAsJsonAsync("/api/Trip/Update", tripUpdate);
             await httpService.CheckResponse(response);
-            return JsonConvert.DeserializeObject<SaveResultWithValidation<Shared.Models.Trip>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
+            return JsonConvert.DeserializeObject<SaveResultWithValidation<Trip>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
         }
-        public async Task<SaveResultWithValidation<Shared.Models.Trip>> TripSetMainPhotoAsync(Shared.DTOs.TripSetMainPhotoDto tripSetMainPhotoDto)
+        public async Task<SaveResultWithValidation<Trip>> TripSetMainPhotoAsync(TripSetMainPhotoDto tripSetMainPhotoDto)
         {
             HttpResponseMessage response = await (await httpService.GetServerAuthorizedHttpClientAsync()).PutAsJsonAsync("/api/Trip/SetMainPhoto", tripSetMainPhotoDto);
             await httpService.CheckResponse(response);
-            return JsonConvert.DeserializeObject<SaveResultWithValidation<Shared.Models.Trip>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
+            return JsonConvert.DeserializeObject<SaveResultWithValidation<Trip>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
         }
-        public async Task<Shared.Models.Trip> GetTrip(string guid)
+        public async Task<Trip> GetTrip(string guid)
         {
             HttpResponseMessage response = await (await httpService.GetServerAuthorizedHttpClientAsync()).GetAsync("/api/Trip/" + guid);
             await httpService.CheckResponse(response);
             // Loaded with System.Text.Json like GetTripFromJson, and then wired the same way, so a
             // trip loaded from the network and one loaded from saved JSON end up with the same
             // back-references.
-            Shared.Models.Trip trip = await response.Content.ReadFromJsonAsync<Shared.Models.Trip>() ?? throw new HttpResponseException("Result is null");
+            Trip trip = await response.Content.ReadFromJsonAsync<Trip>() ?? throw new HttpResponseException("Result is null");
             UpdateRelations(trip);
             return trip;
         }
@@ -77,7 +77,7 @@ namespace TalriNo.SharedUI.Services
         /// trip.Pois get only Trip. Any list that comes back null throws NullReferenceException
         /// here.
         /// </summary>
-        private void UpdateRelations(Shared.Models.Trip trip)
+        private void UpdateRelations(Trip trip)
         {
             // Days are walked before the trip-level places, so a place that sits in both lists
             // keeps the Day set here; the later loop only overwrites Trip, and with the same
@@ -107,7 +107,7 @@ namespace TalriNo.SharedUI.Services
         /// group get both the group and the checklist; items in the checklist's own list get only
         /// the checklist.
         /// </summary>
-        private void UpdateRelations(Shared.Models.CheckList checklist)
+        private void UpdateRelations(CheckList checklist)
         {
             foreach (var group in checklist.CheckListGroups)
             {
@@ -137,7 +137,7 @@ namespace TalriNo.SharedUI.Services
             return await response.Content.ReadAsStringAsync() ?? throw new HttpResponseException("Result is null");
         }
 
-        public Shared.Models.Trip GetTripFromJson(string json)
+        public Trip GetTripFromJson(string json)
         {
             // The options mirror the web defaults: names match regardless of case, and trailing
             // commas are accepted, so saved or hand-edited JSON with camelCase names still loads.
@@ -149,7 +149,7 @@ namespace TalriNo.SharedUI.Services
 
             // Deserialize returns null for the JSON literal null, and UpdateRelations then throws
             // when it reads trip.Days.
-            var trip=System.Text.Json.JsonSerializer.Deserialize<Shared.Models.Trip>(json, options);
+            var trip=System.Text.Json.JsonSerializer.Deserialize<Trip>(json, options);
             UpdateRelations(trip);
             return trip;
         }
@@ -185,34 +185,34 @@ namespace TalriNo.SharedUI.Services
 
 
         // Day
-        public async Task<SaveResultWithValidation<Shared.Models.Day>> DayInsertAsync(Shared.DTOs.DayInsert dayInsert, Shared.Models.Trip trip)
+        public async Task<SaveResultWithValidation<Day>> DayInsertAsync(DayInsert dayInsert, Trip trip)
         {
             HttpResponseMessage response = await (await httpService.GetServerAuthorizedHttpClientAsync()).PostAsJsonAsync("/api/Day/Insert", dayInsert);
             await httpService.CheckResponse(response);
-            var result = JsonConvert.DeserializeObject<SaveResultWithValidation<Shared.Models.Day>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
+            var result = JsonConvert.DeserializeObject<SaveResultWithValidation<Day>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
             if (result.Object != null)
             {
                 // The new day is attached to the caller's trip instance instead of any copy in the
                 // response, so it shares the graph the caller already holds. Its place list starts
                 // empty.
                 result.Object.Trip = trip;
-                result.Object.Pois = new OrderingList<Shared.Models.Poi>();
+                result.Object.Pois = new OrderingList<Poi>();
             }
             return result;
         }
 
-        public async Task<SaveResultWithValidation<Shared.Models.Day>> DayUpdateAsync(Shared.DTOs.DayUpdate dayUpdate)
+        public async Task<SaveResultWithValidation<Day>> DayUpdateAsync(DayUpdate dayUpdate)
         {
             HttpResponseMessage response = await (await httpService.GetServerAuthorizedHttpClientAsync()).PutAsJsonAsync("/api/Day/Update", dayUpdate);
             await httpService.CheckResponse(response);
-            return JsonConvert.DeserializeObject<SaveResultWithValidation<Shared.Models.Day>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
+            return JsonConvert.DeserializeObject<SaveResultWithValidation<Day>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
         }
 
-        public async Task<SaveResultWithValidation<Shared.Models.Day>> DayMoveToPositionAsync(Shared.DTOs.DayMoveToPosition dayMoveToPosition)
+        public async Task<SaveResultWithValidation<Day>> DayMoveToPositionAsync(DayMoveToPosition dayMoveToPosition)
         {
             HttpResponseMessage response = await (await httpService.GetServerAuthorizedHttpClientAsync()).PutAsJsonAsync("/api/Day/MoveToPosition", dayMoveToPosition);
             await httpService.CheckResponse(response);
-            return JsonConvert.DeserializeObject<SaveResultWithValidation<Shared.Models.Day>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
+            return JsonConvert.DeserializeObject<SaveResultWithValidation<Day>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
         }
 
         public async Task<DeleteResultWithValidation> DayDeleteAsync(int id)
@@ -227,11 +227,11 @@ namespace TalriNo.SharedUI.Services
 
 
         // Poi
-        public async Task<SaveResultWithValidation<Shared.Models.Poi>> PoiInsertToDayAsync(Shared.DTOs.PoiInsert poiInsert, Shared.Models.Trip trip, Shared.Models.Day day)
+        public async Task<SaveResultWithValidation<Poi>> PoiInsertToDayAsync(PoiInsert poiInsert, Trip trip, Day day)
         {
             HttpResponseMessage response = await (await httpService.GetServerAuthorizedHttpClientAsync()).PostAsJsonAsync("/api/Poi/InsertToDay", poiInsert);
             await httpService.CheckResponse(response);
-            var result = JsonConvert.DeserializeObject<SaveResultWithValidation<Shared.Models.Poi>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
+            var result = JsonConvert.DeserializeObject<SaveResultWithValidation<Poi>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
             if (result.Object != null)
             {
                 // Both parents come from the caller, because the returned place is a separate
@@ -241,11 +241,11 @@ namespace TalriNo.SharedUI.Services
             }
             return result;
         }
-        public async Task<SaveResultWithValidation<Shared.Models.Poi>> PoiInsertToTripAsync(Shared.DTOs.PoiInsert poiInsert, Shared.Models.Trip trip)
+        public async Task<SaveResultWithValidation<Poi>> PoiInsertToTripAsync(PoiInsert poiInsert, Trip trip)
         {
             HttpResponseMessage response = await (await httpService.GetServerAuthorizedHttpClientAsync()).PostAsJsonAsync("/api/Poi/InsertToTrip", poiInsert);
             await httpService.CheckResponse(response);
-            var result = JsonConvert.DeserializeObject<SaveResultWithValidation<Shared.Models.Poi>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
+            var result = JsonConvert.DeserializeObject<SaveResultWithValidation<Poi>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
             if (result.Object != null)
             {
                 // Only Trip is set because this place is added to the trip itself and belongs to
@@ -256,44 +256,44 @@ namespace TalriNo.SharedUI.Services
         }
 
 
-        public async Task<SaveResultWithValidation<Shared.Models.Poi>> PoiUpdateAsync(Shared.DTOs.PoiUpdate poiUpdate)
+        public async Task<SaveResultWithValidation<Poi>> PoiUpdateAsync(PoiUpdate poiUpdate)
         {
             HttpResponseMessage response = await (await httpService.GetServerAuthorizedHttpClientAsync()).PutAsJsonAsync("/api/Poi/Update", poiUpdate);
             await httpService.CheckResponse(response);
-            return JsonConvert.DeserializeObject<SaveResultWithValidation<Shared.Models.Poi>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
+            return JsonConvert.DeserializeObject<SaveResultWithValidation<Poi>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
         }
 
-        public async Task<SaveResultWithValidation<Shared.Models.Poi>> PoiCopyAsync(Shared.DTOs.PoiCopyDto poiCopyDto)
+        public async Task<SaveResultWithValidation<Poi>> PoiCopyAsync(PoiCopyDto poiCopyDto)
         {
             HttpResponseMessage response = await (await httpService.GetServerAuthorizedHttpClientAsync()).PostAsJsonAsync("/api/Poi/Copy", poiCopyDto);
             await httpService.CheckResponse(response);
-            return JsonConvert.DeserializeObject<SaveResultWithValidation<Shared.Models.Poi>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
+            return JsonConvert.DeserializeObject<SaveResultWithValidation<Poi>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
         }
-        public async Task<SaveResultWithValidation<Shared.Models.Poi>> PoiSetRoutingAsync(Shared.DTOs.PoiRouting poiRouting)
+        public async Task<SaveResultWithValidation<Poi>> PoiSetRoutingAsync(PoiRouting poiRouting)
         {
             HttpResponseMessage response = await (await httpService.GetServerAuthorizedHttpClientAsync()).PutAsJsonAsync("/api/Poi/SetRouting", poiRouting);
             await httpService.CheckResponse(response);
-            return JsonConvert.DeserializeObject<SaveResultWithValidation<Shared.Models.Poi>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
+            return JsonConvert.DeserializeObject<SaveResultWithValidation<Poi>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
         }
-        public async Task<SaveResultWithValidation<Shared.Models.Poi>> PoiUpdateRouteOwnAsync(Shared.DTOs.PoiUpdateRoute poiUpdateRoute)
+        public async Task<SaveResultWithValidation<Poi>> PoiUpdateRouteOwnAsync(PoiUpdateRoute poiUpdateRoute)
         {
             HttpResponseMessage response = await (await httpService.GetServerAuthorizedHttpClientAsync()).PutAsJsonAsync("/api/Poi/UpdateRouteOwn", poiUpdateRoute);
             await httpService.CheckResponse(response);
-            return JsonConvert.DeserializeObject<SaveResultWithValidation<Shared.Models.Poi>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
+            return JsonConvert.DeserializeObject<SaveResultWithValidation<Poi>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
         }
 
-        public async Task<SaveResultWithValidation<Shared.Models.Poi>> PoiMoveToPositionInDayAsync(Shared.DTOs.PoiMoveToPositionInDay poiMoveToPosition)
+        public async Task<SaveResultWithValidation<Poi>> PoiMoveToPositionInDayAsync(PoiMoveToPositionInDay poiMoveToPosition)
         {
             HttpResponseMessage response = await (await httpService.GetServerAuthorizedHttpClientAsync()).PutAsJsonAsync("/api/Poi/MoveToPositionInDay", poiMoveToPosition);
             await httpService.CheckResponse(response);
-            return JsonConvert.DeserializeObject<SaveResultWithValidation<Shared.Models.Poi>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
+            return JsonConvert.DeserializeObject<SaveResultWithValidation<Poi>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
         }
 
-        public async Task<SaveResultWithValidation<Shared.Models.Poi>> PoiMoveToDayAsync(Shared.DTOs.PoiMoveToDay poiMoveToDay)
+        public async Task<SaveResultWithValidation<Poi>> PoiMoveToDayAsync(PoiMoveToDay poiMoveToDay)
         {
             HttpResponseMessage response = await (await httpService.GetServerAuthorizedHttpClientAsync()).PutAsJsonAsync("/api/Poi/MoveToDay", poiMoveToDay);
             await httpService.CheckResponse(response);
-            return JsonConvert.DeserializeObject<SaveResultWithValidation<Shared.Models.Poi>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
+            return JsonConvert.DeserializeObject<SaveResultWithValidation<Poi>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
         }
 
         public async Task<DeleteResultWithValidation> PoiDeleteAsync(int id)
@@ -328,18 +328,18 @@ namespace TalriNo.SharedUI.Services
             return await response.Content.ReadFromJsonAsync<Geometry_Document>() ?? throw new HttpResponseException("Result is null");
         }
 
-        public async Task<SaveResultWithValidationEmpty> UpdateGeometryAsync(Shared.DTOs.PoiGeometryUpdateDto poiGeometryUpdateDto)
+        public async Task<SaveResultWithValidationEmpty> UpdateGeometryAsync(PoiGeometryUpdateDto poiGeometryUpdateDto)
         {
             HttpResponseMessage response = await (await httpService.GetServerAuthorizedHttpClientAsync()).PutAsJsonAsync("/api/Poi/UpdateGeometry", poiGeometryUpdateDto);
             await httpService.CheckResponse(response);
             return JsonConvert.DeserializeObject<SaveResultWithValidationEmpty>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
         }
 
-        public async Task<SaveResultWithValidation<Shared.Models.Poi>> UpdateGeometryPropertiesAsync(Shared.DTOs.PoiGeometryUpdatePropertiesDto poiGeometryUpdatePropertiesDto)
+        public async Task<SaveResultWithValidation<Poi>> UpdateGeometryPropertiesAsync(PoiGeometryUpdatePropertiesDto poiGeometryUpdatePropertiesDto)
         {
             HttpResponseMessage response = await (await httpService.GetServerAuthorizedHttpClientAsync()).PutAsJsonAsync("/api/Poi/UpdateGeometryProperties", poiGeometryUpdatePropertiesDto);
             await httpService.CheckResponse(response);
-            return JsonConvert.DeserializeObject<SaveResultWithValidation<Shared.Models.Poi>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
+            return JsonConvert.DeserializeObject<SaveResultWithValidation<Poi>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
         }
 
         public async Task<DeleteResultWithValidation> PoiDeleteGeometryAsync(int id)
@@ -383,11 +383,11 @@ namespace TalriNo.SharedUI.Services
             return JsonConvert.DeserializeObject<PhotoDeleteResult>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
         }
 
-        public async Task<SaveResultWithValidation<Shared.Models.Trip>> PhotoGalleryUpdateAsync(PhotoGalleryUpdateDto photoGalleryUpdateDto)
+        public async Task<SaveResultWithValidation<Trip>> PhotoGalleryUpdateAsync(PhotoGalleryUpdateDto photoGalleryUpdateDto)
         {
             HttpResponseMessage response = await (await httpService.GetServerAuthorizedHttpClientAsync()).PutAsJsonAsync("/api/Photo/UpdatePhotoGallery", photoGalleryUpdateDto);
             await httpService.CheckResponse(response);
-            return JsonConvert.DeserializeObject<SaveResultWithValidation<Shared.Models.Trip>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
+            return JsonConvert.DeserializeObject<SaveResultWithValidation<Trip>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
         }
 
         // Document
@@ -430,11 +430,11 @@ namespace TalriNo.SharedUI.Services
             return JsonConvert.DeserializeObject<DocumentDeleteResult>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
         }
 
-        public async Task<SaveResultWithValidation<Shared.Models.Document>> DocumentUpdateAsync(DocumentUpdateDto documentUpdate)
+        public async Task<SaveResultWithValidation<Document>> DocumentUpdateAsync(DocumentUpdateDto documentUpdate)
         {
             HttpResponseMessage response = await (await httpService.GetServerAuthorizedHttpClientAsync()).PutAsJsonAsync("/api/Document/Update", documentUpdate);
             await httpService.CheckResponse(response);
-            return JsonConvert.DeserializeObject<SaveResultWithValidation<Shared.Models.Document>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
+            return JsonConvert.DeserializeObject<SaveResultWithValidation<Document>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
         }
 
         // UserSetting
@@ -444,7 +444,7 @@ namespace TalriNo.SharedUI.Services
             await httpService.CheckResponse(response);
             return await response.Content.ReadFromJsonAsync<UserSetting>() ?? throw new HttpResponseException("Result is null");
         }
-        public async Task<SaveResultWithValidation<Shared.Models.UserSetting>> UserSettingUpdateAsync(UserSettingUpdateDto userSettingUpdateDto)
+        public async Task<SaveResultWithValidation<UserSetting>> UserSettingUpdateAsync(UserSettingUpdateDto userSettingUpdateDto)
         {
             HttpResponseMessage response = await (await httpService.GetServerAuthorizedHttpClientAsync()).PutAsJsonAsync("/api/UserSetting/Update", userSettingUpdateDto);
             await httpService.CheckResponse(response);
@@ -453,9 +453,9 @@ namespace TalriNo.SharedUI.Services
             var raw = await response.Content.ReadAsStringAsync();
             try
             {
-                return  Newtonsoft.Json.JsonConvert.DeserializeObject<SaveResultWithValidation<Shared.Models.UserSetting>>(raw) ?? throw new HttpResponseException("Result is null");
+                return  JsonConvert.DeserializeObject<SaveResultWithValidation<UserSetting>>(raw) ?? throw new HttpResponseException("Result is null");
             }
-            catch (Newtonsoft.Json.JsonReaderException ex)
+            catch (JsonReaderException ex)
             {
                 // Only JsonReaderException is wrapped; a null result throws its own
                 // HttpResponseException from inside the try, and other Newtonsoft errors such as
@@ -466,11 +466,11 @@ namespace TalriNo.SharedUI.Services
 
 
         // CheckList
-        public async Task<SaveResultWithValidation<Shared.Models.CheckList>> CheckListInsertAsync(CheckListInsertDto checkListInsertDto)
+        public async Task<SaveResultWithValidation<CheckList>> CheckListInsertAsync(CheckListInsertDto checkListInsertDto)
         {
             HttpResponseMessage response = await (await httpService.GetServerAuthorizedHttpClientAsync()).PostAsJsonAsync("/api/CheckList/Insert", checkListInsertDto);
             await httpService.CheckResponse(response);
-            return JsonConvert.DeserializeObject<SaveResultWithValidation<Shared.Models.CheckList>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
+            return JsonConvert.DeserializeObject<SaveResultWithValidation<CheckList>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
         }
 
         public async Task<DataViewResult<CheckListRow>> GetCheckLists(DataViewRequestFilter<CheckListFilter> dataViewRequest)
@@ -484,18 +484,18 @@ namespace TalriNo.SharedUI.Services
             return null;
         }
 
-        public async Task<Shared.Models.CheckList> GetCheckList(int id)
+        public async Task<CheckList> GetCheckList(int id)
         {
             HttpResponseMessage response = await (await httpService.GetServerAuthorizedHttpClientAsync()).GetAsync($"/api/CheckList/Get/{id}");
             await httpService.CheckResponse(response);
             // ReadFromJsonAsync uses System.Text.Json with web defaults here, not Newtonsoft, so
             // the Newtonsoft attributes on the model do not apply to this load.
-            Shared.Models.CheckList checklist = await response.Content.ReadFromJsonAsync<Shared.Models.CheckList>() ?? throw new HttpResponseException("Result is null");
+            CheckList checklist = await response.Content.ReadFromJsonAsync<CheckList>() ?? throw new HttpResponseException("Result is null");
             UpdateCheckListRelations(checklist);
             return checklist;
         }
 
-        public Shared.Models.CheckList GetCheckListFromJson(string json)
+        public CheckList GetCheckListFromJson(string json)
         {
             var options = new JsonSerializerOptions
             {
@@ -503,7 +503,7 @@ namespace TalriNo.SharedUI.Services
                 AllowTrailingCommas = true
             };
 
-            var checklist = System.Text.Json.JsonSerializer.Deserialize<Shared.Models.CheckList>(json, options);
+            var checklist = System.Text.Json.JsonSerializer.Deserialize<CheckList>(json, options);
             UpdateRelations(checklist);
             return checklist;
         }
@@ -512,7 +512,7 @@ namespace TalriNo.SharedUI.Services
         /// Used by GetCheckList after a network load; GetCheckListFromJson uses the overload named
         /// UpdateRelations, which does the same wiring.
         /// </summary>
-        private void UpdateCheckListRelations(Shared.Models.CheckList checkList)
+        private void UpdateCheckListRelations(CheckList checkList)
         {
             foreach (var group in checkList.CheckListGroups)
             {
@@ -529,18 +529,18 @@ namespace TalriNo.SharedUI.Services
             }
         }
 
-        public async Task<SaveResultWithValidation<Shared.Models.CheckList>> CheckListUpdateAsync(CheckListUpdateDto checkListUpdateDto)
+        public async Task<SaveResultWithValidation<CheckList>> CheckListUpdateAsync(CheckListUpdateDto checkListUpdateDto)
         {
             HttpResponseMessage response = await (await httpService.GetServerAuthorizedHttpClientAsync()).PutAsJsonAsync("/api/CheckList/Update", checkListUpdateDto);
             await httpService.CheckResponse(response);
-            return JsonConvert.DeserializeObject<SaveResultWithValidation<Shared.Models.CheckList>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
+            return JsonConvert.DeserializeObject<SaveResultWithValidation<CheckList>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
         }
 
-        public async Task<SaveResultWithValidation<Shared.Models.CheckList>> CheckListMoveToPositionAsync(CheckListMoveToPositionDto checkListMoveToPositionDto)
+        public async Task<SaveResultWithValidation<CheckList>> CheckListMoveToPositionAsync(CheckListMoveToPositionDto checkListMoveToPositionDto)
         {
             HttpResponseMessage response = await (await httpService.GetServerAuthorizedHttpClientAsync()).PutAsJsonAsync("/api/CheckList/MoveToPosition", checkListMoveToPositionDto);
             await httpService.CheckResponse(response);
-            return JsonConvert.DeserializeObject<SaveResultWithValidation<Shared.Models.CheckList>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
+            return JsonConvert.DeserializeObject<SaveResultWithValidation<CheckList>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
         }
 
         public async Task<DeleteResultWithValidation> CheckListDeleteAsync(int id)
@@ -551,32 +551,32 @@ namespace TalriNo.SharedUI.Services
             return JsonConvert.DeserializeObject<DeleteResultWithValidation>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
         }
 
-        public async Task<SaveResultWithValidation<Shared.Models.CheckList>> CheckListCopyAsync(CheckListCopyDto checkListCopyDto)
+        public async Task<SaveResultWithValidation<CheckList>> CheckListCopyAsync(CheckListCopyDto checkListCopyDto)
         {
             HttpResponseMessage response = await (await httpService.GetServerAuthorizedHttpClientAsync()).PostAsJsonAsync("/api/CheckList/Copy", checkListCopyDto);
             await httpService.CheckResponse(response);
-            return JsonConvert.DeserializeObject<SaveResultWithValidation<Shared.Models.CheckList>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
+            return JsonConvert.DeserializeObject<SaveResultWithValidation<CheckList>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
         }
 
         // CheckListGroup
-        public async Task<SaveResultWithValidation<Shared.Models.CheckListGroup>> CheckListGroupInsertAsync(CheckListGroupInsertDto checkListGroupInsertDto)
+        public async Task<SaveResultWithValidation<CheckListGroup>> CheckListGroupInsertAsync(CheckListGroupInsertDto checkListGroupInsertDto)
         {
             HttpResponseMessage response = await (await httpService.GetServerAuthorizedHttpClientAsync()).PostAsJsonAsync("/api/CheckListGroup/Insert", checkListGroupInsertDto);
             await httpService.CheckResponse(response);
-            return JsonConvert.DeserializeObject<SaveResultWithValidation<Shared.Models.CheckListGroup>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
+            return JsonConvert.DeserializeObject<SaveResultWithValidation<CheckListGroup>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
         }
 
-        public async Task<SaveResultWithValidation<Shared.Models.CheckListGroup>> CheckListGroupUpdateAsync(CheckListGroupUpdateDto checkListGroupUpdateDto)
+        public async Task<SaveResultWithValidation<CheckListGroup>> CheckListGroupUpdateAsync(CheckListGroupUpdateDto checkListGroupUpdateDto)
         {
             HttpResponseMessage response = await (await httpService.GetServerAuthorizedHttpClientAsync()).PutAsJsonAsync("/api/CheckListGroup/Update", checkListGroupUpdateDto);
             await httpService.CheckResponse(response);
-            return JsonConvert.DeserializeObject<SaveResultWithValidation<Shared.Models.CheckListGroup>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
+            return JsonConvert.DeserializeObject<SaveResultWithValidation<CheckListGroup>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
         }
-        public async Task<SaveResultWithValidation<Shared.Models.CheckListGroup>> CheckListGroupMoveToPositionAsync(CheckListGroupMoveToPositionDto checkListGroupMoveToPositionDto)
+        public async Task<SaveResultWithValidation<CheckListGroup>> CheckListGroupMoveToPositionAsync(CheckListGroupMoveToPositionDto checkListGroupMoveToPositionDto)
         {
             HttpResponseMessage response = await (await httpService.GetServerAuthorizedHttpClientAsync()).PutAsJsonAsync("/api/CheckListGroup/MoveToPosition", checkListGroupMoveToPositionDto);
             await httpService.CheckResponse(response);
-            return JsonConvert.DeserializeObject<SaveResultWithValidation<Shared.Models.CheckListGroup>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
+            return JsonConvert.DeserializeObject<SaveResultWithValidation<CheckListGroup>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
         }
 
         public async Task<DeleteResultWithValidation> CheckListGroupDeleteAsync(int id)
@@ -586,38 +586,38 @@ namespace TalriNo.SharedUI.Services
             await httpService.CheckResponse(response);
             return JsonConvert.DeserializeObject<DeleteResultWithValidation>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
         }
-        public async Task<SaveResultWithValidation<Shared.Models.CheckListGroup>> CheckListGroupCopyAsync(CheckListGroupCopyDto checkListGroupCopyDto)
+        public async Task<SaveResultWithValidation<CheckListGroup>> CheckListGroupCopyAsync(CheckListGroupCopyDto checkListGroupCopyDto)
         {
             HttpResponseMessage response = await (await httpService.GetServerAuthorizedHttpClientAsync()).PostAsJsonAsync("/api/CheckListGroup/Copy", checkListGroupCopyDto);
             await httpService.CheckResponse(response);
-            return JsonConvert.DeserializeObject<SaveResultWithValidation<Shared.Models.CheckListGroup>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
+            return JsonConvert.DeserializeObject<SaveResultWithValidation<CheckListGroup>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
         }
 
 
         // CheckListItem
-        public async Task<SaveResultWithValidation<Shared.Models.CheckListItem>> CheckListItemInsertAsync(CheckListItemInsertDto checkListItemInsertDto)
+        public async Task<SaveResultWithValidation<CheckListItem>> CheckListItemInsertAsync(CheckListItemInsertDto checkListItemInsertDto)
         {
             HttpResponseMessage response = await (await httpService.GetServerAuthorizedHttpClientAsync()).PostAsJsonAsync("/api/CheckListItem/Insert", checkListItemInsertDto);
             await httpService.CheckResponse(response);
-            return JsonConvert.DeserializeObject<SaveResultWithValidation<Shared.Models.CheckListItem>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
+            return JsonConvert.DeserializeObject<SaveResultWithValidation<CheckListItem>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
         }
-        public async Task<SaveResultWithValidation<Shared.Models.CheckListItem>> CheckListItemUpdateAsync(CheckListItemUpdateDto checkListItemUpdateDto)
+        public async Task<SaveResultWithValidation<CheckListItem>> CheckListItemUpdateAsync(CheckListItemUpdateDto checkListItemUpdateDto)
         {
             HttpResponseMessage response = await (await httpService.GetServerAuthorizedHttpClientAsync()).PutAsJsonAsync("/api/CheckListItem/Update", checkListItemUpdateDto);
             await httpService.CheckResponse(response);
-            return JsonConvert.DeserializeObject<SaveResultWithValidation<Shared.Models.CheckListItem>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
+            return JsonConvert.DeserializeObject<SaveResultWithValidation<CheckListItem>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
         }
-        public async Task<SaveResultWithValidation<Shared.Models.CheckListItem>> CheckListItemUpdateCompletedAsync(CheckListItemUpdateCompletedDto checkListItemUpdateCompletedDto)
+        public async Task<SaveResultWithValidation<CheckListItem>> CheckListItemUpdateCompletedAsync(CheckListItemUpdateCompletedDto checkListItemUpdateCompletedDto)
         {
             HttpResponseMessage response = await (await httpService.GetServerAuthorizedHttpClientAsync()).PutAsJsonAsync("/api/CheckListItem/UpdateCompleted", checkListItemUpdateCompletedDto);
             await httpService.CheckResponse(response);
-            return JsonConvert.DeserializeObject<SaveResultWithValidation<Shared.Models.CheckListItem>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
+            return JsonConvert.DeserializeObject<SaveResultWithValidation<CheckListItem>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
         }
-        public async Task<SaveResultWithValidation<Shared.Models.CheckListItem>> CheckListItemMoveToPositionAsync(CheckListItemMoveToPositionDto checkListItemMoveToPositionDto)
+        public async Task<SaveResultWithValidation<CheckListItem>> CheckListItemMoveToPositionAsync(CheckListItemMoveToPositionDto checkListItemMoveToPositionDto)
         {
             HttpResponseMessage response = await (await httpService.GetServerAuthorizedHttpClientAsync()).PutAsJsonAsync("/api/CheckListItem/MoveToPosition", checkListItemMoveToPositionDto);
             await httpService.CheckResponse(response);
-            return JsonConvert.DeserializeObject<SaveResultWithValidation<Shared.Models.CheckListItem>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
+            return JsonConvert.DeserializeObject<SaveResultWithValidation<CheckListItem>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
         }
         public async Task<DeleteResultWithValidation> CheckListItemDeleteAsync(int id)
         {
@@ -631,11 +631,11 @@ namespace TalriNo.SharedUI.Services
         /// This goes to the CheckList controller, not CheckListItem, and returns the whole
         /// checklist rather than the items, without rewiring relations.
         /// </summary>
-        public async Task<SaveResultWithValidation<Shared.Models.CheckList>> ImportCheckListItemsAsync(ImportCheckListItemsDto importCheckListItemsDto)
+        public async Task<SaveResultWithValidation<CheckList>> ImportCheckListItemsAsync(ImportCheckListItemsDto importCheckListItemsDto)
         {
             HttpResponseMessage response = await (await httpService.GetServerAuthorizedHttpClientAsync()).PutAsJsonAsync("/api/CheckList/ImportCheckListItems", importCheckListItemsDto);
             await httpService.CheckResponse(response);
-            return JsonConvert.DeserializeObject<SaveResultWithValidation<Shared.Models.CheckList>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
+            return JsonConvert.DeserializeObject<SaveResultWithValidation<CheckList>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
         }
 
         public async Task<DataViewResult<PermissionToObjectRow>> GetPermissionToObjects(DataViewRequestFilter<PermissionToObjectFilter> dataViewRequest)
@@ -676,24 +676,24 @@ namespace TalriNo.SharedUI.Services
             return JsonConvert.DeserializeObject<DeleteResultWithValidation>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
         }
 
-        public async Task<SaveResultWithValidation<Shared.Models.Comment>> CommentUpdateAsync(CommentUpdateDto commentUpdate)
+        public async Task<SaveResultWithValidation<Comment>> CommentUpdateAsync(CommentUpdateDto commentUpdate)
         {
             HttpResponseMessage response = await (await httpService.GetServerAuthorizedHttpClientAsync()).PutAsJsonAsync("/api/Comment/Update", commentUpdate);
             await httpService.CheckResponse(response);
-            return JsonConvert.DeserializeObject<SaveResultWithValidation<Shared.Models.Comment>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
+            return JsonConvert.DeserializeObject<SaveResultWithValidation<Comment>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
         }
 
-        public async Task<SaveResultWithValidation<Shared.Models.Comment>> CommentInsertAsync(CommentInsertDto commentInsert)
+        public async Task<SaveResultWithValidation<Comment>> CommentInsertAsync(CommentInsertDto commentInsert)
         {
             HttpResponseMessage response = await (await httpService.GetServerAuthorizedHttpClientAsync()).PostAsJsonAsync("/api/Comment/Insert", commentInsert);
             await httpService.CheckResponse(response);
-            return JsonConvert.DeserializeObject<SaveResultWithValidation<Shared.Models.Comment>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
+            return JsonConvert.DeserializeObject<SaveResultWithValidation<Comment>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
         }
-        public async Task<SaveResultWithValidation<Shared.Models.Comment>> CommentMoveToPositionAsync(CommentMoveToPositionDto commentMoveToPosition)
+        public async Task<SaveResultWithValidation<Comment>> CommentMoveToPositionAsync(CommentMoveToPositionDto commentMoveToPosition)
         {
             HttpResponseMessage response = await (await httpService.GetServerAuthorizedHttpClientAsync()).PutAsJsonAsync("/api/Comment/MoveToPosition", commentMoveToPosition);
             await httpService.CheckResponse(response);
-            return JsonConvert.DeserializeObject<SaveResultWithValidation<Shared.Models.Comment>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
+            return JsonConvert.DeserializeObject<SaveResultWithValidation<Comment>>(await response.Content.ReadAsStringAsync()) ?? throw new HttpResponseException("Result is null");
         }
 
 

@@ -167,7 +167,7 @@ namespace TalriNo.SharedUI.Services
                 return false;
             }
 
-            SaveResultWithValidation<TalriNo.Shared.Models.CheckList> saveResult = await TalriNoService.CheckListUpdateAsync(checkListUpdateDto);
+            SaveResultWithValidation<CheckList> saveResult = await TalriNoService.CheckListUpdateAsync(checkListUpdateDto);
 
             // A non-null Object means success; otherwise the server's validation results are shown
             // as notifications.
@@ -241,7 +241,7 @@ namespace TalriNo.SharedUI.Services
                 return false;
             }
 
-            SaveResultWithValidation<TalriNo.Shared.Models.CheckList> saveResult = await talriNoService.CheckListCopyAsync(checkListCopyDto);
+            SaveResultWithValidation<CheckList> saveResult = await talriNoService.CheckListCopyAsync(checkListCopyDto);
 
             if (saveResult.Object != null)
             {
@@ -264,7 +264,7 @@ namespace TalriNo.SharedUI.Services
             {
                 checkListGroupInsertDto.CheckListId = _checkList.Id;
 
-                SaveResultWithValidation<TalriNo.Shared.Models.CheckListGroup> saveResult = await TalriNoService.CheckListGroupInsertAsync(checkListGroupInsertDto);
+                SaveResultWithValidation<CheckListGroup> saveResult = await TalriNoService.CheckListGroupInsertAsync(checkListGroupInsertDto);
                 if (saveResult.Object != null)
                 {
                     await ReloadCheckList(null);
@@ -283,7 +283,7 @@ namespace TalriNo.SharedUI.Services
                 return false;
             }
 
-            SaveResultWithValidation<TalriNo.Shared.Models.CheckListGroup> saveResult = await TalriNoService.CheckListGroupUpdateAsync(checkListGroupUpdateDto);
+            SaveResultWithValidation<CheckListGroup> saveResult = await TalriNoService.CheckListGroupUpdateAsync(checkListGroupUpdateDto);
 
             if (saveResult.Object != null)
             {
@@ -347,7 +347,7 @@ namespace TalriNo.SharedUI.Services
                 checkListGroupMoveToPositionDto.CheckListGroupId = checkListGroup.CheckListId;
                 checkListGroupMoveToPositionDto.Order = newIndex;
 
-                SaveResultWithValidation<TalriNo.Shared.Models.CheckListGroup> saveResult = await TalriNoService.CheckListGroupMoveToPositionAsync(checkListGroupMoveToPositionDto);
+                SaveResultWithValidation<CheckListGroup> saveResult = await TalriNoService.CheckListGroupMoveToPositionAsync(checkListGroupMoveToPositionDto);
                 if (saveResult.Object != null)
                 {
                     await ReloadCheckList(null);
@@ -411,7 +411,7 @@ namespace TalriNo.SharedUI.Services
                 return false;
             }
 
-            SaveResultWithValidation<TalriNo.Shared.Models.CheckListGroup> saveResult = await talriNoService.CheckListGroupCopyAsync(checkListGroupCopyDto);
+            SaveResultWithValidation<CheckListGroup> saveResult = await talriNoService.CheckListGroupCopyAsync(checkListGroupCopyDto);
 
             if (saveResult.Object != null)
             {
@@ -435,7 +435,7 @@ namespace TalriNo.SharedUI.Services
             {
                 checkListItemInsertDto.CheckListId = _checkList.Id;
                 
-                SaveResultWithValidation<TalriNo.Shared.Models.CheckListItem> saveResult = await TalriNoService.CheckListItemInsertAsync(checkListItemInsertDto);
+                SaveResultWithValidation<CheckListItem> saveResult = await TalriNoService.CheckListItemInsertAsync(checkListItemInsertDto);
                 if (saveResult.Object != null)
                 {
                     await ReloadCheckList(null);
@@ -454,7 +454,7 @@ namespace TalriNo.SharedUI.Services
                 return false;
             }
 
-            SaveResultWithValidation<TalriNo.Shared.Models.CheckListItem> saveResult = await TalriNoService.CheckListItemUpdateAsync(checkListItemUpdateDto);
+            SaveResultWithValidation<CheckListItem> saveResult = await TalriNoService.CheckListItemUpdateAsync(checkListItemUpdateDto);
 
             if (saveResult.Object != null)
             {
@@ -479,7 +479,7 @@ namespace TalriNo.SharedUI.Services
                 return false;
             }
 
-            SaveResultWithValidation<TalriNo.Shared.Models.CheckListItem> saveResult = await TalriNoService.CheckListItemUpdateCompletedAsync(checkListItemUpdateCompletedDto);
+            SaveResultWithValidation<CheckListItem> saveResult = await TalriNoService.CheckListItemUpdateCompletedAsync(checkListItemUpdateCompletedDto);
 
             if (saveResult.Object != null)
             {
@@ -549,7 +549,7 @@ namespace TalriNo.SharedUI.Services
                 checkListItemMoveToPositionDto.CheckListId = checkListItem.CheckListId;
                 checkListItemMoveToPositionDto.Order = newIndex;
 
-                SaveResultWithValidation<TalriNo.Shared.Models.CheckListItem> saveResult = await TalriNoService.CheckListItemMoveToPositionAsync(checkListItemMoveToPositionDto);
+                SaveResultWithValidation<CheckListItem> saveResult = await TalriNoService.CheckListItemMoveToPositionAsync(checkListItemMoveToPositionDto);
                 if (saveResult.Object != null)
                 {
                     await ReloadCheckList(null);
@@ -600,7 +600,7 @@ namespace TalriNo.SharedUI.Services
             {
                 importCheckListItemsDto.CheckListId = _checkList.Id;
 
-                SaveResultWithValidation<TalriNo.Shared.Models.CheckList> saveResult = await TalriNoService.ImportCheckListItemsAsync(importCheckListItemsDto);
+                SaveResultWithValidation<CheckList> saveResult = await TalriNoService.ImportCheckListItemsAsync(importCheckListItemsDto);
                 if (saveResult.Object != null)
                 {
                     await ReloadCheckList(null);

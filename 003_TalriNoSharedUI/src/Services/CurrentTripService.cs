@@ -21,12 +21,12 @@ namespace TalriNo.SharedUI.Services
 
         //services
         private iTalriNoService TalriNoService { get; set; }
-        private Shared.Notifications.INotificationService NotificationService { get; set; }
+        private INotificationService NotificationService { get; set; }
         private AuthenticationStateProvider AuthenticationStateProvider { get; set; }
 
         public CurrentTripService(
             iTalriNoService talriNoService,
-            Shared.Notifications.INotificationService notificationService,
+            INotificationService notificationService,
             AuthenticationStateProvider authenticationStateProvider
         )
         {
