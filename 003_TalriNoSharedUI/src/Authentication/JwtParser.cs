@@ -24,7 +24,7 @@ namespace TalriNo.SharedUI.Authentication
 
         private static void ExtractRolesFromJWT(List<Claim> claims, Dictionary<string, object>? keyValuePairs)
         {
-            keyValuePairs.TryGetValue("http://schemas.microsoft.com/ws/2008/06/identity/claims/role", out object? roles);
+            keyValuePairs.TryGetValue(ClaimTypes.Role, out object? roles);
             if (roles != null)
             {
 
