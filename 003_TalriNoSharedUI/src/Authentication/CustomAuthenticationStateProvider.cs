@@ -36,7 +36,7 @@ namespace TalriNo.SharedUI.Authentication
 
                 // The header is set here as well, so after a page reload requests carry the stored
                 // token before any login call.
-                httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("bearer", jwt.ToString());
+                httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("bearer", jwt);
 
                 return new AuthenticationState(new ClaimsPrincipal(
                     new ClaimsIdentity(JwtParser.ParseClaimsFromJwt(jwt), "jwtAuthType")));
