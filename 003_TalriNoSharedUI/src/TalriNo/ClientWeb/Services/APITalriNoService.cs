@@ -33,7 +33,7 @@ namespace TalriNo.ClientWeb.Services
     {
         #region Initialization
 
-        private iHttpService sr;
+        private iHttpService httpService;
 
         /// <summary>
         /// Only the HTTP service is kept. Authorization comes from the client that the HTTP service
@@ -41,7 +41,7 @@ namespace TalriNo.ClientWeb.Services
         /// </summary>
         public APITalriNoService(iHttpService httpService, IAuthenticationService authenticationService)
         {
-            this.sr = httpService;
+            this.httpService = httpService;
         }
 
 
@@ -58,11 +58,11 @@ namespace TalriNo.ClientWeb.Services
         /// </summary>
         public async Task<SaveResultWithValidation<Trip>> TripInsertAsync(TripInsert tripInsert)
         {
-            var httpClient = await sr.GetServerAuthorizedHttpClientAsync();
+            var httpClient = await httpService.GetServerAuthorizedHttpClientAsync();
             var response = await httpClient.PostAsJsonAsync<TripInsert>("/api/Trip/Insert", tripInsert);
             // CheckResponse is awaited before the body is read, so the body is read only after the
             // status has been handled there.
-            await sr.CheckResponse(response);
+            await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
             // Save results are read with Newtonsoft.Json, while plain GET results elsewhere use
             // System.Text.Json. A type shared by both paths must deserialize correctly under
@@ -89,9 +89,9 @@ namespace TalriNo.ClientWeb.Services
         /// </summary>
         public async Task<SaveResultWithValidation<Trip>> TripUpdateAsync(TripUpdate tripUpdate)
         {
-            var httpClient = await sr.GetServerAuthorizedHttpClientAsync();
+            var httpClient = await httpService.GetServerAuthorizedHttpClientAsync();
             var response = await httpClient.PutAsJsonAsync<TripUpdate>("/api/Trip/Update", tripUpdate);
-            await sr.CheckResponse(response);
+            await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
             var result = JsonConvert.DeserializeObject<SaveResultWithValidation<Trip>>(content) ?? throw new HttpResponseException("Result is null");
             return result;
@@ -105,9 +105,9 @@ namespace TalriNo.ClientWeb.Services
         /// </summary>
         public async Task<Trip> GetTrip(string guid)
         {
-            var httpClient = await sr.GetServerAuthorizedHttpClientAsync();
+            var httpClient = await httpService.GetServerAuthorizedHttpClientAsync();
             var response = await httpClient.GetAsync($"/api/Trip/{guid}");
-            await sr.CheckResponse(response);
+            await httpService.CheckResponse(response);
             var trip = await response.Content.ReadFromJsonAsync<Trip>() ?? throw new HttpResponseException("Result is null");
             // Relations must be restored after deserialization and before the trip is returned,
             // because code that walks from a poi up to its Day or Trip depends on those links.
@@ -149,9 +149,9 @@ namespace TalriNo.ClientWeb.Services
         /// </summary>
         public async Task<string> GetTripJson(string guid)
         {
-            var httpClient = await sr.GetServerAuthorizedHttpClientAsync();
+            var httpClient = await httpService.GetServerAuthorizedHttpClientAsync();
             var response = await httpClient.GetAsync($"/api/Trip/{guid}");
-            await sr.CheckResponse(response);
+            await httpService.CheckResponse(response);
             // ReadAsStringAsync returns an empty string rather than null for an empty body.
             var tripJson = await response.Content.ReadAsStringAsync() ?? throw new HttpResponseException("Result is null"); ;
             return tripJson;
@@ -186,12 +186,12 @@ namespace TalriNo.ClientWeb.Services
         /// </summary>
         public async Task<DeleteResultWithValidation> TripDeleteAsync(int id)
         {
-            var httpClient = await sr.GetServerAuthorizedHttpClientAsync();
+            var httpClient = await httpService.GetServerAuthorizedHttpClientAsync();
             // Read at call time, so a culture change in the UI affects the next delete without any
             // reconfiguration.
             string currentCulture = System.Threading.Thread.CurrentThread.CurrentCulture.Name;
             var response = await httpClient.DeleteAsync($"/api/Trip/{id}/{currentCulture}");
-            await sr.CheckResponse(response);
+            await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
             var result = JsonConvert.DeserializeObject<DeleteResultWithValidation>(content) ?? throw new HttpResponseException("Result is null");
             return result;
@@ -208,9 +208,9 @@ namespace TalriNo.ClientWeb.Services
             // two returns below.
             DataViewResult<TripRow> result = new();
             var url = $"/api/Trip/List";
-            var httpClient = await sr.GetServerAuthorizedHttpClientAsync();
+            var httpClient = await httpService.GetServerAuthorizedHttpClientAsync();
             var response = await httpClient.PostAsJsonAsync<DataViewRequestFilter<TripFilter>>(url, dataViewRequest);
-            await sr.CheckResponse(response);
+            await httpService.CheckResponse(response);
             if (response.IsSuccessStatusCode)
             {
                 return  JsonConvert.DeserializeObject<DataViewResult<TripRow>>(await response.Content.ReadAsStringAsync());
@@ -230,9 +230,9 @@ namespace TalriNo.ClientWeb.Services
         /// </summary>
         public async Task<SaveResultWithValidation<Day>> DayInsertAsync(DayInsert dayInsert, Trip trip)
         {
-            var httpClient = await sr.GetServerAuthorizedHttpClientAsync();
+            var httpClient = await httpService.GetServerAuthorizedHttpClientAsync();
             var response = await httpClient.PostAsJsonAsync<DayInsert>("/api/Day/Insert", dayInsert);
-            await sr.CheckResponse(response);
+            await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
             var result = JsonConvert.DeserializeObject<SaveResultWithValidation<Day>>(content) ?? throw new HttpResponseException("Result is null");
             if (result.Object != null) 
@@ -254,9 +254,9 @@ namespace TalriNo.ClientWeb.Services
         /// </summary>
         public async Task<SaveResultWithValidation<Day>> DayUpdateAsync(DayUpdate dayUpdate)
         {
-            var httpClient = await sr.GetServerAuthorizedHttpClientAsync();
+            var httpClient = await httpService.GetServerAuthorizedHttpClientAsync();
             var response = await httpClient.PutAsJsonAsync<DayUpdate>("/api/Day/Update", dayUpdate);
-            await sr.CheckResponse(response);
+            await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
             var result = JsonConvert.DeserializeObject<SaveResultWithValidation<Day>>(content) ?? throw new HttpResponseException("Result is null");
             return result;
@@ -270,9 +270,9 @@ namespace TalriNo.ClientWeb.Services
         /// </summary>
         public async Task<SaveResultWithValidation<Day>> DayMoveToPositionAsync(DayMoveToPosition dayMoveToPosition)
         {
-            var httpClient = await sr.GetServerAuthorizedHttpClientAsync();
+            var httpClient = await httpService.GetServerAuthorizedHttpClientAsync();
             var response = await httpClient.PutAsJsonAsync<DayMoveToPosition>("/api/Day/MoveToPosition", dayMoveToPosition);
-            await sr.CheckResponse(response);
+            await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
             var result = JsonConvert.DeserializeObject<SaveResultWithValidation<Day>>(content) ?? throw new HttpResponseException("Result is null");
             return result;
@@ -284,10 +284,10 @@ namespace TalriNo.ClientWeb.Services
         /// </summary>
         public async Task<DeleteResultWithValidation> DayDeleteAsync(int id)
         {
-            var httpClient = await sr.GetServerAuthorizedHttpClientAsync();
+            var httpClient = await httpService.GetServerAuthorizedHttpClientAsync();
             string currentCulture = System.Threading.Thread.CurrentThread.CurrentCulture.Name;
             var response = await httpClient.DeleteAsync($"/api/Day/{id}/{currentCulture}");
-            await sr.CheckResponse(response);
+            await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
             var result = JsonConvert.DeserializeObject<DeleteResultWithValidation>(content) ?? throw new HttpResponseException("Result is null");
             return result;
@@ -306,9 +306,9 @@ namespace TalriNo.ClientWeb.Services
         public async Task<SaveResultWithValidation<Poi>> PoiInsertToDayAsync(PoiInsert poiInsert, Trip trip, Day day)
         {
 
-            var httpClient = await sr.GetServerAuthorizedHttpClientAsync();
+            var httpClient = await httpService.GetServerAuthorizedHttpClientAsync();
             var response = await httpClient.PostAsJsonAsync<PoiInsert>("/api/Poi/InsertToDay", poiInsert);
-            await sr.CheckResponse(response);
+            await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
             var result = JsonConvert.DeserializeObject<SaveResultWithValidation<Poi>>(content) ?? throw new HttpResponseException("Result is null");
             if (result.Object != null) 
@@ -325,9 +325,9 @@ namespace TalriNo.ClientWeb.Services
         public async Task<SaveResultWithValidation<Poi>> PoiInsertToTripAsync(PoiInsert poiInsert, Trip trip)
         {
 
-            var httpClient = await sr.GetServerAuthorizedHttpClientAsync();
+            var httpClient = await httpService.GetServerAuthorizedHttpClientAsync();
             var response = await httpClient.PostAsJsonAsync<PoiInsert>("/api/Poi/InsertToTrip", poiInsert);
-            await sr.CheckResponse(response);
+            await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
             var result = JsonConvert.DeserializeObject<SaveResultWithValidation<Poi>>(content) ?? throw new HttpResponseException("Result is null");
             if (result.Object != null)
@@ -344,9 +344,9 @@ namespace TalriNo.ClientWeb.Services
         /// </summary>
         public async Task<SaveResultWithValidation<Poi>> PoiUpdateAsync(PoiUpdate poiUpdate)
         {
-            var httpClient = await sr.GetServerAuthorizedHttpClientAsync();
+            var httpClient = await httpService.GetServerAuthorizedHttpClientAsync();
             var response = await httpClient.PutAsJsonAsync<PoiUpdate>("/api/Poi/Update", poiUpdate);
-            await sr.CheckResponse(response);
+            await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
             var result = JsonConvert.DeserializeObject<SaveResultWithValidation<Poi>>(content) ?? throw new HttpResponseException("Result is null");
 
@@ -360,9 +360,9 @@ namespace TalriNo.ClientWeb.Services
         /// </summary>
         public async Task<SaveResultWithValidation<Poi>> PoiCopyAsync(PoiCopyDto poiCopyDto)
         {
-            var httpClient = await sr.GetServerAuthorizedHttpClientAsync();
+            var httpClient = await httpService.GetServerAuthorizedHttpClientAsync();
             var response = await httpClient.PostAsJsonAsync<PoiCopyDto>("/api/Poi/Copy", poiCopyDto);
-            await sr.CheckResponse(response);
+            await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
             var result = JsonConvert.DeserializeObject<SaveResultWithValidation<Poi>>(content) ?? throw new HttpResponseException("Result is null");
 
@@ -375,9 +375,9 @@ namespace TalriNo.ClientWeb.Services
         /// </summary>
         public async Task<SaveResultWithValidation<Poi>> PoiSetRoutingAsync(PoiRouting poiRouting)
         {
-            var httpClient = await sr.GetServerAuthorizedHttpClientAsync();
+            var httpClient = await httpService.GetServerAuthorizedHttpClientAsync();
             var response = await httpClient.PutAsJsonAsync<PoiRouting>("/api/Poi/SetRouting", poiRouting);
-            await sr.CheckResponse(response);
+            await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
             var result = JsonConvert.DeserializeObject<SaveResultWithValidation<Poi>>(content) ?? throw new HttpResponseException("Result is null");
             return result;
@@ -389,9 +389,9 @@ namespace TalriNo.ClientWeb.Services
         /// </summary>
         public async Task<SaveResultWithValidation<Poi>> PoiUpdateRouteOwnAsync(PoiUpdateRoute poiUpdateRoute)
         {
-            var httpClient = await sr.GetServerAuthorizedHttpClientAsync();
+            var httpClient = await httpService.GetServerAuthorizedHttpClientAsync();
             var response = await httpClient.PutAsJsonAsync<PoiUpdateRoute>("/api/Poi/UpdateRouteOwn", poiUpdateRoute);
-            await sr.CheckResponse(response);
+            await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
             var result = JsonConvert.DeserializeObject<SaveResultWithValidation<Poi>>(content) ?? throw new HttpResponseException("Result is null");
             return result;
@@ -404,9 +404,9 @@ namespace TalriNo.ClientWeb.Services
         /// </summary>
         public async Task<SaveResultWithValidation<Poi>> PoiMoveToPositionInDayAsync(PoiMoveToPositionInDay poiMoveToPosition)
         {
-            var httpClient = await sr.GetServerAuthorizedHttpClientAsync();
+            var httpClient = await httpService.GetServerAuthorizedHttpClientAsync();
             var response = await httpClient.PutAsJsonAsync<PoiMoveToPositionInDay>("/api/Poi/MoveToPositionInDay", poiMoveToPosition);
-            await sr.CheckResponse(response);
+            await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
             var result = JsonConvert.DeserializeObject<SaveResultWithValidation<Poi>>(content) ?? throw new HttpResponseException("Result is null");
             return result;
@@ -419,9 +419,9 @@ namespace TalriNo.ClientWeb.Services
         /// </summary>
         public async Task<SaveResultWithValidation<Poi>> PoiMoveToDayAsync(PoiMoveToDay poiMoveToDay)
         {
-            var httpClient = await sr.GetServerAuthorizedHttpClientAsync();
+            var httpClient = await httpService.GetServerAuthorizedHttpClientAsync();
             var response = await httpClient.PutAsJsonAsync<PoiMoveToDay>("/api/Poi/MoveToDay", poiMoveToDay);
-            await sr.CheckResponse(response);
+            await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
             var result = JsonConvert.DeserializeObject<SaveResultWithValidation<Poi>>(content) ?? throw new HttpResponseException("Result is null");
 
@@ -432,10 +432,10 @@ namespace TalriNo.ClientWeb.Services
         #region PoiDeleteAsync
         public async Task<DeleteResultWithValidation> PoiDeleteAsync(int id)
         {
-            var httpClient = await sr.GetServerAuthorizedHttpClientAsync();
+            var httpClient = await httpService.GetServerAuthorizedHttpClientAsync();
             string currentCulture = System.Threading.Thread.CurrentThread.CurrentCulture.Name;
             var response = await httpClient.DeleteAsync($"/api/Poi/{id}/{currentCulture}");
-            await sr.CheckResponse(response);
+            await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
             var result = JsonConvert.DeserializeObject<DeleteResultWithValidation>(content) ?? throw new HttpResponseException("Result is null");
             return result;
@@ -452,7 +452,7 @@ namespace TalriNo.ClientWeb.Services
         /// </summary>
         public async Task<Stream> GetGeometry_Document(int poiId, int tripId)
         {
-            var httpClient = await sr.GetServerAuthorizedHttpClientAsync();
+            var httpClient = await httpService.GetServerAuthorizedHttpClientAsync();
             var code = TextHelper.GetDeterministicHashCode(tripId.ToString() + poiId.ToString());
             // GetStreamAsync throws HttpRequestException on a non-success status, and this path
             // does not go through CheckResponse. The caller owns the returned stream and must
@@ -468,9 +468,9 @@ namespace TalriNo.ClientWeb.Services
         /// </summary>
         public async Task<Geometry_Document> GetGeometry_DocumentInfo(int poiId)
         {
-            var httpClient = await sr.GetServerAuthorizedHttpClientAsync();
+            var httpClient = await httpService.GetServerAuthorizedHttpClientAsync();
             var response = await httpClient.GetAsync($"/api/Poi/GeometryInfo?poiId={poiId}");
-            await sr.CheckResponse(response);
+            await httpService.CheckResponse(response);
             var result = await response.Content.ReadFromJsonAsync<Geometry_Document>() ?? throw new HttpResponseException("Result is null");
             return result;
         }
@@ -481,9 +481,9 @@ namespace TalriNo.ClientWeb.Services
         /// </summary>
         public async Task<SaveResultWithValidationEmpty> UpdateGeometryAsync(PoiGeometryUpdateDto poiGeometryUpdateDto)
         {
-            var httpClient = await sr.GetServerAuthorizedHttpClientAsync();
+            var httpClient = await httpService.GetServerAuthorizedHttpClientAsync();
             var response = await httpClient.PutAsJsonAsync<PoiGeometryUpdateDto>($"/api/Poi/UpdateGeometry", poiGeometryUpdateDto);
-            await sr.CheckResponse(response);
+            await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
             var result = JsonConvert.DeserializeObject<SaveResultWithValidationEmpty>(content) ?? throw new HttpResponseException("Result is null");
 
@@ -497,9 +497,9 @@ namespace TalriNo.ClientWeb.Services
         public async Task<DeleteResultWithValidation> PoiDeleteGeometryAsync(int id)
         {
 
-            var httpClient = await sr.GetServerAuthorizedHttpClientAsync();
+            var httpClient = await httpService.GetServerAuthorizedHttpClientAsync();
             var response = await httpClient.DeleteAsync($"/api/Poi/Geometry/{id}");
-            await sr.CheckResponse(response);
+            await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
             var result = JsonConvert.DeserializeObject<DeleteResultWithValidation>(content) ?? throw new HttpResponseException("Result is null");
             return result;
@@ -519,9 +519,9 @@ namespace TalriNo.ClientWeb.Services
         /// </summary>
         public async Task RefreshConnectionBeforeUploadingPhotos()
         {
-            var httpClient = await sr.GetServerAuthorizedHttpClientAsync();
+            var httpClient = await httpService.GetServerAuthorizedHttpClientAsync();
             var response = await httpClient.GetAsync($"/api/Photo/RefreshConnection");
-            await sr.CheckResponse(response);
+            await httpService.CheckResponse(response);
         }
         #endregion
 
@@ -531,9 +531,9 @@ namespace TalriNo.ClientWeb.Services
         /// </summary>
         public async Task<PhotoInsertResult> PhotoInsertAsync(PhotoInsert photoInsert)
         {
-            var httpClient = await sr.GetServerAuthorizedHttpClientAsync();
+            var httpClient = await httpService.GetServerAuthorizedHttpClientAsync();
             var response = await httpClient.PostAsJsonAsync<PhotoInsert>("/api/Photo/Insert", photoInsert);
-            await sr.CheckResponse(response);
+            await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
             var result = JsonConvert.DeserializeObject<PhotoInsertResult>(content) ?? throw new HttpResponseException("Result is null");
             return result;
@@ -547,7 +547,7 @@ namespace TalriNo.ClientWeb.Services
         /// </summary>
         public async Task<Stream> PhotoAsync(string fileGuid, int tripId, int? maxwidth, int? maxheight)
         {
-            var httpClient = await sr.GetServerAuthorizedHttpClientAsync();
+            var httpClient = await httpService.GetServerAuthorizedHttpClientAsync();
 
             // GetStreamAsync throws on a non-success status, and CheckResponse is not called. The
             // caller must dispose the stream.
@@ -564,9 +564,9 @@ namespace TalriNo.ClientWeb.Services
         public async Task<PhotoDeleteResult> PhotoDeleteAsync(PhotoDelete photoDelete)
         {
 
-            var httpClient = await sr.GetServerAuthorizedHttpClientAsync();
+            var httpClient = await httpService.GetServerAuthorizedHttpClientAsync();
             var response = await httpClient.PostAsJsonAsync<PhotoDelete>("/api/Photo/Delete", photoDelete);
-            await sr.CheckResponse(response);
+            await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
             var result = JsonConvert.DeserializeObject<PhotoDeleteResult>(content) ?? throw new HttpResponseException("Result is null");
 
@@ -580,9 +580,9 @@ namespace TalriNo.ClientWeb.Services
         /// </summary>
         public async Task<SaveResultWithValidation<Trip>> PhotoGalleryUpdateAsync(PhotoGalleryUpdateDto photoGalleryUpdateDto)
         {
-            var httpClient = await sr.GetServerAuthorizedHttpClientAsync();
+            var httpClient = await httpService.GetServerAuthorizedHttpClientAsync();
             var response = await httpClient.PutAsJsonAsync<PhotoGalleryUpdateDto>("/api/Photo/UpdatePhotoGallery", photoGalleryUpdateDto);
-            await sr.CheckResponse(response);
+            await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
             var result = JsonConvert.DeserializeObject<SaveResultWithValidation<Trip>>(content) ?? throw new HttpResponseException("Result is null");
 
@@ -600,9 +600,9 @@ namespace TalriNo.ClientWeb.Services
         /// </summary>
         public async Task<DocumentInsertResult> DocumentInsertAsync(DocumentInsert documentInsert)
         {
-            var httpClient = await sr.GetServerAuthorizedHttpClientAsync();
+            var httpClient = await httpService.GetServerAuthorizedHttpClientAsync();
             var response = await httpClient.PostAsJsonAsync<DocumentInsert>("/api/Document/Insert", documentInsert);
-            await sr.CheckResponse(response);
+            await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
             var result = JsonConvert.DeserializeObject<DocumentInsertResult>(content) ?? throw new HttpResponseException("Result is null");
 
@@ -617,7 +617,7 @@ namespace TalriNo.ClientWeb.Services
         /// </summary>
         public async Task<Stream> DocumentAsync(string fileGuid, int tripId)
         {
-            var httpClient = await sr.GetServerAuthorizedHttpClientAsync();
+            var httpClient = await httpService.GetServerAuthorizedHttpClientAsync();
             var code = TextHelper.GetDeterministicHashCode(tripId.ToString() + fileGuid);
             var Response = await httpClient.GetStreamAsync($"/api/Document/Doc?fileGuid={fileGuid}&tripId={tripId}&code={code}");
 
@@ -631,7 +631,7 @@ namespace TalriNo.ClientWeb.Services
         /// </summary>
         public async Task<byte[]> DocumentByteAsync(string fileGuid, int tripId)
         {
-            var httpClient = await sr.GetServerAuthorizedHttpClientAsync();
+            var httpClient = await httpService.GetServerAuthorizedHttpClientAsync();
             var code = TextHelper.GetDeterministicHashCode(tripId.ToString() + fileGuid);
             var response = await httpClient.GetAsync($"/api/Document/Doc?fileGuid={fileGuid}&tripId={tripId}&code={code}");
             response.EnsureSuccessStatusCode();
@@ -645,9 +645,9 @@ namespace TalriNo.ClientWeb.Services
         /// </summary>
         public async Task<DocumentDeleteResult> DocumentDeleteAsync(DocumentDelete documentDelete)
         {
-            var httpClient = await sr.GetServerAuthorizedHttpClientAsync();
+            var httpClient = await httpService.GetServerAuthorizedHttpClientAsync();
             var response = await httpClient.PostAsJsonAsync<DocumentDelete>("/api/Document/Delete", documentDelete);
-            await sr.CheckResponse(response);
+            await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
             var result = JsonConvert.DeserializeObject<DocumentDeleteResult>(content) ?? throw new HttpResponseException("Result is null");
             return result;
@@ -659,9 +659,9 @@ namespace TalriNo.ClientWeb.Services
         /// </summary>
         public async Task<SaveResultWithValidation<Document>> DocumentUpdateAsync(DocumentUpdateDto documentUpdate)
         {
-            var httpClient = await sr.GetServerAuthorizedHttpClientAsync();
+            var httpClient = await httpService.GetServerAuthorizedHttpClientAsync();
             var response = await httpClient.PutAsJsonAsync<DocumentUpdateDto>("/api/Document/Update", documentUpdate);
-            await sr.CheckResponse(response);
+            await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
             var result = JsonConvert.DeserializeObject<SaveResultWithValidation<Document>>(content) ?? throw new HttpResponseException("Result is null");
 
@@ -680,9 +680,9 @@ namespace TalriNo.ClientWeb.Services
         /// </summary>
         public async Task<UserSetting> UserSettingGetAsync()
         {
-            var httpClient = await sr.GetServerAuthorizedHttpClientAsync();
+            var httpClient = await httpService.GetServerAuthorizedHttpClientAsync();
             var response = await httpClient.GetAsync("/api/UserSetting/Get");
-            await sr.CheckResponse(response);
+            await httpService.CheckResponse(response);
             var result = await response.Content.ReadFromJsonAsync<UserSetting>() ?? throw new HttpResponseException("Result is null");
             return result;
         }
@@ -693,9 +693,9 @@ namespace TalriNo.ClientWeb.Services
         /// </summary>
         public async Task<SaveResultWithValidation<UserSetting>> UserSettingUpdateAsync(UserSettingUpdateDto userSettingUpdateDto)
         {
-            var httpClient = await sr.GetServerAuthorizedHttpClientAsync();
+            var httpClient = await httpService.GetServerAuthorizedHttpClientAsync();
             var response = await httpClient.PutAsJsonAsync<UserSettingUpdateDto>("/api/UserSetting/Update", userSettingUpdateDto);
-            await sr.CheckResponse(response);
+            await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
             var result = JsonConvert.DeserializeObject<SaveResultWithValidation<UserSetting>>(content) ?? throw new HttpResponseException("Result is null");
 
@@ -713,9 +713,9 @@ namespace TalriNo.ClientWeb.Services
         /// </summary>
         public async Task<SaveResultWithValidation<CheckList>> CheckListInsertAsync(CheckListInsertDto checkListInsertDto)
         {
-            var httpClient = await sr.GetServerAuthorizedHttpClientAsync();
+            var httpClient = await httpService.GetServerAuthorizedHttpClientAsync();
             var response = await httpClient.PostAsJsonAsync<CheckListInsertDto>("/api/CheckList/Insert", checkListInsertDto);
-            await sr.CheckResponse(response);
+            await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
             var result = JsonConvert.DeserializeObject<SaveResultWithValidation<CheckList>>(content) ?? throw new HttpResponseException("Result is null");
             return result;
@@ -731,9 +731,9 @@ namespace TalriNo.ClientWeb.Services
             // two returns below.
             DataViewResult<CheckListRow> result = new();
             var url = $"/api/CheckList/List";
-            var httpClient = await sr.GetServerAuthorizedHttpClientAsync();
+            var httpClient = await httpService.GetServerAuthorizedHttpClientAsync();
             var response = await httpClient.PostAsJsonAsync<DataViewRequestFilter<CheckListFilter>>(url, dataViewRequest);
-            await sr.CheckResponse(response);
+            await httpService.CheckResponse(response);
             if (response.IsSuccessStatusCode)
             {
                 return JsonConvert.DeserializeObject<DataViewResult<CheckListRow>>(await response.Content.ReadAsStringAsync());
@@ -748,9 +748,9 @@ namespace TalriNo.ClientWeb.Services
         /// </summary>
         public async Task<CheckList> GetCheckList(int id)
         {
-            var httpClient = await sr.GetServerAuthorizedHttpClientAsync();
+            var httpClient = await httpService.GetServerAuthorizedHttpClientAsync();
             var response = await httpClient.GetAsync($"/api/CheckList/Get/{id}");
-            await sr.CheckResponse(response);
+            await httpService.CheckResponse(response);
             var checkList = await response.Content.ReadFromJsonAsync<CheckList>() ?? throw new HttpResponseException("Result is null");
             this.UpdateCheckListRelations(checkList);
             return checkList;
@@ -787,9 +787,9 @@ namespace TalriNo.ClientWeb.Services
         /// </summary>
         public async Task<SaveResultWithValidation<CheckList>> CheckListUpdateAsync(CheckListUpdateDto checkListUpdateDto)
         {
-            var httpClient = await sr.GetServerAuthorizedHttpClientAsync();
+            var httpClient = await httpService.GetServerAuthorizedHttpClientAsync();
             var response = await httpClient.PutAsJsonAsync<CheckListUpdateDto>("/api/CheckList/Update", checkListUpdateDto);
-            await sr.CheckResponse(response);
+            await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
             var result = JsonConvert.DeserializeObject<SaveResultWithValidation<CheckList>>(content) ?? throw new HttpResponseException("Result is null");
 
@@ -802,9 +802,9 @@ namespace TalriNo.ClientWeb.Services
         /// </summary>
         public async Task<SaveResultWithValidation<CheckList>> CheckListMoveToPositionAsync(CheckListMoveToPositionDto checkListMoveToPositionDto)
         {
-            var httpClient = await sr.GetServerAuthorizedHttpClientAsync();
+            var httpClient = await httpService.GetServerAuthorizedHttpClientAsync();
             var response = await httpClient.PutAsJsonAsync<CheckListMoveToPositionDto>("/api/CheckList/MoveToPosition", checkListMoveToPositionDto);
-            await sr.CheckResponse(response);
+            await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
             var result = JsonConvert.DeserializeObject<SaveResultWithValidation<CheckList>>(content) ?? throw new HttpResponseException("Result is null");
 
@@ -819,10 +819,10 @@ namespace TalriNo.ClientWeb.Services
         public async Task<DeleteResultWithValidation> CheckListDeleteAsync(int id)
         {
 
-            var httpClient = await sr.GetServerAuthorizedHttpClientAsync();
+            var httpClient = await httpService.GetServerAuthorizedHttpClientAsync();
             string currentCulture = System.Threading.Thread.CurrentThread.CurrentCulture.Name;
             var response = await httpClient.DeleteAsync($"/api/CheckList/{id}/{currentCulture}");
-            await sr.CheckResponse(response);
+            await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
             var result = JsonConvert.DeserializeObject<DeleteResultWithValidation>(content) ?? throw new HttpResponseException("Result is null");
             return result;
@@ -840,9 +840,9 @@ namespace TalriNo.ClientWeb.Services
         /// </summary>
         public async Task<SaveResultWithValidation<CheckListGroup>> CheckListGroupInsertAsync(CheckListGroupInsertDto checkListGroupInsertDto)
         {
-            var httpClient = await sr.GetServerAuthorizedHttpClientAsync();
+            var httpClient = await httpService.GetServerAuthorizedHttpClientAsync();
             var response = await httpClient.PostAsJsonAsync<CheckListGroupInsertDto>("/api/CheckListGroup/Insert", checkListGroupInsertDto);
-            await sr.CheckResponse(response);
+            await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
             var result = JsonConvert.DeserializeObject<SaveResultWithValidation<CheckListGroup>>(content) ?? throw new HttpResponseException("Result is null");
             return result;
@@ -851,9 +851,9 @@ namespace TalriNo.ClientWeb.Services
         #region CheckListGroupUpdateAsync
         public async Task<SaveResultWithValidation<CheckListGroup>> CheckListGroupUpdateAsync(CheckListGroupUpdateDto checkListGroupUpdateDto)
         {
-            var httpClient = await sr.GetServerAuthorizedHttpClientAsync();
+            var httpClient = await httpService.GetServerAuthorizedHttpClientAsync();
             var response = await httpClient.PutAsJsonAsync<CheckListGroupUpdateDto>("/api/CheckListGroup/Update", checkListGroupUpdateDto);
-            await sr.CheckResponse(response);
+            await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
             var result = JsonConvert.DeserializeObject<SaveResultWithValidation<CheckListGroup>>(content) ?? throw new HttpResponseException("Result is null");
 
@@ -866,9 +866,9 @@ namespace TalriNo.ClientWeb.Services
         /// </summary>
         public async Task<SaveResultWithValidation<CheckListGroup>> CheckListGroupMoveToPositionAsync(CheckListGroupMoveToPositionDto checkListGroupMoveToPositionDto)
         {
-            var httpClient = await sr.GetServerAuthorizedHttpClientAsync();
+            var httpClient = await httpService.GetServerAuthorizedHttpClientAsync();
             var response = await httpClient.PutAsJsonAsync<CheckListGroupMoveToPositionDto>("/api/CheckListGroup/MoveToPosition", checkListGroupMoveToPositionDto);
-            await sr.CheckResponse(response);
+            await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
             var result = JsonConvert.DeserializeObject<SaveResultWithValidation<CheckListGroup>>(content) ?? throw new HttpResponseException("Result is null");
 
@@ -881,10 +881,10 @@ namespace TalriNo.ClientWeb.Services
         /// </summary>
         public async Task<DeleteResultWithValidation> CheckListGroupDeleteAsync(int id)
         {
-            var httpClient = await sr.GetServerAuthorizedHttpClientAsync();
+            var httpClient = await httpService.GetServerAuthorizedHttpClientAsync();
             string currentCulture = System.Threading.Thread.CurrentThread.CurrentCulture.Name;
             var response = await httpClient.DeleteAsync($"/api/CheckListGroup/{id}/{currentCulture}");
-            await sr.CheckResponse(response);
+            await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
             var result = JsonConvert.DeserializeObject<DeleteResultWithValidation>(content) ?? throw new HttpResponseException("Result is null");
             return result;
@@ -900,9 +900,9 @@ namespace TalriNo.ClientWeb.Services
         /// </summary>
         public async Task<SaveResultWithValidation<CheckListItem>> CheckListItemInsertAsync(CheckListItemInsertDto checkListItemInsertDto)
         {
-            var httpClient = await sr.GetServerAuthorizedHttpClientAsync();
+            var httpClient = await httpService.GetServerAuthorizedHttpClientAsync();
             var response = await httpClient.PostAsJsonAsync<CheckListItemInsertDto>("/api/CheckListItem/Insert", checkListItemInsertDto);
-            await sr.CheckResponse(response);
+            await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
             var result = JsonConvert.DeserializeObject<SaveResultWithValidation<CheckListItem>>(content) ?? throw new HttpResponseException("Result is null");
             return result;
@@ -911,9 +911,9 @@ namespace TalriNo.ClientWeb.Services
         #region CheckListItemUpdateAsync
         public async Task<SaveResultWithValidation<CheckListItem>> CheckListItemUpdateAsync(CheckListItemUpdateDto checkListItemUpdateDto)
         {
-            var httpClient = await sr.GetServerAuthorizedHttpClientAsync();
+            var httpClient = await httpService.GetServerAuthorizedHttpClientAsync();
             var response = await httpClient.PutAsJsonAsync<CheckListItemUpdateDto>("/api/CheckListItem/Update", checkListItemUpdateDto);
-            await sr.CheckResponse(response);
+            await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
             var result = JsonConvert.DeserializeObject<SaveResultWithValidation<CheckListItem>>(content) ?? throw new HttpResponseException("Result is null");
 
@@ -927,9 +927,9 @@ namespace TalriNo.ClientWeb.Services
         /// </summary>
         public async Task<SaveResultWithValidation<CheckListItem>> CheckListItemUpdateCompletedAsync(CheckListItemUpdateCompletedDto checkListItemUpdateCompletedDto)
         {
-            var httpClient = await sr.GetServerAuthorizedHttpClientAsync();
+            var httpClient = await httpService.GetServerAuthorizedHttpClientAsync();
             var response = await httpClient.PutAsJsonAsync<CheckListItemUpdateCompletedDto>("/api/CheckListItem/UpdateCompleted", checkListItemUpdateCompletedDto);
-            await sr.CheckResponse(response);
+            await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
             var result = JsonConvert.DeserializeObject<SaveResultWithValidation<CheckListItem>>(content) ?? throw new HttpResponseException("Result is null");
 
@@ -942,9 +942,9 @@ namespace TalriNo.ClientWeb.Services
         /// </summary>
         public async Task<SaveResultWithValidation<CheckListItem>> CheckListItemMoveToPositionAsync(CheckListItemMoveToPositionDto checkListItemMoveToPositionDto)
         {
-            var httpClient = await sr.GetServerAuthorizedHttpClientAsync();
+            var httpClient = await httpService.GetServerAuthorizedHttpClientAsync();
             var response = await httpClient.PutAsJsonAsync<CheckListItemMoveToPositionDto>("/api/CheckListItem/MoveToPosition", checkListItemMoveToPositionDto);
-            await sr.CheckResponse(response);
+            await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
             var result = JsonConvert.DeserializeObject<SaveResultWithValidation<CheckListItem>>(content) ?? throw new HttpResponseException("Result is null");
 
@@ -958,10 +958,10 @@ namespace TalriNo.ClientWeb.Services
         public async Task<DeleteResultWithValidation> CheckListItemDeleteAsync(int id)
         {
 
-            var httpClient = await sr.GetServerAuthorizedHttpClientAsync();
+            var httpClient = await httpService.GetServerAuthorizedHttpClientAsync();
             string currentCulture = System.Threading.Thread.CurrentThread.CurrentCulture.Name;
             var response = await httpClient.DeleteAsync($"/api/CheckListItem/{id}/{currentCulture}");
-            await sr.CheckResponse(response);
+            await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
             var result = JsonConvert.DeserializeObject<DeleteResultWithValidation>(content) ?? throw new HttpResponseException("Result is null");
             return result;
@@ -977,7 +977,7 @@ namespace TalriNo.ClientWeb.Services
         /// </summary>
         public string GetAPIBaseAddress()
         {
-            return this.sr.GetAPIBaseAddress();
+            return this.httpService.GetAPIBaseAddress();
         }
         #endregion
 
