@@ -93,8 +93,7 @@ namespace TalriNo.ClientWeb.Services
             var response = await httpClient.PutAsJsonAsync<TripUpdate>("/api/Trip/Update", tripUpdate);
             await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
-            var result = JsonConvert.DeserializeObject<SaveResultWithValidation<Trip>>(content) ?? throw new HttpResponseException("Result is null");
-            return result;
+            return JsonConvert.DeserializeObject<SaveResultWithValidation<Trip>>(content) ?? throw new HttpResponseException("Result is null");
         }
         #endregion
 
@@ -153,8 +152,7 @@ namespace TalriNo.ClientWeb.Services
             var response = await httpClient.GetAsync($"/api/Trip/{guid}");
             await httpService.CheckResponse(response);
             // ReadAsStringAsync returns an empty string rather than null for an empty body.
-            var tripJson = await response.Content.ReadAsStringAsync() ?? throw new HttpResponseException("Result is null"); ;
-            return tripJson;
+            return await response.Content.ReadAsStringAsync() ?? throw new HttpResponseException("Result is null");
         }
         #endregion
 
@@ -193,8 +191,7 @@ namespace TalriNo.ClientWeb.Services
             var response = await httpClient.DeleteAsync($"/api/Trip/{id}/{currentCulture}");
             await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
-            var result = JsonConvert.DeserializeObject<DeleteResultWithValidation>(content) ?? throw new HttpResponseException("Result is null");
-            return result;
+            return JsonConvert.DeserializeObject<DeleteResultWithValidation>(content) ?? throw new HttpResponseException("Result is null");
         }
         #endregion
 
@@ -258,8 +255,7 @@ namespace TalriNo.ClientWeb.Services
             var response = await httpClient.PutAsJsonAsync<DayUpdate>("/api/Day/Update", dayUpdate);
             await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
-            var result = JsonConvert.DeserializeObject<SaveResultWithValidation<Day>>(content) ?? throw new HttpResponseException("Result is null");
-            return result;
+            return JsonConvert.DeserializeObject<SaveResultWithValidation<Day>>(content) ?? throw new HttpResponseException("Result is null");
         }
         #endregion
         #region DayMoveToPosition
@@ -274,8 +270,7 @@ namespace TalriNo.ClientWeb.Services
             var response = await httpClient.PutAsJsonAsync<DayMoveToPosition>("/api/Day/MoveToPosition", dayMoveToPosition);
             await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
-            var result = JsonConvert.DeserializeObject<SaveResultWithValidation<Day>>(content) ?? throw new HttpResponseException("Result is null");
-            return result;
+            return JsonConvert.DeserializeObject<SaveResultWithValidation<Day>>(content) ?? throw new HttpResponseException("Result is null");
         }
         #endregion
         #region DayDeleteAsync
@@ -289,8 +284,7 @@ namespace TalriNo.ClientWeb.Services
             var response = await httpClient.DeleteAsync($"/api/Day/{id}/{currentCulture}");
             await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
-            var result = JsonConvert.DeserializeObject<DeleteResultWithValidation>(content) ?? throw new HttpResponseException("Result is null");
-            return result;
+            return JsonConvert.DeserializeObject<DeleteResultWithValidation>(content) ?? throw new HttpResponseException("Result is null");
         }
         #endregion
         #endregion
@@ -348,9 +342,7 @@ namespace TalriNo.ClientWeb.Services
             var response = await httpClient.PutAsJsonAsync<PoiUpdate>("/api/Poi/Update", poiUpdate);
             await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
-            var result = JsonConvert.DeserializeObject<SaveResultWithValidation<Poi>>(content) ?? throw new HttpResponseException("Result is null");
-
-            return result;
+            return JsonConvert.DeserializeObject<SaveResultWithValidation<Poi>>(content) ?? throw new HttpResponseException("Result is null");
         }
         #endregion
         #region PoiCopyAsync
@@ -364,9 +356,7 @@ namespace TalriNo.ClientWeb.Services
             var response = await httpClient.PostAsJsonAsync<PoiCopyDto>("/api/Poi/Copy", poiCopyDto);
             await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
-            var result = JsonConvert.DeserializeObject<SaveResultWithValidation<Poi>>(content) ?? throw new HttpResponseException("Result is null");
-
-            return result;
+            return JsonConvert.DeserializeObject<SaveResultWithValidation<Poi>>(content) ?? throw new HttpResponseException("Result is null");
         }
         #endregion
         #region PoiSetRoutingAsync
@@ -379,8 +369,7 @@ namespace TalriNo.ClientWeb.Services
             var response = await httpClient.PutAsJsonAsync<PoiRouting>("/api/Poi/SetRouting", poiRouting);
             await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
-            var result = JsonConvert.DeserializeObject<SaveResultWithValidation<Poi>>(content) ?? throw new HttpResponseException("Result is null");
-            return result;
+            return JsonConvert.DeserializeObject<SaveResultWithValidation<Poi>>(content) ?? throw new HttpResponseException("Result is null");
         }
         #endregion
         #region PoiUpdateRouteOwnAsync
@@ -393,8 +382,7 @@ namespace TalriNo.ClientWeb.Services
             var response = await httpClient.PutAsJsonAsync<PoiUpdateRoute>("/api/Poi/UpdateRouteOwn", poiUpdateRoute);
             await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
-            var result = JsonConvert.DeserializeObject<SaveResultWithValidation<Poi>>(content) ?? throw new HttpResponseException("Result is null");
-            return result;
+            return JsonConvert.DeserializeObject<SaveResultWithValidation<Poi>>(content) ?? throw new HttpResponseException("Result is null");
         }
 
         #endregion
@@ -408,8 +396,7 @@ namespace TalriNo.ClientWeb.Services
             var response = await httpClient.PutAsJsonAsync<PoiMoveToPositionInDay>("/api/Poi/MoveToPositionInDay", poiMoveToPosition);
             await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
-            var result = JsonConvert.DeserializeObject<SaveResultWithValidation<Poi>>(content) ?? throw new HttpResponseException("Result is null");
-            return result;
+            return JsonConvert.DeserializeObject<SaveResultWithValidation<Poi>>(content) ?? throw new HttpResponseException("Result is null");
         }
         #endregion
         #region PoiMoveToDayAsync
@@ -423,9 +410,7 @@ namespace TalriNo.ClientWeb.Services
             var response = await httpClient.PutAsJsonAsync<PoiMoveToDay>("/api/Poi/MoveToDay", poiMoveToDay);
             await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
-            var result = JsonConvert.DeserializeObject<SaveResultWithValidation<Poi>>(content) ?? throw new HttpResponseException("Result is null");
-
-            return result;
+            return JsonConvert.DeserializeObject<SaveResultWithValidation<Poi>>(content) ?? throw new HttpResponseException("Result is null");
         }
         #endregion
 
@@ -437,8 +422,7 @@ namespace TalriNo.ClientWeb.Services
             var response = await httpClient.DeleteAsync($"/api/Poi/{id}/{currentCulture}");
             await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
-            var result = JsonConvert.DeserializeObject<DeleteResultWithValidation>(content) ?? throw new HttpResponseException("Result is null");
-            return result;
+            return JsonConvert.DeserializeObject<DeleteResultWithValidation>(content) ?? throw new HttpResponseException("Result is null");
         }
         #endregion
 
@@ -457,8 +441,7 @@ namespace TalriNo.ClientWeb.Services
             // GetStreamAsync throws HttpRequestException on a non-success status, and this path
             // does not go through CheckResponse. The caller owns the returned stream and must
             // dispose it.
-            var response = await httpClient.GetStreamAsync($"/api/Poi/Geometry?poiId={poiId}&code={code}");
-            return response;
+            return await httpClient.GetStreamAsync($"/api/Poi/Geometry?poiId={poiId}&code={code}");
         }
         #endregion
         #region GetGeometry_DocumentInfo
@@ -471,8 +454,7 @@ namespace TalriNo.ClientWeb.Services
             var httpClient = await httpService.GetServerAuthorizedHttpClientAsync();
             var response = await httpClient.GetAsync($"/api/Poi/GeometryInfo?poiId={poiId}");
             await httpService.CheckResponse(response);
-            var result = await response.Content.ReadFromJsonAsync<Geometry_Document>() ?? throw new HttpResponseException("Result is null");
-            return result;
+            return await response.Content.ReadFromJsonAsync<Geometry_Document>() ?? throw new HttpResponseException("Result is null");
         }
         #endregion
         #region UpdateGeometryAsync
@@ -485,9 +467,7 @@ namespace TalriNo.ClientWeb.Services
             var response = await httpClient.PutAsJsonAsync<PoiGeometryUpdateDto>($"/api/Poi/UpdateGeometry", poiGeometryUpdateDto);
             await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
-            var result = JsonConvert.DeserializeObject<SaveResultWithValidationEmpty>(content) ?? throw new HttpResponseException("Result is null");
-
-            return result;
+            return JsonConvert.DeserializeObject<SaveResultWithValidationEmpty>(content) ?? throw new HttpResponseException("Result is null");
         }
         #endregion
         #region PoiDeleteGeometryAsync
@@ -501,8 +481,7 @@ namespace TalriNo.ClientWeb.Services
             var response = await httpClient.DeleteAsync($"/api/Poi/Geometry/{id}");
             await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
-            var result = JsonConvert.DeserializeObject<DeleteResultWithValidation>(content) ?? throw new HttpResponseException("Result is null");
-            return result;
+            return JsonConvert.DeserializeObject<DeleteResultWithValidation>(content) ?? throw new HttpResponseException("Result is null");
         }
         #endregion
 
@@ -535,8 +514,7 @@ namespace TalriNo.ClientWeb.Services
             var response = await httpClient.PostAsJsonAsync<PhotoInsert>("/api/Photo/Insert", photoInsert);
             await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
-            var result = JsonConvert.DeserializeObject<PhotoInsertResult>(content) ?? throw new HttpResponseException("Result is null");
-            return result;
+            return JsonConvert.DeserializeObject<PhotoInsertResult>(content) ?? throw new HttpResponseException("Result is null");
         }
         #endregion
         #region PhotoAsync
@@ -551,8 +529,7 @@ namespace TalriNo.ClientWeb.Services
 
             // GetStreamAsync throws on a non-success status, and CheckResponse is not called. The
             // caller must dispose the stream.
-            var Response = await httpClient.GetStreamAsync($"/api/Photo/Photo?fileGuid={fileGuid}&tripId={tripId}&maxwidth={maxwidth}&maxheight={maxheight}");
-            return Response;
+            return await httpClient.GetStreamAsync($"/api/Photo/Photo?fileGuid={fileGuid}&tripId={tripId}&maxwidth={maxwidth}&maxheight={maxheight}");
         }
         #endregion  
 
@@ -568,9 +545,7 @@ namespace TalriNo.ClientWeb.Services
             var response = await httpClient.PostAsJsonAsync<PhotoDelete>("/api/Photo/Delete", photoDelete);
             await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
-            var result = JsonConvert.DeserializeObject<PhotoDeleteResult>(content) ?? throw new HttpResponseException("Result is null");
-
-            return result;
+            return JsonConvert.DeserializeObject<PhotoDeleteResult>(content) ?? throw new HttpResponseException("Result is null");
         }
         #endregion
         #region PhotoGalleryUpdateAsync
@@ -584,9 +559,7 @@ namespace TalriNo.ClientWeb.Services
             var response = await httpClient.PutAsJsonAsync<PhotoGalleryUpdateDto>("/api/Photo/UpdatePhotoGallery", photoGalleryUpdateDto);
             await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
-            var result = JsonConvert.DeserializeObject<SaveResultWithValidation<Trip>>(content) ?? throw new HttpResponseException("Result is null");
-
-            return result;
+            return JsonConvert.DeserializeObject<SaveResultWithValidation<Trip>>(content) ?? throw new HttpResponseException("Result is null");
         }
         #endregion
 
@@ -604,9 +577,7 @@ namespace TalriNo.ClientWeb.Services
             var response = await httpClient.PostAsJsonAsync<DocumentInsert>("/api/Document/Insert", documentInsert);
             await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
-            var result = JsonConvert.DeserializeObject<DocumentInsertResult>(content) ?? throw new HttpResponseException("Result is null");
-
-            return result;
+            return JsonConvert.DeserializeObject<DocumentInsertResult>(content) ?? throw new HttpResponseException("Result is null");
         }
         #endregion
         #region DocumentAsync
@@ -619,9 +590,7 @@ namespace TalriNo.ClientWeb.Services
         {
             var httpClient = await httpService.GetServerAuthorizedHttpClientAsync();
             var code = TextHelper.GetDeterministicHashCode(tripId.ToString() + fileGuid);
-            var Response = await httpClient.GetStreamAsync($"/api/Document/Doc?fileGuid={fileGuid}&tripId={tripId}&code={code}");
-
-            return Response;
+            return await httpClient.GetStreamAsync($"/api/Document/Doc?fileGuid={fileGuid}&tripId={tripId}&code={code}");
         }
         #endregion
         #region DocumentByteAsync
@@ -649,8 +618,7 @@ namespace TalriNo.ClientWeb.Services
             var response = await httpClient.PostAsJsonAsync<DocumentDelete>("/api/Document/Delete", documentDelete);
             await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
-            var result = JsonConvert.DeserializeObject<DocumentDeleteResult>(content) ?? throw new HttpResponseException("Result is null");
-            return result;
+            return JsonConvert.DeserializeObject<DocumentDeleteResult>(content) ?? throw new HttpResponseException("Result is null");
         }
         #endregion
         #region DocumentUpdateAsync
@@ -663,9 +631,7 @@ namespace TalriNo.ClientWeb.Services
             var response = await httpClient.PutAsJsonAsync<DocumentUpdateDto>("/api/Document/Update", documentUpdate);
             await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
-            var result = JsonConvert.DeserializeObject<SaveResultWithValidation<Document>>(content) ?? throw new HttpResponseException("Result is null");
-
-            return result;
+            return JsonConvert.DeserializeObject<SaveResultWithValidation<Document>>(content) ?? throw new HttpResponseException("Result is null");
         }
         #endregion
         #endregion
@@ -683,8 +649,7 @@ namespace TalriNo.ClientWeb.Services
             var httpClient = await httpService.GetServerAuthorizedHttpClientAsync();
             var response = await httpClient.GetAsync("/api/UserSetting/Get");
             await httpService.CheckResponse(response);
-            var result = await response.Content.ReadFromJsonAsync<UserSetting>() ?? throw new HttpResponseException("Result is null");
-            return result;
+            return await response.Content.ReadFromJsonAsync<UserSetting>() ?? throw new HttpResponseException("Result is null");
         }
         #endregion
         #region UserSettingUpdateAsync
@@ -697,9 +662,7 @@ namespace TalriNo.ClientWeb.Services
             var response = await httpClient.PutAsJsonAsync<UserSettingUpdateDto>("/api/UserSetting/Update", userSettingUpdateDto);
             await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
-            var result = JsonConvert.DeserializeObject<SaveResultWithValidation<UserSetting>>(content) ?? throw new HttpResponseException("Result is null");
-
-            return result;
+            return JsonConvert.DeserializeObject<SaveResultWithValidation<UserSetting>>(content) ?? throw new HttpResponseException("Result is null");
         }
         #endregion
 
@@ -717,8 +680,7 @@ namespace TalriNo.ClientWeb.Services
             var response = await httpClient.PostAsJsonAsync<CheckListInsertDto>("/api/CheckList/Insert", checkListInsertDto);
             await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
-            var result = JsonConvert.DeserializeObject<SaveResultWithValidation<CheckList>>(content) ?? throw new HttpResponseException("Result is null");
-            return result;
+            return JsonConvert.DeserializeObject<SaveResultWithValidation<CheckList>>(content) ?? throw new HttpResponseException("Result is null");
         }
         #endregion
         #region GetCheckLists
@@ -791,9 +753,7 @@ namespace TalriNo.ClientWeb.Services
             var response = await httpClient.PutAsJsonAsync<CheckListUpdateDto>("/api/CheckList/Update", checkListUpdateDto);
             await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
-            var result = JsonConvert.DeserializeObject<SaveResultWithValidation<CheckList>>(content) ?? throw new HttpResponseException("Result is null");
-
-            return result;
+            return JsonConvert.DeserializeObject<SaveResultWithValidation<CheckList>>(content) ?? throw new HttpResponseException("Result is null");
         }
         #endregion
         #region CheckListMoveToPositionAsync
@@ -806,9 +766,7 @@ namespace TalriNo.ClientWeb.Services
             var response = await httpClient.PutAsJsonAsync<CheckListMoveToPositionDto>("/api/CheckList/MoveToPosition", checkListMoveToPositionDto);
             await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
-            var result = JsonConvert.DeserializeObject<SaveResultWithValidation<CheckList>>(content) ?? throw new HttpResponseException("Result is null");
-
-            return result;
+            return JsonConvert.DeserializeObject<SaveResultWithValidation<CheckList>>(content) ?? throw new HttpResponseException("Result is null");
         }
         #endregion
         #region CheckListDeleteAsync
@@ -824,8 +782,7 @@ namespace TalriNo.ClientWeb.Services
             var response = await httpClient.DeleteAsync($"/api/CheckList/{id}/{currentCulture}");
             await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
-            var result = JsonConvert.DeserializeObject<DeleteResultWithValidation>(content) ?? throw new HttpResponseException("Result is null");
-            return result;
+            return JsonConvert.DeserializeObject<DeleteResultWithValidation>(content) ?? throw new HttpResponseException("Result is null");
         }
         #endregion
 
@@ -844,8 +801,7 @@ namespace TalriNo.ClientWeb.Services
             var response = await httpClient.PostAsJsonAsync<CheckListGroupInsertDto>("/api/CheckListGroup/Insert", checkListGroupInsertDto);
             await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
-            var result = JsonConvert.DeserializeObject<SaveResultWithValidation<CheckListGroup>>(content) ?? throw new HttpResponseException("Result is null");
-            return result;
+            return JsonConvert.DeserializeObject<SaveResultWithValidation<CheckListGroup>>(content) ?? throw new HttpResponseException("Result is null");
         }
         #endregion
         #region CheckListGroupUpdateAsync
@@ -855,9 +811,7 @@ namespace TalriNo.ClientWeb.Services
             var response = await httpClient.PutAsJsonAsync<CheckListGroupUpdateDto>("/api/CheckListGroup/Update", checkListGroupUpdateDto);
             await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
-            var result = JsonConvert.DeserializeObject<SaveResultWithValidation<CheckListGroup>>(content) ?? throw new HttpResponseException("Result is null");
-
-            return result;
+            return JsonConvert.DeserializeObject<SaveResultWithValidation<CheckListGroup>>(content) ?? throw new HttpResponseException("Result is null");
         }
         #endregion       
         #region CheckListGroupMoveToPositionAsync
@@ -870,9 +824,7 @@ namespace TalriNo.ClientWeb.Services
             var response = await httpClient.PutAsJsonAsync<CheckListGroupMoveToPositionDto>("/api/CheckListGroup/MoveToPosition", checkListGroupMoveToPositionDto);
             await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
-            var result = JsonConvert.DeserializeObject<SaveResultWithValidation<CheckListGroup>>(content) ?? throw new HttpResponseException("Result is null");
-
-            return result;
+            return JsonConvert.DeserializeObject<SaveResultWithValidation<CheckListGroup>>(content) ?? throw new HttpResponseException("Result is null");
         }
         #endregion
         #region CheckListGroupDeleteAsync
@@ -886,8 +838,7 @@ namespace TalriNo.ClientWeb.Services
             var response = await httpClient.DeleteAsync($"/api/CheckListGroup/{id}/{currentCulture}");
             await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
-            var result = JsonConvert.DeserializeObject<DeleteResultWithValidation>(content) ?? throw new HttpResponseException("Result is null");
-            return result;
+            return JsonConvert.DeserializeObject<DeleteResultWithValidation>(content) ?? throw new HttpResponseException("Result is null");
         }
         #endregion
 
@@ -904,8 +855,7 @@ namespace TalriNo.ClientWeb.Services
             var response = await httpClient.PostAsJsonAsync<CheckListItemInsertDto>("/api/CheckListItem/Insert", checkListItemInsertDto);
             await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
-            var result = JsonConvert.DeserializeObject<SaveResultWithValidation<CheckListItem>>(content) ?? throw new HttpResponseException("Result is null");
-            return result;
+            return JsonConvert.DeserializeObject<SaveResultWithValidation<CheckListItem>>(content) ?? throw new HttpResponseException("Result is null");
         }
         #endregion
         #region CheckListItemUpdateAsync
@@ -915,9 +865,7 @@ namespace TalriNo.ClientWeb.Services
             var response = await httpClient.PutAsJsonAsync<CheckListItemUpdateDto>("/api/CheckListItem/Update", checkListItemUpdateDto);
             await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
-            var result = JsonConvert.DeserializeObject<SaveResultWithValidation<CheckListItem>>(content) ?? throw new HttpResponseException("Result is null");
-
-            return result;
+            return JsonConvert.DeserializeObject<SaveResultWithValidation<CheckListItem>>(content) ?? throw new HttpResponseException("Result is null");
         }
         #endregion
         #region CheckListItemUpdateCompletedAsync
@@ -931,9 +879,7 @@ namespace TalriNo.ClientWeb.Services
             var response = await httpClient.PutAsJsonAsync<CheckListItemUpdateCompletedDto>("/api/CheckListItem/UpdateCompleted", checkListItemUpdateCompletedDto);
             await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
-            var result = JsonConvert.DeserializeObject<SaveResultWithValidation<CheckListItem>>(content) ?? throw new HttpResponseException("Result is null");
-
-            return result;
+            return JsonConvert.DeserializeObject<SaveResultWithValidation<CheckListItem>>(content) ?? throw new HttpResponseException("Result is null");
         }
         #endregion
         #region CheckListItemMoveToPosition
@@ -946,9 +892,7 @@ namespace TalriNo.ClientWeb.Services
             var response = await httpClient.PutAsJsonAsync<CheckListItemMoveToPositionDto>("/api/CheckListItem/MoveToPosition", checkListItemMoveToPositionDto);
             await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
-            var result = JsonConvert.DeserializeObject<SaveResultWithValidation<CheckListItem>>(content) ?? throw new HttpResponseException("Result is null");
-
-            return result;
+            return JsonConvert.DeserializeObject<SaveResultWithValidation<CheckListItem>>(content) ?? throw new HttpResponseException("Result is null");
         }
         #endregion
         #region CheckListItemDeleteAsync
@@ -963,8 +907,7 @@ namespace TalriNo.ClientWeb.Services
             var response = await httpClient.DeleteAsync($"/api/CheckListItem/{id}/{currentCulture}");
             await httpService.CheckResponse(response);
             var content = await response.Content.ReadAsStringAsync();
-            var result = JsonConvert.DeserializeObject<DeleteResultWithValidation>(content) ?? throw new HttpResponseException("Result is null");
-            return result;
+            return JsonConvert.DeserializeObject<DeleteResultWithValidation>(content) ?? throw new HttpResponseException("Result is null");
         }
         #endregion
 
