@@ -2,14 +2,14 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
 using TalriNo.Shared.DTOs;
-using global::TalriNo.SharedUI.Authentication;
-using global::TalriNo.SharedUI.Pages.Base;
-using global::TalriNo.SharedUI.Services;
+using TalriNo.SharedUI.Authentication;
+using TalriNo.SharedUI.Pages.Base;
+using TalriNo.SharedUI.Services;
 
 namespace TalriNo.SharedUI.Pages.Login
 {
     [Route("/login/forgotpassword")]
-    [Layout(typeof(global::TalriNo.SharedUI.Layout.SystemLayout))]
+    [Layout(typeof(Layout.SystemLayout))]
 
     public partial class ForgotPassword : JSComponentBase
     {

@@ -3,15 +3,15 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
 using TalriNo.Shared.DTOs;
 using TalriNo.Shared.Notifications;
-using global::TalriNo.SharedUI.Authentication;
-using global::TalriNo.SharedUI.Pages.Base;
-using global::TalriNo.SharedUI.Resources;
-using global::TalriNo.SharedUI.Services;
+using TalriNo.SharedUI.Authentication;
+using TalriNo.SharedUI.Pages.Base;
+using TalriNo.SharedUI.Resources;
+using TalriNo.SharedUI.Services;
 
 namespace TalriNo.SharedUI.Pages.Login
 {
     [Route("/login")]
-    [Layout(typeof(global::TalriNo.SharedUI.Layout.SystemLayout))]
+    [Layout(typeof(Layout.SystemLayout))]
 
     public partial class Login : JSComponentBase
     {

@@ -1,7 +1,7 @@
 using Microsoft.AspNetCore.Components;
 using TalriNo.Shared.DTOs;
-using global::TalriNo.SharedUI.Authentication;
-using global::TalriNo.SharedUI.Pages.Base;
+using TalriNo.SharedUI.Authentication;
+using TalriNo.SharedUI.Pages.Base;
 
 namespace TalriNo.SharedUI.Pages.Login
 {
@@ -10,7 +10,7 @@ namespace TalriNo.SharedUI.Pages.Login
     /// (login/confirmationemail); the account can log in once the address is confirmed.
     /// </summary>
     [Route("/login/register")]
-    [Layout(typeof(global::TalriNo.SharedUI.Layout.SystemLayout))]
+    [Layout(typeof(Layout.SystemLayout))]
 
     public partial class Register : JSComponentBase
     {

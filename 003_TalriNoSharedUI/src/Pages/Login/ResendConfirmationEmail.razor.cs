@@ -1,7 +1,7 @@
 using Microsoft.AspNetCore.Components;
 using TalriNo.Shared.DTOs;
-using global::TalriNo.SharedUI.Authentication;
-using global::TalriNo.SharedUI.Pages.Base;
+using TalriNo.SharedUI.Authentication;
+using TalriNo.SharedUI.Pages.Base;
 
 namespace TalriNo.SharedUI.Pages.Login
 {
@@ -9,7 +9,7 @@ namespace TalriNo.SharedUI.Pages.Login
     /// Sends the confirmation e-mail of an account again, for a user name or an e-mail address.
     /// </summary>
     [Route("/login/resendconfirmationemail")]
-    [Layout(typeof(global::TalriNo.SharedUI.Layout.SystemLayout))]
+    [Layout(typeof(Layout.SystemLayout))]
 
     public partial class ResendConfirmationEmail : JSComponentBase
     {
