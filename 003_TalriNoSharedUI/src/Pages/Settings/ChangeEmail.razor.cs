@@ -12,11 +12,6 @@ using TalriNo.SharedUI.Authentication;
 using TalriNo.SharedUI.Layout;
 using TalriNo.SharedUI.Resources;
 using TalriNo.SharedUI.Pages.Base;
-using Microsoft.AspNetCore.Components.Web;
-using Microsoft.AspNetCore.Components;
-using Microsoft.AspNetCore.Components.Authorization;
-using Microsoft.AspNetCore.Components.Forms;
-using TalriNo.Shared.Notifications;
 
 namespace TalriNo.SharedUI.Pages.Settings
 {

@@ -14,9 +14,6 @@ using TalriNo.SharedUI.Layout;
 using TalriNo.SharedUI.Resources;
 using TalriNo.SharedUI.Pages.Base;
 using Microsoft.IdentityModel.Tokens;
-using Microsoft.AspNetCore.Components;
-using Microsoft.AspNetCore.Components.Authorization;
-using Microsoft.AspNetCore.Components.Forms;
 
 namespace TalriNo.SharedUI.Pages.Settings
 {
