@@ -14,7 +14,6 @@ using TalriNo.SharedUI.Layout;
 using TalriNo.SharedUI.Pages.Base;
 using TalriNo.SharedUI.Resources;
 using TalriNo.SharedUI.Services;
-using static System.Net.Mime.MediaTypeNames;
 
 namespace TalriNo.SharedUI.Pages.Settings;
 
@@ -191,7 +190,6 @@ public class Settings : JSComponentBase
         // Check if the user is authenticated
         if (user.Identity.IsAuthenticated)
         {
-            var claims = user.Claims;
             // The nickname is taken from the identity name claim, not from a separate nickname
             // claim.
             var nickName = user.Identity.Name;
