@@ -12,7 +12,6 @@ using TalriNo.Shared.DTOs;
 using TalriNo.Shared.Models;
 using BlazorBootstrap;
 using TalriNo.SharedUI.Pages.Base;
-using Microsoft.AspNetCore.Components.CompilerServices;
 
 namespace TalriNo.SharedUI.Pages.CheckLists
 { 

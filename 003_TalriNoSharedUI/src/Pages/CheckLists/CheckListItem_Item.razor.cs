@@ -8,7 +8,6 @@ using TalriNo.Shared.Models;
 using TalriNo.SharedUI.Services;
 using BlazorBootstrap;
 using TalriNo.Shared;
-using Microsoft.AspNetCore.Components.CompilerServices;
 using TalriNo.SharedUI.Components.ResponsiveMenu;
 
 namespace TalriNo.SharedUI.Pages.CheckLists
