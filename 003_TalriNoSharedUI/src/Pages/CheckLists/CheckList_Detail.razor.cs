@@ -76,7 +76,7 @@ public class CheckList_Detail : JSComponentBase
             {
                 // With the offline version loaded the back link keeps offline=1 so the trip page
                 // also opens from the offline copy.
-                var backUrl = "trips/" + checkList.Trip.Guid + "?tab=3";
+                var backUrl = "trips/" + checkList.Trip.Guid + "?tab=" + (int)enmTripTabIndex.Other;
                 if (CurrentCheckListService.LoadedOfflineVersion.Value)
                 {
                     backUrl += "&offline=1";
@@ -521,7 +521,7 @@ public class CheckList_Detail : JSComponentBase
                 }
                 else
                 {
-                    Navigation.NavigateTo("trips/" + tripGuid + "?tab=3", false, false);
+                    Navigation.NavigateTo("trips/" + tripGuid + "?tab=" + (int)enmTripTabIndex.Other, false, false);
                 }
             }                        
         }
