@@ -136,7 +136,7 @@ public class CheckList_Detail : JSComponentBase
                 if (checkList.CheckListType == enmCheckListType.cltList)
                 {
                     builder.OpenComponent<CheckListStatistics>(28);
-                    builder.AddComponentParameter(29, "CheckListStat", (ICheckListStat)checkList);
+                    builder.AddComponentParameter(29, "CheckListStat", checkList);
                     builder.CloseComponent();
                 }
             }
@@ -193,7 +193,7 @@ public class CheckList_Detail : JSComponentBase
                 if (checkList.CheckListType == enmCheckListType.cltList && group.CheckListItems.Count > 0)
                 {
                     builder.OpenComponent<CheckListStatistics>(48);
-                    builder.AddComponentParameter(49, "CheckListStat", (ICheckListStat)group);
+                    builder.AddComponentParameter(49, "CheckListStat", group);
                     builder.AddComponentParameter(50, "IsRowView", true);
                     builder.CloseComponent();
                 }
@@ -420,8 +420,7 @@ public class CheckList_Detail : JSComponentBase
             var checkList = await OfflineService.GetOfflineCheckListByServerIdAsync(checklistId);
             await CurrentCheckListService.SetOfflineCheckList(checkList.CheckListJson);
 
-            var offlineData = await OfflineService.GetOfflineCheckListByServerIdAsync(checklistId);
-            offlineCheckList = offlineData;
+            offlineCheckList = await OfflineService.GetOfflineCheckListByServerIdAsync(checklistId);
             
             // backList 1 shows a back link to the trip's checklist tab, 2 to the template list, 0
             // shows none.
@@ -568,10 +567,10 @@ public class CheckList_Detail : JSComponentBase
     /// Holds the group chosen for copying while the template picker is open; the picker's callback
     /// reads it back.
     /// </summary>
-    int _copiingCheckListGroupId;
+    int _copyingCheckListGroupId;
     private async Task CopyCheckListGroup(CheckListGroup group)
     {
-        _copiingCheckListGroupId = group.Id;
+        _copyingCheckListGroupId = group.Id;
         await selectCheckListTemplate.ShowModal(group.CheckListId);
     }
 
@@ -580,7 +579,7 @@ public class CheckList_Detail : JSComponentBase
         // Zero, negative or no id means nothing was picked, so no copy is made.
         if (selectedChLTemplateId.HasValue && selectedChLTemplateId.Value > 0)
         {
-            var result = await CurrentCheckListService.CopyCheckListGroup(_copiingCheckListGroupId,
+            var result = await CurrentCheckListService.CopyCheckListGroup(_copyingCheckListGroupId,
                 selectedChLTemplateId.Value);
 
             if (result)
