@@ -28,7 +28,7 @@ public partial class CheckListsInTrip : JSComponentBaseWithService
     DataViewResult<CheckListRow> checkLists;
     List<OfflineCheckList> offlineCheckLists; 
     AddCheckList addCheckList { get; set; }
-    TalriNo.SharedUI.Components.SelectCheckListTemplate selectCheckListTemplate { get; set; }
+    SelectCheckListTemplate selectCheckListTemplate { get; set; }
     [Inject]
     iOfflineService OfflineService { get; set; }
 
