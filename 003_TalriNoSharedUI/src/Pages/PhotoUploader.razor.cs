@@ -9,7 +9,7 @@ using System.Threading.Tasks;
 
 namespace TalriNo.SharedUI.Pages
 {
-    [Microsoft.AspNetCore.Components.Route("/photouploader")]
+    [Route("/photouploader")]
     public class PhotoUploader : ComponentBase
     {
         /// <summary>
@@ -277,11 +277,11 @@ namespace TalriNo.SharedUI.Pages
             var numberOfFullChunks = fileSize / chunkSize;
             var theRest = fileSize % chunkSize;
 
-            string fileNameWithExtension = System.IO.Path.GetFileNameWithoutExtension(file.FileName);
-            var extension = System.IO.Path.GetExtension(file.FileName);
+            string fileNameWithoutExtension = Path.GetFileNameWithoutExtension(file.FileName);
+            var extension = Path.GetExtension(file.FileName);
             // Prefixing the tick count keeps repeated uploads of one name distinct, e.g.
             // "638000000000000000-beach.jpg".
-            var newFileName = $"{DateTime.Now.Ticks}-{fileNameWithExtension}{extension}";
+            var newFileName = $"{DateTime.Now.Ticks}-{fileNameWithoutExtension}{extension}";
         }
 
         private void RemoveFromQueue(int fileId)
