@@ -215,7 +215,7 @@ public class OfflineControl : ComponentBase, IDisposable
             // A query like ?httpexception=true, which is presumably what a redirect after a failed
             // request uses, shows an error notification once. Values that are missing or can't be
             // parsed are ignored.
-            if (queryParams.TryGetValue("httpexception", out var httpexception) && bool.TryParse(httpexception, out var parsedUpdate) && parsedUpdate)
+            if (queryParams.TryGetValue("httpexception", out var httpexception) && bool.TryParse(httpexception, out var parsedHttpException) && parsedHttpException)
             {            
                 var notifications = new List<INotification>();
                 var notification = new Notification
