@@ -29,8 +29,8 @@ namespace TalriNo.SharedUI.Pages.Login
             ShowAuthError = false;
 
             // call service to send the reset password email 
-            var loginResult = await AccountService.ForgotPassword(forgotPasswordDto);
-            if (loginResult.Flag)
+            var result = await AccountService.ForgotPassword(forgotPasswordDto);
+            if (result.Flag)
             {
                 // Once set, the markup hides the form and shows only the success notice; nothing
                 // resets it, so a second send needs a reload.
@@ -39,7 +39,7 @@ namespace TalriNo.SharedUI.Pages.Login
             else
             {
                 // The service message is shown as is under the error heading.
-                Error = loginResult.Message;
+                Error = result.Message;
                 ShowAuthError = true;
             }
         }
