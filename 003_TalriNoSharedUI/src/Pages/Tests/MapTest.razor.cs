@@ -20,7 +20,7 @@ public partial class MapTest
     /// Called by MapComponent when a point is picked; the first tuple item is longitude, the second
     /// latitude.
     /// </summary>
-    private async Task HandleSelectPoi((double LongitudeX, double Latitude) coordinates)
+    private async Task HandleSelectPoi((double Longitude, double Latitude) coordinates)
     {
         var (longitude, latitude) = coordinates;
 
