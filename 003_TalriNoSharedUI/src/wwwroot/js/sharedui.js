@@ -365,7 +365,7 @@ window.unregisterClickOutside = function (element) {
     };
 })(window.sharedui);
 
-// UploadPhoto2: the dialog's form becomes a Dropzone that posts each photo to the API's
+// UploadPhoto: the dialog's form becomes a Dropzone that posts each photo to the API's
 // /api/Photo/Upload with the trip, the POI (0 = the trip's gallery) and the bearer token.
 (function (sharedui) {
     let zone = null;

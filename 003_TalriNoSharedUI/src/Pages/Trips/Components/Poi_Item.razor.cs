@@ -49,7 +49,7 @@ public class Poi_Item : JSComponentBaseWithService
 
     private ConfirmDialog confirmDialog;
 
-	private UploadPhoto2 uploadPhoto { get; set; }
+	private UploadPhoto uploadPhoto { get; set; }
 
 	private EditGeometry editGeometry;
 
@@ -103,9 +103,9 @@ public class Poi_Item : JSComponentBaseWithService
 		builder.AddComponentReferenceCapture(232, value => loadingBox = (LoadingBox)value);
 		builder.CloseComponent();
 
-		builder.OpenComponent<UploadPhoto2>(234);
+		builder.OpenComponent<UploadPhoto>(234);
 		builder.AddComponentParameter(235, "OnClose", EventCallback.Factory.Create(this, UploadPhotoOnClosed));
-		builder.AddComponentReferenceCapture(236, value => uploadPhoto = (UploadPhoto2)value);
+		builder.AddComponentReferenceCapture(236, value => uploadPhoto = (UploadPhoto)value);
 		builder.CloseComponent();
 
 		builder.OpenComponent<SelectDay>(238);

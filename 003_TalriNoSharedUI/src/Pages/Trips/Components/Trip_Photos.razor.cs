@@ -24,7 +24,7 @@ public class Trip_Photos : JSComponentBaseWithService
     PhotoGallery_Detail? wholeTripPhotoGallery;
     PhotoGallery_Detail? photoGallery;
     private PhotosForWholeTrip _photosForWholeTrip;
-    private UploadPhoto2 uploadPhoto {
+    private UploadPhoto uploadPhoto {
         get;
         set;
     }
@@ -167,11 +167,11 @@ public class Trip_Photos : JSComponentBaseWithService
 
         // The upload dialog sits outside the collapsible section, so it is rendered whatever the
         // section's state.
-        builder.OpenComponent<UploadPhoto2>(48);
+        builder.OpenComponent<UploadPhoto>(48);
         builder.AddAttribute(49, "OnClose", EventCallback.Factory.Create(this, UploadPhotoOnClosed));
         builder.AddComponentReferenceCapture(50, (value) =>
         {
-            uploadPhoto = (UploadPhoto2)value;
+            uploadPhoto = (UploadPhoto)value;
         }
         );
         builder.CloseComponent();

@@ -16,14 +16,14 @@ namespace TalriNo.SharedUI.Components;
 /// <summary>
 /// Modal hosting the JS upload zone. JS calls back into this component through objRef.
 /// </summary>
-public class UploadPhoto2 : JSComponentBase
+public class UploadPhoto : JSComponentBase
 {
     //https://www.dropzone.dev/js/
 
     [Parameter]
     public EventCallback OnClose { get; set; }
 
-    private DotNetObjectReference<UploadPhoto2> objRef = default!;
+    private DotNetObjectReference<UploadPhoto> objRef = default!;
 
     private string userId = default;
     private string title = UI.UploadPhoto_Title;
