@@ -90,7 +90,7 @@ namespace TalriNo.SharedUI.Components
                 footer.AddAttribute(24, "ChildContent", (RenderFragment)(content => content.AddContent(25, Resources.UI._Submit)));
                 footer.CloseComponent();
             }));
-            builder.AddComponentReferenceCapture(26, value => modal2 = (Modal)value);
+            builder.AddComponentReferenceCapture(26, value => modal = (Modal)value);
             builder.CloseComponent();
         }
 
@@ -154,7 +154,7 @@ namespace TalriNo.SharedUI.Components
             StateHasChanged();
 
             // The map sits in the modal body, so it is positioned only after the modal is shown.
-            await modal2.ShowAsync();
+            await modal.ShowAsync();
             this._isModalVisible = true;
 
             if (poi.Id == 0)
@@ -208,13 +208,13 @@ namespace TalriNo.SharedUI.Components
 
 
 
-        Modal modal2 = default!;
+        Modal modal = default!;
         private MapComponent modalMapComponent = default!;
 
 
         private async Task HideModal()
         {
-            await modal2.HideAsync();
+            await modal.HideAsync();
             this._isModalVisible = false;
 
         }

@@ -55,7 +55,7 @@ namespace TalriNo.SharedUI.Components
             builder.AddAttribute(3, "BodyTemplate", (RenderFragment)BuildBodyTemplate);
             builder.AddAttribute(46, "FooterTemplate", (RenderFragment)BuildFooterTemplate);
             // The captured Modal is what ShowModal and HideModal call into.
-            builder.AddComponentReferenceCapture(59, value => modal2 = (Modal)value);
+            builder.AddComponentReferenceCapture(59, value => modal = (Modal)value);
             builder.CloseComponent();
         }
 
@@ -181,7 +181,7 @@ namespace TalriNo.SharedUI.Components
                 dontAllowSetRoute = true;
             }
 
-            await modal2.ShowAsync();
+            await modal.ShowAsync();
         }
 
         private void OnRouteTransporTypeChange(enmPoiRouteTransportType selectedValue)
@@ -191,7 +191,7 @@ namespace TalriNo.SharedUI.Components
 
         async Task HideModal()
         {
-            await modal2.HideAsync();
+            await modal.HideAsync();
         }
 
         async Task Cancel()
@@ -216,7 +216,7 @@ namespace TalriNo.SharedUI.Components
             await UpdateGeometry.InvokeAsync(_geometry);
         }
 
-        Modal modal2 = default!;
+        Modal modal = default!;
         PoiGeometryUpdateDto _geometry = default!;
         bool isUploadingFile;
 

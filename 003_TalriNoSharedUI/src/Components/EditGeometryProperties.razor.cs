@@ -46,7 +46,7 @@ namespace TalriNo.SharedUI.Components
             builder.AddComponentParameter(2, "Fullscreen", ModalFullscreen.SmallDown);
             builder.AddAttribute(3, "BodyTemplate", (RenderFragment)BuildBodyTemplate);
             builder.AddAttribute(74, "FooterTemplate", (RenderFragment)BuildFooterTemplate);
-            builder.AddComponentReferenceCapture(86, value => modal2 = (Modal)value);
+            builder.AddComponentReferenceCapture(86, value => modal = (Modal)value);
             builder.CloseComponent();
         }
 
@@ -210,7 +210,7 @@ namespace TalriNo.SharedUI.Components
             // Metres to kilometres, e.g. 12345 m shows as 12.345 km; null stays empty.
             length = poi.GeometryRouteToPrevPoi_Length is null ? null : ((decimal)poi.GeometryRouteToPrevPoi_Length) / 1000;
 
-            await modal2.ShowAsync();
+            await modal.ShowAsync();
             // The InputDuration reference is captured only when the body renders. It is therefore
             // set after ShowAsync and skipped while not yet captured.
             if (inputDuration is not null)
@@ -221,7 +221,7 @@ namespace TalriNo.SharedUI.Components
 
         async Task HideModal()
         {
-            await modal2.HideAsync();
+            await modal.HideAsync();
         }
 
         async Task Cancel()
@@ -253,7 +253,7 @@ namespace TalriNo.SharedUI.Components
             await UpdateGeometryProperties.InvokeAsync(_geometryProperties);
         }
 
-        Modal modal2 = default!;
+        Modal modal = default!;
         PoiGeometryUpdatePropertiesDto _geometryProperties = default!;
 
         private void OnRouteTransporTypeChange(enmPoiRouteTransportType selectedValue)

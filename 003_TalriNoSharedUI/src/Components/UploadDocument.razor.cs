@@ -16,7 +16,7 @@ namespace TalriNo.SharedUI.Components;
 /// </summary>
 public class UploadDocument:BaseAPIComponent
 {
-    private Modal modal3 = default!;
+    private Modal modal = default!;
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
@@ -53,7 +53,7 @@ public class UploadDocument:BaseAPIComponent
             body.CloseElement();
             body.CloseElement();
         }));
-        builder.AddComponentReferenceCapture(18, value => modal3 = (Modal)value);
+        builder.AddComponentReferenceCapture(18, value => modal = (Modal)value);
         builder.CloseComponent();
     }
 
@@ -83,12 +83,12 @@ public class UploadDocument:BaseAPIComponent
             TripId = objectWithDocumentBinder.Trip.Id
         };
 
-        await modal3.ShowAsync();
+        await modal.ShowAsync();
     }
 
     public async Task HideModal()
     {
-        await modal3.HideAsync();
+        await modal.HideAsync();
     }
 
     private bool isUploading = false;

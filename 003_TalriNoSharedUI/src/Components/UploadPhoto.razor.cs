@@ -59,7 +59,7 @@ public class UploadPhoto : JSComponentBase
             footer.AddAttribute(20, "ChildContent", new RenderFragment(content => content.AddContent(21, UI._Close)));
             footer.CloseComponent();
         }));
-        builder.AddComponentReferenceCapture(22, value => modal3 = (Modal)value);
+        builder.AddComponentReferenceCapture(22, value => modal = (Modal)value);
         builder.CloseComponent();
     }
 
@@ -95,7 +95,7 @@ public class UploadPhoto : JSComponentBase
         await base.DisposeAsyncCore(disposing);
     }
 
-    private Modal modal3 = default!;
+    private Modal modal = default!;
 
     /// <summary>
     /// The connection is refreshed before the dialog opens. The zone is initialized after
@@ -104,7 +104,7 @@ public class UploadPhoto : JSComponentBase
     public async Task ShowModal(Trip trip)
     {
         await CurrentTripService.RefreshConnectionBeforeUploadingPhotos();
-        await modal3.ShowAsync();
+        await modal.ShowAsync();
         
         var token = await authenticationService.GetActualToken();
         // A POI id of 0 marks an upload to the trip itself. The token is read on each open, so the
@@ -114,7 +114,7 @@ public class UploadPhoto : JSComponentBase
 
     public async Task ShowModal(Poi poi)
     {
-        await modal3.ShowAsync();
+        await modal.ShowAsync();
 
         
         var token= await authenticationService.GetActualToken();
@@ -135,7 +135,7 @@ public class UploadPhoto : JSComponentBase
 
     public async Task HideModal()
     {
-        await modal3.HideAsync();
+        await modal.HideAsync();
     }
 
     /// <summary>

@@ -29,7 +29,7 @@ namespace TalriNo.SharedUI.Components
 
         private IObjectWithPhotoGallery objectWithPhotoGallery { get; set; }
 
-        private Modal modal3 = default!;
+        private Modal modal = default!;
         private LoadingBox loadingBox = default!;
         private string title = UI.UploadPhoto_Title;
 
@@ -100,7 +100,7 @@ namespace TalriNo.SharedUI.Components
             builder.AddComponentParameter(4, "OnHiding", EventCallback.Factory.Create(this, OnModalHidingAsync));
             builder.AddComponentParameter(5, "BodyTemplate", (RenderFragment)RenderBody);
             builder.AddComponentParameter(6, "FooterTemplate", (RenderFragment)RenderFooter);
-            builder.AddComponentReferenceCapture(7, value => modal3 = (Modal)value);
+            builder.AddComponentReferenceCapture(7, value => modal = (Modal)value);
             builder.CloseComponent();
         }
 
@@ -235,7 +235,7 @@ namespace TalriNo.SharedUI.Components
             _trip = trip;
             objectWithPhotoGallery = trip;
             pi = new PhotoInsert { TripId = trip.Id };
-            await modal3.ShowAsync();
+            await modal.ShowAsync();
             // Hands the script a reference to this component so it can call OnPaste. This is done
             // after the modal is shown.
             await JSRuntime.InvokeVoidAsync("window.sharedui.dropZone.initialize", objRef);
@@ -250,7 +250,7 @@ namespace TalriNo.SharedUI.Components
             _poi = poi;
             objectWithPhotoGallery = poi;
             pi = new PhotoInsert { PoiId = poi.Id };
-            await modal3.ShowAsync();
+            await modal.ShowAsync();
             await JSRuntime.InvokeVoidAsync("window.sharedui.dropZone.initialize", objRef);
 
         }
@@ -258,7 +258,7 @@ namespace TalriNo.SharedUI.Components
 
         public async Task HideModal()
         {
-            await modal3.HideAsync();
+            await modal.HideAsync();
 
         }
 
