@@ -11,7 +11,7 @@ namespace TalriNo.SharedUI.Components
     /// Shows a single link for the other language: EN while the culture is "cs", and CZ for any
     /// other culture. Unlike CultureSelector, it renders the links without role="button".
     /// </summary>
-    public class CultureSelector___Copy : ComponentBase
+    public class CultureSelectorWithoutRole : ComponentBase
     {
         [Inject]
         NavigationManager Navigation { get; set; }
