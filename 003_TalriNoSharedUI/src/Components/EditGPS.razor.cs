@@ -50,12 +50,12 @@ namespace TalriNo.SharedUI.Components
 
 
         private string parseString = "";
-        string WindowTitloe = "";
+        string WindowTitle = "";
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
             builder.OpenComponent<Modal>(0);
-            builder.AddComponentParameter(1, "Title", WindowTitloe);
+            builder.AddComponentParameter(1, "Title", WindowTitle);
             builder.AddComponentParameter(2, "OnHidden", EventCallback.Factory.Create(this, OnHidden));
             builder.AddComponentParameter(3, "Fullscreen", ModalFullscreen.SmallDown);
             builder.AddAttribute(4, "BodyTemplate", (RenderFragment)(body =>
@@ -144,11 +144,11 @@ namespace TalriNo.SharedUI.Components
             // Id 0 marks a place that is not yet saved.
             if (_Poi.Id == 0)
             {
-                WindowTitloe = "Add new POI";
+                WindowTitle = "Add new POI";
             }
             else
             {
-                WindowTitloe = (Resources.UI.EditGPS_Title);
+                WindowTitle = (Resources.UI.EditGPS_Title);
             }
             // Rerenders first so the Modal receives the new title before it opens.
             StateHasChanged();

@@ -134,7 +134,7 @@ namespace TalriNo.SharedUI.Components
             builder.CloseElement();
             builder.AddContent(45, TransportHelper.GenerateSelect(this, _geometry.GeometryRouteTransportType, newType =>
             {
-                OnRouteTransporTypeChange(newType);
+                OnRouteTransportTypeChange(newType);
                 return Task.CompletedTask;
             }));
             builder.CloseElement();
@@ -184,7 +184,7 @@ namespace TalriNo.SharedUI.Components
             await modal.ShowAsync();
         }
 
-        private void OnRouteTransporTypeChange(enmPoiRouteTransportType selectedValue)
+        private void OnRouteTransportTypeChange(enmPoiRouteTransportType selectedValue)
         {
             _geometry.GeometryRouteTransportType = selectedValue;
         }

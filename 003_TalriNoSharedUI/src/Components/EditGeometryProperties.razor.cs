@@ -103,7 +103,7 @@ namespace TalriNo.SharedUI.Components
             builder.CloseElement();
             builder.AddContent(31, TransportHelper.GenerateSelect(this, _geometryProperties.GeometryRouteTransportType, newType =>
             {
-                OnRouteTransporTypeChange(newType);
+                OnRouteTransportTypeChange(newType);
                 return Task.CompletedTask;
             }));
             builder.CloseElement();
@@ -256,7 +256,7 @@ namespace TalriNo.SharedUI.Components
         Modal modal = default!;
         PoiGeometryUpdatePropertiesDto _geometryProperties = default!;
 
-        private void OnRouteTransporTypeChange(enmPoiRouteTransportType selectedValue)
+        private void OnRouteTransportTypeChange(enmPoiRouteTransportType selectedValue)
         {
             _geometryProperties.GeometryRouteTransportType = selectedValue;
         }
