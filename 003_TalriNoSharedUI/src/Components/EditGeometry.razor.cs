@@ -85,7 +85,7 @@ namespace TalriNo.SharedUI.Components
             builder.CloseElement();
 
             // The usage choice is offered only for a Poi that has a Day. Other Poi are fixed to
-            // GpxFile in ShowModal.
+            // display in ShowModal.
             if (_poi?.Day is not null)
             {
                 builder.OpenElement(18, "div");
@@ -164,7 +164,7 @@ namespace TalriNo.SharedUI.Components
         {
             _poi = poi;
 
-            // Usage defaults: no Day gives GpxFile; otherwise the stored usage, or GpxRoute if
+            // Usage defaults: no Day gives display; otherwise the stored usage, or statistics if
             // none is stored. The transport type falls back to the Poi's own RouteTransportType.
             _geometry = new PoiGeometryUpdateDto
             {
@@ -175,7 +175,7 @@ namespace TalriNo.SharedUI.Components
             };
 
             dontAllowSetRoute = false;
-            // Routing is flagged unavailable when the Poi has no Day or its RouteType is None.
+            // Routing is flagged unavailable when the Poi has no Day or its RouteType is not_route.
             if (poi.Day is null || poi.RouteType == enmPoiRouteType.not_route)
             {
                 dontAllowSetRoute = true;

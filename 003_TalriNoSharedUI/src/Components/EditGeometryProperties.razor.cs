@@ -53,7 +53,7 @@ namespace TalriNo.SharedUI.Components
         private void BuildBodyTemplate(RenderTreeBuilder builder)
         {
             // The usage choice is shown only for a Poi that has a Day. Other Poi always get
-            // GpxFile.
+            // display.
             if (_poi?.Day is not null)
             {
                 builder.OpenElement(4, "div");
@@ -82,7 +82,7 @@ namespace TalriNo.SharedUI.Components
                 }));
                 builder.CloseComponent();
 
-                // This only warns; Routing stays selectable when the Poi's RouteType is None.
+                // This only warns; Routing stays selectable when the Poi's RouteType is not_route.
                 var routingNotAvailable = _poi is not null && _poi.RouteType == enmPoiRouteType.not_route;
                 if (routingNotAvailable && _geometryProperties.GeometryUsing == enmGeometryUsing.routing)
                 {
@@ -191,7 +191,7 @@ namespace TalriNo.SharedUI.Components
         {
             _poi = poi;
 
-            // Unlike the upload dialog, a Day-bound Poi with no stored usage defaults to GpxFile
+            // Unlike the upload dialog, a Day-bound Poi with no stored usage defaults to display
             // here.
             var geometryUsing = poi.Day is null ? enmGeometryUsing.display : (poi.GeometryUsing ?? enmGeometryUsing.display);
 
