@@ -258,13 +258,13 @@ public partial class MapComponent : JSComponentBase
     public async Task UpdateTrip(Trip currentTrip)
     {
         // This projects the trip into the shape the script expects. A stop with no day gets DayId
-        // -1. Only auxiliary stops carry `Geometry2`. An empty route string becomes null.
+        // -1. Only auxiliary stops carry `GpxGeometry`. An empty route string becomes null.
         var pois = currentTrip.Pois.Select(poi => new POI
         {
             Id = poi.Id,
             Lat = (double)poi.Latitude,
             Lon = (double)poi.Longitude,
-            Geometry2 = poi.PoiType == enmPoiType.ptRoute ? poi.Geometry : null,
+            GpxGeometry = poi.PoiType == enmPoiType.ptRoute ? poi.Geometry : null,
             Geometry = string.IsNullOrEmpty(poi.RouteToPrevPoi_Geometry) ? null : poi.RouteToPrevPoi_Geometry,
             DayId = poi.DayId ?? -1,
             Title = poi.Title,
@@ -518,9 +518,9 @@ public partial class MapComponent : JSComponentBase
         public int Id { get; set; }
         public double Lat { get; set; }
         public double Lon { get; set; }
-        public string? Geometry2 { get; set; }
+        public string? GpxGeometry { get; set; }
         /// <summary>
-        /// `Geometry` is the route to the previous stop. `Geometry2` is an auxiliary stop's own
+        /// `Geometry` is the route to the previous stop. `GpxGeometry` is an auxiliary stop's own
         /// shape.
         /// </summary>
         public string? Geometry { get; set; }

@@ -200,8 +200,8 @@ window.unregisterClickOutside = function (element) {
                     if (poi.geometry) {
                         line(state, poi.id, JSON.parse(poi.geometry), routeStyle).addTo(state.routeLayer);
                     }
-                    if (poi.geometry2) {
-                        const gpx = new DOMParser().parseFromString(poi.geometry2, 'text/xml');
+                    if (poi.gpxGeometry) {
+                        const gpx = new DOMParser().parseFromString(poi.gpxGeometry, 'text/xml');
                         line(state, poi.id, toGeoJSON.gpx(gpx), gpxStyle).addTo(state.gpxLayer);
                     }
                 });
