@@ -262,8 +262,8 @@ public partial class MapComponent : JSComponentBase
         var pois = currentTrip.Pois.Select(poi => new POI
         {
             Id = poi.Id,
-            Lat = (double)poi.Latitude,
-            Lon = (double)poi.Longitude,
+            Lat = poi.Latitude,
+            Lon = poi.Longitude,
             GpxGeometry = poi.PoiType == enmPoiType.ptRoute ? poi.Geometry : null,
             Geometry = string.IsNullOrEmpty(poi.RouteToPrevPoi_Geometry) ? null : poi.RouteToPrevPoi_Geometry,
             DayId = poi.DayId ?? -1,
@@ -361,7 +361,7 @@ public partial class MapComponent : JSComponentBase
     {
         if (Mode == MapMode.SelectPoi)
         {
-            System.Console.WriteLine($"Clicked at longitude: {lng}, latitude: {lat} in SelectPoi mode");
+            Console.WriteLine($"Clicked at longitude: {lng}, latitude: {lat} in SelectPoi mode");
             // The marker is placed before the callback, so the map shows the chosen point even
             // when no handler is attached.
             await JSRuntime.InvokeVoidAsync("window.sharedui.mapcomponent.addOrUpdateMarker", Id, lng, lat, objRef);
@@ -372,7 +372,7 @@ public partial class MapComponent : JSComponentBase
         }
         else
         {
-            System.Console.WriteLine($"Clicked at longitude: {lng}, latitude: {lat}");
+            Console.WriteLine($"Clicked at longitude: {lng}, latitude: {lat}");
         }
     }
 
@@ -426,7 +426,7 @@ public partial class MapComponent : JSComponentBase
     [JSInvokable]
     public async Task OnMarkerDragEnd(double lng, double lat)
     {
-        System.Console.WriteLine($"Marker dragged to longitude: {lng}, latitude: {lat}");
+        Console.WriteLine($"Marker dragged to longitude: {lng}, latitude: {lat}");
         
         if (OnSelectPoi.HasDelegate)
         {
@@ -437,7 +437,7 @@ public partial class MapComponent : JSComponentBase
     [JSInvokable]
     public async Task OnMarkerClick(int poiId)
     {
-        System.Console.WriteLine($"Clicked marker with POI ID: {poiId}");
+        Console.WriteLine($"Clicked marker with POI ID: {poiId}");
 
         CurrentTripService.HighlightPoi(poiId, HighlightType.Marker);
         await HideFullPage();
@@ -446,7 +446,7 @@ public partial class MapComponent : JSComponentBase
     [JSInvokable]
     public async Task OnGeometryClick(int poiId)
     {
-        System.Console.WriteLine($"Clicked geometry with POI ID: {poiId}");
+        Console.WriteLine($"Clicked geometry with POI ID: {poiId}");
 
         CurrentTripService.HighlightPoi(poiId, HighlightType.Geometry);
         await HideFullPage();

@@ -77,11 +77,11 @@ public partial class PlainText : ComponentBase
 		line = HttpUtility.HtmlEncode(line);
 
 		// Převod URL na anchor
-		line = System.Text.RegularExpressions.Regex.Replace(
+		line = Regex.Replace(
 			line,
 			LINK_PATTERN,
-			new System.Text.RegularExpressions.MatchEvaluator(CreateLink),
-			System.Text.RegularExpressions.RegexOptions.IgnoreCase
+			new MatchEvaluator(CreateLink),
+			RegexOptions.IgnoreCase
 		);
 
 		return line;

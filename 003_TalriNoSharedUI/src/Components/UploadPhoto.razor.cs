@@ -81,7 +81,7 @@ public class UploadPhoto : JSComponentBase
         {
             // userId stays at its default when the user is anonymous or has no NameIdentifier
             // claim.
-            userId = user.FindFirst(c => c.Type == System.Security.Claims.ClaimTypes.NameIdentifier)?.Value;
+            userId = user.FindFirst(c => c.Type == ClaimTypes.NameIdentifier)?.Value;
         }
         await base.OnInitializedAsync();
     }

@@ -230,7 +230,7 @@ namespace TalriNo.SharedUI.Components
         /// <summary>
         /// Photos inserted from this dialog carry only TripId, so they attach to this trip.
         /// </summary>
-        public async Task ShowModal(TalriNo.Shared.Models.Trip trip)
+        public async Task ShowModal(Trip trip)
         {
             _trip = trip;
             objectWithPhotoGallery = trip;
@@ -245,7 +245,7 @@ namespace TalriNo.SharedUI.Components
         /// Photos inserted from this dialog carry only PoiId, so they attach to this point of
         /// interest.
         /// </summary>
-        public async Task ShowModal(TalriNo.Shared.Models.Poi poi)
+        public async Task ShowModal(Poi poi)
         {
             _poi = poi;
             objectWithPhotoGallery = poi;
