@@ -15,7 +15,7 @@ public partial class PlainText : ComponentBase
 	private const int MAX_PATH_LENGTH = 20;
 	private string mText = "";
 	private string mConvertedText = "";
-	[Microsoft.AspNetCore.Components.Parameter]
+	[Parameter]
 	public string text
 	{
 		get
@@ -127,15 +127,13 @@ public partial class PlainText : ComponentBase
 			string videoId = match.Groups[1].Value;
 			var fullScreenEnable = ClientService.IsFullScreenEnable();
 
-			string iframe =
+			return
 				"<div class='videoWrapper'>" +
 					"<iframe title='YouTube video player' src='https://www.youtube.com/embed/" + videoId + "' frameborder='0'" +
 					" allow='accelerometer; autoplay; clipboard-write; encrypted-media; gyroscope; picture-in-picture'" +
 					(fullScreenEnable ? " allowfullscreen" : "") +
 					"></iframe>" +
 				"</div>";
-
-			return iframe;
 		}
 
 		return null;
