@@ -141,8 +141,8 @@ namespace TalriNo.SharedUI.Components
                             if (row.Role == enmPermissionRole.Trip_ConfirmedPassiveCompanion)
                             {
                                 // A null future role compares as the enum's default value, so such
-                                // a companion gets a toggle only if that default is Reader or
-                                // Editor.
+                                // a companion gets a toggle only if that default is prVisitor or
+                                // prEditor.
                                 if (row.FutureRole.GetValueOrDefault() == enmPermissionRole.prEditor)
                                 {
                                     AddMenuItem(menuBuilder, 56, "fa-solid fa-pen",
