@@ -12,7 +12,7 @@ namespace TalriNo.SharedUI.Components
     /// Modal preset to a centred, scrollable dialog with a static backdrop, full screen on small
     /// screens, tracking whether it is shown.
     /// </summary>
-    public class DefaultModal : BlazorBootstrap.Modal, IAsyncDisposable
+    public class DefaultModal : Modal, IAsyncDisposable
     {
         [Inject]
         private ICurrentTripService CurrentTripService { get; set; }
@@ -34,7 +34,7 @@ namespace TalriNo.SharedUI.Components
             Size = ModalSize.Regular;
             // Visibility is cleared when hiding starts, not after it finishes, so the flag is
             // false during the hide animation.
-            OnHiding = EventCallback.Factory.Create(this, OnHiddenHandler);
+            OnHiding = EventCallback.Factory.Create(this, OnHidingHandler);
             OnShown = EventCallback.Factory.Create(this, OnShownHandler);
 
         }
@@ -46,7 +46,7 @@ namespace TalriNo.SharedUI.Components
             IsModalVisible = false;
         }
 
-        private Task OnHiddenHandler()
+        private Task OnHidingHandler()
         {
             IsModalVisible = false;
             return Task.CompletedTask;
