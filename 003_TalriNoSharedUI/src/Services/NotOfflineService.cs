@@ -15,7 +15,7 @@ namespace TalriNo.SharedUI.Services;
 /// </summary>
 public class NotOfflineService : iOfflineService
 {
-    public Task<int> DeleteOfflineTripAsync(OfflineTrip OfflineTrip)
+    public Task<int> DeleteOfflineTripAsync(OfflineTrip offlineTrip)
     {
         // Every storage member throws, so a call made without checking availability first fails at
         // run time instead of doing nothing.
@@ -62,7 +62,7 @@ public class NotOfflineService : iOfflineService
         return false;
     }
 
-    public Task<int> SaveOfflineTripAsync(OfflineTrip OfflineTrip)
+    public Task<int> SaveOfflineTripAsync(OfflineTrip offlineTrip)
     {
         throw new NotImplementedException();
     }

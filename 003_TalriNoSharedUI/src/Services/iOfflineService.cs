@@ -17,7 +17,7 @@ public interface iOfflineService
     Task<int> SaveTripAsync(Trip trip, List<byte[]> documents, List<CheckList> checkLists);
     Task<UserSetting?> GetUserSettingAsync();
     Task<int> SaveUserSettingAsync(UserSetting userSetting);
-    Task<int> DeleteOfflineTripAsync(OfflineTrip OfflineTrip);
+    Task<int> DeleteOfflineTripAsync(OfflineTrip offlineTrip);
     Task<OfflineDocument?> GetOfflineDocumentByGuidAsync(string guid);
     Task<OfflineCheckList?> GetOfflineCheckListByServerIdAsync(int serverId);
     /// <summary>

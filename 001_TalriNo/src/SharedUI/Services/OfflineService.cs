@@ -127,14 +127,14 @@ namespace TalriNo.SharedUI.Services
         /// <summary>
         /// The trip goes with its documents and checklists. Returns the number of trips deleted.
         /// </summary>
-        public async Task<int> DeleteOfflineTripAsync(OfflineTrip OfflineTrip)
+        public async Task<int> DeleteOfflineTripAsync(OfflineTrip offlineTrip)
         {
             int deleted = 0;
             await (await Database()).RunInTransactionAsync(db =>
             {
-                db.Table<OfflineDocument>().Delete(d => d.OfflineTripId == OfflineTrip.Id);
-                db.Table<OfflineCheckList>().Delete(c => c.TripGuid == OfflineTrip.Guid);
-                deleted = db.Delete<OfflineTrip>(OfflineTrip.Id);
+                db.Table<OfflineDocument>().Delete(d => d.OfflineTripId == offlineTrip.Id);
+                db.Table<OfflineCheckList>().Delete(c => c.TripGuid == offlineTrip.Guid);
+                deleted = db.Delete<OfflineTrip>(offlineTrip.Id);
             });
             return deleted;
         }
