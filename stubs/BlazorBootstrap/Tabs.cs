@@ -25,8 +25,6 @@ public class Tabs : ComponentBase
     [Parameter] public bool EnableFadeEffect { get; set; }
     [Parameter] public RenderFragment? ChildContent { get; set; }
 
-    public Tab? GetActiveTab() => activeTab;
-
     /// <summary>Shows the tab at that position and calls its OnClick; out of range does nothing.</summary>
     public Task ShowTabByIndexAsync(int tabIndex) =>
         InvokeAsync(() => tabIndex >= 0 && tabIndex < tabs.Count ? ShowTabAsync(tabs[tabIndex]) : Task.CompletedTask);
