@@ -258,7 +258,7 @@ public partial class MapComponent : JSComponentBase
     public async Task UpdateTrip(Trip currentTrip)
     {
         // This projects the trip into the shape the script expects. A stop with no day gets DayId
-        // -1. Only auxiliary stops carry `GpxGeometry`. An empty route string becomes null.
+        // -1. Only route stops (ptRoute) carry `GpxGeometry`. An empty route string becomes null.
         var pois = currentTrip.Pois.Select(poi => new POI
         {
             Id = poi.Id,
@@ -520,7 +520,7 @@ public partial class MapComponent : JSComponentBase
         public double Lon { get; set; }
         public string? GpxGeometry { get; set; }
         /// <summary>
-        /// `Geometry` is the route to the previous stop. `GpxGeometry` is an auxiliary stop's own
+        /// `Geometry` is the route to the previous stop. `GpxGeometry` is a route stop's own
         /// shape.
         /// </summary>
         public string? Geometry { get; set; }

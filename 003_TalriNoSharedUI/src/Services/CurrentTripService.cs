@@ -266,7 +266,7 @@ namespace TalriNo.SharedUI.Services
 
         /// <summary>
         /// Recomputes both permission flags from the trip's Role. Editing requires an online trip
-        /// and the Collaborator or Owner role, so an offline copy is never editable. Ownership
+        /// and the prEditor or prOwner role, so an offline copy is never editable. Ownership
         /// depends only on the role, so an offline copy of an owned trip still reports UserOwnTrip
         /// as true.
         /// </summary>

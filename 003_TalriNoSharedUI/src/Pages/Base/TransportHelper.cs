@@ -13,7 +13,7 @@ namespace TalriNo.SharedUI.Pages.Base
     {
         public static string GetIconClass(enmPoiRouteTransportType transportType)
         {
-            // NONE still gets its own icon; only values outside the listed cases fall back to the
+            // space still gets its own icon; only values outside the listed cases fall back to the
             // question-mark icon.
             return transportType switch
             {

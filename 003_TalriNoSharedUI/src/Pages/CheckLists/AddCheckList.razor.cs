@@ -75,7 +75,7 @@ namespace TalriNo.SharedUI.Pages.CheckLists
             {
                 cliDto.TripId = trip.Id;
                 cliDto.CheckListType = enmCheckListType.cltList;
-                // Only the Pruvodce role may choose visibility. Every other trip role gets a
+                // Only the prOwner role may choose visibility. Every other trip role gets a
                 // public checklist, and the checkbox is not rendered for them.
                 if (trip.Role != enmPermissionRole.prOwner)
                 {
@@ -93,7 +93,7 @@ namespace TalriNo.SharedUI.Pages.CheckLists
         {
             loadingBox.Start();
             // Applies the ShowModal rule again just before saving. For trip roles other than
-            // Pruvodce, the saved IsPublic is then always true, whatever the form holds.
+            // prOwner, the saved IsPublic is then always true, whatever the form holds.
             if (_trip != null && _trip.Role != enmPermissionRole.prOwner)
             {
                 cliDto.IsPublic = true;

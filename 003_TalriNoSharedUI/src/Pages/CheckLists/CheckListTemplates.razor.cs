@@ -20,7 +20,7 @@ namespace TalriNo.SharedUI.Pages.CheckLists
 {
 
     /// <summary>
-    /// Lists checklists of type TripTemplate, one server page at a time. Data is loaded only while
+    /// Lists checklists of type cltTemplate, one server page at a time. Data is loaded only while
     /// the client is online and the user is authenticated. The page subscribes to online-status
     /// changes and must unsubscribe in Dispose.
     /// </summary>

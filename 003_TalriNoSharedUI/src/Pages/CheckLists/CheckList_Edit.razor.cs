@@ -85,7 +85,7 @@ namespace TalriNo.SharedUI.Pages.CheckLists
 
                         BuildCheckbox(form, 37, "UseQuantity", Checklist_Edit_UseQuantityLabel, clDto.UseQuantity, value => clDto.UseQuantity = value, () => clDto.UseQuantity);
                         BuildCheckbox(form, 38, "UseWeight", Checklist_Edit_UseWeightLabel, clDto.UseWeight, value => clDto.UseWeight = value, () => clDto.UseWeight);
-                        // As in AddCheckList, only a template's owner and the trip's Pruvodce
+                        // As in AddCheckList, only a template's owner and the trip's prOwner
                         // choose the visibility; for the others the list keeps the one it has.
                         if (CurrentCheckListService.CheckList.Role == enmPermissionRole.prOwner)
                         {

@@ -26,7 +26,7 @@ namespace TalriNo.SharedUI.Pages.Trips
 
         /// <summary>
         /// Defaults shown when the form opens: start date is today's local date, length is 1 day,
-        /// routing defaults to Fly and new POIs are routed.
+        /// routing defaults to airplane and new POIs are routed.
         /// </summary>
         private TripInsert newTrip = new TripInsert()
         {

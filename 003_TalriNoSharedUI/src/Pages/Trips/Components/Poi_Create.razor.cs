@@ -356,7 +356,7 @@ namespace TalriNo.SharedUI.Pages.Trips.Components
             else
             {
                 pi.RouteTransportType = _routingTransportType;
-                // When the transport type has no default route type, Driving is used. This keeps
+                // When the transport type has no default route type, car_fast is used. This keeps
                 // RouteType set whenever routing is on.
                 pi.RouteType = Poi.GetDefaultRouteTypeForRouteTransportType(_routingTransportType) ?? enmPoiRouteType.car_fast;
             }
