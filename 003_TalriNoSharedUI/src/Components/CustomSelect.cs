@@ -17,6 +17,9 @@ public class CustomSelect : ComponentBase, IAsyncDisposable
     protected IJSRuntime JSRuntime { get; set; }
     private ElementReference dropdownElement;
     private DotNetObjectReference<CustomSelect>? dotNetReference;
+    // Names this component's click-outside listener in sharedui.js; the element can't, as it has
+    // left the page by the time the component is disposed.
+    private readonly string clickOutsideKey = Guid.NewGuid().ToString();
 
     [Parameter]
     public IEnumerable<object> Options { get; set; } = new List<object>();
@@ -148,7 +151,7 @@ public class CustomSelect : ComponentBase, IAsyncDisposable
         if (firstRender)
         {
             // Register the click outside event handler
-            await JSRuntime.InvokeVoidAsync("registerClickOutside", dropdownElement, dotNetReference = DotNetObjectReference.Create(this));
+            await JSRuntime.InvokeVoidAsync("sharedui.registerClickOutside", clickOutsideKey, dropdownElement, dotNetReference = DotNetObjectReference.Create(this));
         }
     }
 
@@ -164,7 +167,7 @@ public class CustomSelect : ComponentBase, IAsyncDisposable
     public async ValueTask DisposeAsync()
     {
         // Unregister the event handler when the component is disposed
-        await JSRuntime.InvokeVoidAsync("unregisterClickOutside", dropdownElement);
+        await JSRuntime.InvokeVoidAsync("sharedui.unregisterClickOutside", clickOutsideKey);
         dotNetReference?.Dispose();
     }
 }

@@ -36,24 +36,30 @@ window.downloadFileFromStream = async function (fileName, streamRef) {
     URL.revokeObjectURL(url);
 };
 
-// CustomSelect: a click outside the open dropdown calls its CloseDropdown; the listener is kept
-// on the element so that unregisterClickOutside removes the same one.
-window.registerClickOutside = function (element, dotNetObject) {
-    window.unregisterClickOutside(element);
-    element._sharedUiClickOutside = function (event) {
-        if (!element.contains(event.target)) {
-            dotNetObject.invokeMethodAsync('CloseDropdown');
+// CustomSelect: a click outside the open dropdown calls its CloseDropdown. The listener is kept
+// under the component's key, so that unregisterClickOutside removes the same one after the
+// element has left the page. Both live in window.sharedui: the component's own inline script
+// replaces the globals of the same names whenever a CustomSelect renders.
+(function (sharedui) {
+    const listeners = {};
+
+    sharedui.registerClickOutside = function (key, element, dotNetObject) {
+        sharedui.unregisterClickOutside(key);
+        listeners[key] = function (event) {
+            if (!element.contains(event.target)) {
+                dotNetObject.invokeMethodAsync('CloseDropdown');
+            }
+        };
+        document.addEventListener('click', listeners[key]);
+    };
+
+    sharedui.unregisterClickOutside = function (key) {
+        if (listeners[key]) {
+            document.removeEventListener('click', listeners[key]);
+            delete listeners[key];
         }
     };
-    document.addEventListener('click', element._sharedUiClickOutside);
-};
-
-window.unregisterClickOutside = function (element) {
-    if (element && element._sharedUiClickOutside) {
-        document.removeEventListener('click', element._sharedUiClickOutside);
-        delete element._sharedUiClickOutside;
-    }
-};
+})(window.sharedui);
 
 // MapComponent: one Leaflet map per component id (the page map and the maps in the dialogs can
 // live at once). Calls that reach an id before its initialize has run wait for it in a queue.
