@@ -44,7 +44,6 @@ window.downloadFileFromStream = async function (fileName, streamRef) {
     const listeners = {};
 
     sharedui.registerClickOutside = function (key, element, dotNetObject) {
-        sharedui.unregisterClickOutside(key);
         listeners[key] = function (event) {
             if (!element.contains(event.target)) {
                 dotNetObject.invokeMethodAsync('CloseDropdown');
